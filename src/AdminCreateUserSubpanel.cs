@@ -1,0 +1,34 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Util = Util;
+
+/// <summary>
+/// Subpanel for creating a user; the email field is reset each time it is shown.
+/// </summary>
+public class AdminCreateUserSubpanel : AdminUserSubpanel
+{
+    [SerializeField] private Button createAccount;
+    [SerializeField] private Button cancelCreation;
+    [SerializeField] private TMP_InputField emailAddressField;
+
+    void OnEnable()
+    {
+        // Listeners are added on every enable, so repeated enabling stacks duplicate handlers on
+        // the same buttons.
+        createAccount.onClick.AddListener(()=> { CreateAccount(); });
+        cancelCreation.onClick.AddListener(() => { Show(false); });
+    }
+
+    public override void Show(bool show)
+    {
+        // Only cleared on show, so hiding keeps the typed address until the next show.
+        if (show) emailAddressField.text = "";
+        base.Show(show);
+    }
+
+
+    private void CreateAccount()
+    {
+    }
+}

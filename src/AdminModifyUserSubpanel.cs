@@ -1,0 +1,28 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Subpanel showing the email of the user being modified, with a delete button.
+/// </summary>
+public class AdminModifyUserSubpanel : AdminUserSubpanel
+{
+    [SerializeField] private Button deleteAccount;
+
+    [SerializeField] private TMP_Text emailAddresss;
+
+    public void Set(string emailAddress)
+    {
+        emailAddresss.text = emailAddress;
+    }
+
+    void OnEnable()
+    {
+        // Added on each enable, so one click can run the handler several times after re-enabling.
+        deleteAccount.onClick.AddListener(() => { DeleteAccount(); });
+    }
+    private void DeleteAccount()
+    {
+    }
+
+}

@@ -1,0 +1,29 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Util = Util;
+
+/// <summary>
+/// Admin panel whose add button opens the create-user subpanel.
+/// </summary>
+public class AdminPanel : UIPanel
+{
+    [SerializeField] private Button addUserButton;
+    [SerializeField] private AdminCreateUserSubpanel createUserSubPanel;
+    [SerializeField] private AdminModifyUserSubpanel modifyUserSubPanel;
+
+    [SerializeField] private AdminPersonnel adminPersonnel;
+    [SerializeField] private GameObject adminPersonallBuildPoint;
+
+    void OnEnable()
+    {
+        // Runs on every enable, so the add listener accumulates across enable cycles.
+        addUserButton.onClick.AddListener(()=> { CreateUser(); });
+
+    }
+
+    private void CreateUser()
+    {
+        createUserSubPanel.Show(true);
+
+    }
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+
+/// <summary>
+/// Component with empty Start and Update bodies.
+/// </summary>
+public class ArangoLink : MonoBehaviour
+{
+    // Start is called before the first frame update
+    void Start()
+    {
+
+
+
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+public class CalibrationElement : MonoBehaviour
+{
+    public virtual void RemoveIndex(int indexPoint){}
+    public virtual void AddIndex(int indexPoint){}
+    
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ClientDetailEntity : TrackedEntity
+{
+    public int logoVersion;
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Newtonsoft.Json;
+
+public class ClientTestGearSetEntity : TrackedEntity
+{
+    public List<TestGearSetDetailEntity> testGearSetDetails { get; set; } = new List<TestGearSetDetailEntity>();
+    
+}

@@ -1,0 +1,36 @@
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+
+public class FormBoolean : FormItem
+{
+    public Toggle toggle;
+
+    public override bool GetBoolValue()
+    {
+        return toggle.isOn;
+    }
+
+    public override void Set(FormMakeupItem item)
+    {
+        base.Set(item);
+    }
+
+    /// <summary>
+    /// Only the exact string "True" turns the toggle on. Null, "true" or anything else turns it
+    /// off.
+    /// </summary>
+    public override void SetValue(string v)
+    {
+        Debug.Log(v);
+
+        SetValue(
+            v != null && v.Equals("True")
+            );
+    }
+
+    public override void SetValue(bool m)
+    {
+        toggle.isOn = m;
+    }
+}

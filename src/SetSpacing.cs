@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no members and no behaviour.
+/// </summary>
+public class SetSpacing : MonoBehaviour
+{
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class Skin: MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}

@@ -1,0 +1,27 @@
+using UnityEngine;
+using TMPro;
+using UI.Models.Simple;
+using Sirenix.OdinInspector;
+using UnityEngine.EventSystems;
+using UI.Skinning;
+using UnityEngine.UI.ProceduralImage;
+
+public class SubViewInsetButton : SubViewButton
+{
+    [SerializeField]
+    SubViewInsetTarget target;
+
+    /// <summary>
+    /// Does not broadcast on the shared event. The target handles selection within its own group,
+    /// keyed by ID.
+    /// </summary>
+    public override void OnPointerClick(PointerEventData eventData)
+    {
+        target.OnTargetSelected(ID);
+    }
+
+    public override void Selected(bool selected)
+    {
+        base.Selected(selected);
+    }
+}
