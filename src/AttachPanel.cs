@@ -104,7 +104,7 @@ public class AttachPanel : UIPanel
         foreach (var pth in paths)
         {
             Debug.Log(linkingID);
-            var photo = Instantiate(photograph, photographBuildPoint).Set(pth, o, linkingID);
+            Instantiate(photograph, photographBuildPoint).Set(pth, o, linkingID);
         }
 
         ScrollToBottom();

@@ -159,7 +159,7 @@ public class BuildProjectAction : BuildProjectMenu
         {
             // Find can give null for an instrument removed since the project was saved, and the
             // next line then dereferences it.
-            var instrument = CynotiaRealm.instance.CurrentRealm.Find<InstrumentObject>(i);
+            var instrument = InspecRealm.instance.CurrentRealm.Find<InstrumentObject>(i);
             // Uses the last entry of the calibration list, which can be null when none exist; the
             // CSV value getter receives it as is.
             var calibration = instrument.performedCalibrationsExclPDF.LastOrDefault();
@@ -249,7 +249,7 @@ public class BuildProjectAction : BuildProjectMenu
             {
                 outputDateOption = item.value;
             }
-            else if (item.name == "Date")
+            else if (item.name == "date")
             {
                 date = item.value;
             }

@@ -79,7 +79,7 @@ public class BuildProjectEdit : BuildProjectMenu
         {
             if (existingProject != null)
             {
-                Realm r = CynotiaRealm.instance.CurrentRealm;
+                Realm r = InspecRealm.instance.CurrentRealm;
                 r.Write(() =>
                 {
                     r.Remove(existingProject);
@@ -99,7 +99,7 @@ public class BuildProjectEdit : BuildProjectMenu
 
     public ProjectObject SaveProject()
     {
-        Realm realm = CynotiaRealm.instance.CurrentRealm;
+        Realm realm = InspecRealm.instance.CurrentRealm;
         ProjectObject project = null;
         Debug.Log("Calling save");
         // Everything below happens in one realm write transaction, so a project never ends up
@@ -210,7 +210,7 @@ public class BuildProjectEdit : BuildProjectMenu
 
         foreach (var id in project.includedInstruments)
         {
-            var o = CynotiaRealm.instance.CurrentRealm.Find<InstrumentObject>(id);
+            var o = InspecRealm.instance.CurrentRealm.Find<InstrumentObject>(id);
             // Instruments deleted since saving are skipped and dropped from the project on the
             // next save.
             if (o != null)
@@ -339,7 +339,7 @@ public class BuildProjectEdit : BuildProjectMenu
             // Update progress in the text box
             processingText.text = $"Processing {i + 1}/{tagIdentifiers.Count}...";
 
-            List<InstrumentObject> instrumentsWithTag = CynotiaRealm.instance.CurrentRealm
+            List<InstrumentObject> instrumentsWithTag = InspecRealm.instance.CurrentRealm
                 .All<InstrumentObject>()
                 .Where(t => t.tagIdentifier == tagIdentifier)
                 .ToList();

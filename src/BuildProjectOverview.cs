@@ -30,7 +30,7 @@ public class BuildProjectOverview : BuildProjectMenu
 		List<ProjectObject> objects = InspecRealm.instance.CurrentRealm.All<ProjectObject>().ToList();
 		// Rebuilds the list on every open, clearing earlier rows first so reopening does not stack
 		// duplicate entries for the same projects.
-		DestroyChildren(buildPoint, false);
+		buildPoint.DestroyChildren(false);
 		foreach (ProjectObject o in objects)
 		{
 			Instantiate(view, buildPoint).Set(o);

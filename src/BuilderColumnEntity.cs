@@ -1,8 +1,5 @@
 using UnityEngine;
-using UnityEngine.UIElements;
 using Sirenix.OdinInspector;
-using Sirenix.Utilities;
-using Unisave.Serialization;
 
 public class BuilderColumnEntity : TrackedEntity
 {

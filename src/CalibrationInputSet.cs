@@ -1,4 +1,3 @@
-using OSA.StdTable.Demos.Input;
 using Sirenix.Serialization;
 using System.Collections.Generic;
 using TMPro;

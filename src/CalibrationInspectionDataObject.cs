@@ -1,4 +1,3 @@
-using Pelmetra.Nautilus.Interfaces;
 using MongoDB.Bson;
 using PropertyChanged;
 using Realms;

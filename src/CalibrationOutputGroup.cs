@@ -61,21 +61,19 @@ public class CalibrationOutputGroup : FileCreationCSVDataValue
                             }
                             else if (humanReadable.Equals("Output As Left (mA)"))
                             {
-                                // The As Left labels read the same found fields as the As Found
-                                // labels, so both column sets hold identical values for this type.
-                                s.Add(cr.values[c].foundMa.ToString());
+                                s.Add(cr.values[c].leftMA.ToString());
                             }
                             else if (humanReadable.Equals("Output as Left (units)"))
                             {
-                                s.Add(cr.values[c].foundUnits.ToString());
+                                s.Add(cr.values[c].leftUnits.ToString());
                             }
                             else if (humanReadable.Equals("Output as Left (hmi)"))
                             {
-                                s.Add(cr.values[c].foundHMI.ToString());
+                                s.Add(cr.values[c].leftHMI.ToString());
                             }
                             else if (humanReadable.Equals("Output as Left (pass)"))
                             {
-                                s.Add(cr.values[c].foundPass.ToString());
+                                s.Add(cr.values[c].leftPass.ToString());
                             }
                         }
                         else

@@ -1,6 +1,5 @@
 using System.Runtime.CompilerServices;
 using TMPro;
-using Unisave.Runtime.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -17,7 +16,7 @@ public class ChangeUserPanel : UIPanel
     [SerializeField]
     private UIUserSelectable userSelectable;
     [SerializeField]
-    private CreateNewUserDialog newUserDialog;
+    private CreateUserDialog newUserDialog;
     [SerializeField]
     private Button createNewUserButton;
     [SerializeField]

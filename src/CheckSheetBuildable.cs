@@ -208,14 +208,8 @@ public abstract class CheckSheetBuildable
         {
             switch (switchValue)
             {
-                case CheckSheetTableRowTitle title:
-                {
-                    var subheader = GameObject.Instantiate(panel.subheading, inplayCheckListBuildPoint.transform);
-                    subheader.Set(title.title);
-                    break;
-                }
-                // This case must stay ahead of the CheckSheetTableElement case, since the first
-                // matching type pattern wins.
+                // This case must stay ahead of the CheckSheetTableRowTitle case, since it derives from
+                // that type and the first matching type pattern wins.
                 case CheckSheetTable_DetailCloseVisual visual:
                 {
                     foreach (var element in visual.elements)
@@ -224,6 +218,12 @@ public abstract class CheckSheetBuildable
                         column.Set(element);
                     }
                     break;}
+                case CheckSheetTableRowTitle title:
+                {
+                    var subheader = GameObject.Instantiate(panel.subheading, inplayCheckListBuildPoint.transform);
+                    subheader.Set(title.title);
+                    break;
+                }
                 case CheckSheetTableElement element:
                 {
                     var column = GameObject.Instantiate(panel.haColumn, inplayCheckListBuildPoint.transform);

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UIElements;
 using Sirenix.OdinInspector;
-using Sirenix.Utilities;
-using Unisave.Serialization;
 
 public class ChecksheetBaseDataEntity : TrackedEntity
 {

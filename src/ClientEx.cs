@@ -22,7 +22,7 @@ public static class ClientEx
         return Resources.Load<ClientDisplayResource>("ClientDecal").GetClientInfomation(user.identifier, out foundClient);
     }
 
-    public static ClientDisplayResource.ClientDisplayInfomation GetClientInfomation(string clientName)
+    public static ClientDisplayResource.ClientDisplayInfomation GetClientInfomation(this string clientName)
     {
         var resource = Resources.Load<ClientDisplayResource>("ClientDecal");
         var foundClient = false;

@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Linq;
 using TMPro;
-using Paroxe.PdfRenderer.Example;
 
 public class Constants: MonoBehaviour
 {
@@ -47,6 +46,7 @@ public class Constants: MonoBehaviour
     public static DelegateAction onLogin = () => { };
 
     public static string clientIdentifier = "EI";
+    public static string masterClientIdentifier = "EI";
 
 
     public static string downloadLog = "";

@@ -84,6 +84,9 @@ public class ContextOptions : SerializedMonoBehaviour
         Home,
         Delete,
         Attach,
+        Back,
+        BackToViewMode,
+        ClearLinkingID,
     }
 
 

@@ -224,7 +224,7 @@ public class ControlValveCalibrationDataObject : RealmObject, ICalibrationDataOb
     }
 
     /// <summary>
-    /// True only when no row has a failing left-side result; with no rows at all it returns true.
+    /// True when any row has a failing left-side result; with no rows at all it returns false.
     /// </summary>
     public bool failCalibration
     {
@@ -234,11 +234,11 @@ public class ControlValveCalibrationDataObject : RealmObject, ICalibrationDataOb
             {
                 if (row.leftPass == false)
                 {
-                    return false;
+                    return true;
                 }
 
             }
-            return true;
+            return false;
         }
     }
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using Sirenix.Utilities;
 using Random = System.Random;
 
 public class CreateAccountPanel : UIPanel

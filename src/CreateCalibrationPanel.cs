@@ -7,7 +7,6 @@ using Unisave.Facets;
 using UnityEngine.UI;
 using Realms;
 using Unisave;
-using Unisave.Utils;
 using TMPro;
 using System.Linq;
 

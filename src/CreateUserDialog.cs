@@ -61,6 +61,9 @@ public class CreateUserDialog : MonoBehaviour
     //Current in production info
     private UserObject currentUser;
 
+    public delegate void NewUserCreated();
+    public NewUserCreated onNewUserCreated = () => { };
+
     void Start()
     {
 #pragma warning disable
@@ -198,6 +201,7 @@ public class CreateUserDialog : MonoBehaviour
                     Debug.LogError("Workgroup does not exist " + panelWorkgroup.currentlyTargetedGroup.target.identifier);
                 }
             });
+            onNewUserCreated();
 
         }
         else
@@ -269,6 +273,13 @@ public class CreateUserDialog : MonoBehaviour
     }
 
     private void Cancel() => this.gameObject.SetActive(false);
+
+    public void OpenDialog(bool b)
+    {
+        if (b) Set(); else Cancel();
+    }
+
+    public void ModifyUser(UserObject t) => Set(t);
 
     public void Set()
     {

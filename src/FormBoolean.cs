@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
@@ -32,5 +33,28 @@ public class FormBoolean : FormItem
     public override void SetValue(bool m)
     {
         toggle.isOn = m;
+    }
+
+    /// <summary>
+    /// "True" or "False", the text SetValue(string) reads back.
+    /// </summary>
+    public override string GetStringValue()
+    {
+        return toggle.isOn.ToString();
+    }
+
+    public override void SetValue(Vector2 range, string rangeValue)
+    {
+        throw new NotSupportedException();
+    }
+
+    public override int GetIntValue()
+    {
+        throw new NotSupportedException();
+    }
+
+    public override Tuple<Vector2, string> GetRangeValue()
+    {
+        throw new NotSupportedException();
     }
 }

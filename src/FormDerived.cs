@@ -5,7 +5,6 @@ using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions.Examples;
 
 /// <summary>
 /// Searchable equipment picker. Typing filters a dropdown of equipment matches, and either picking

@@ -16,7 +16,7 @@ public class FormMakeupItem
 {
     public enum FormType
     {
-        input,
+        inputSmall,
         dropdown,
         boolean,
         range,

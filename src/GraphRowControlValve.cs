@@ -20,7 +20,7 @@ public class GraphRowControlValve : GraphRow
         foundError.Set(item.foundError);
         foundPass.Set(item.foundPass);
 
-        foundLoop.Set(item.leftLoopMA);
+        foundLoop.Set(item.foundLoopMA);
         foundScada.Set(item.foundSCADA);
 
         leftError.Set(item.leftError);

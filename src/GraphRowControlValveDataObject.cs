@@ -135,7 +135,7 @@ public class GraphRowControlValveDataObject : RealmObject ,ITracked,IEntityMappe
     public GraphRowControlValveDataObject(GraphRowControlValve v) {
         this.inputPercentage = v.inputPercentage.parsed;
         this.inputValue = v.inputValue.parsed;
-        this.idealPercentage = v.inputPercentage.parsed;
+        this.idealPercentage = v.idealPercentage.parsed;
         this.foundPercentage = v.foundPercentage.parsed;
         this.leftPercentage = v.leftPercentage.parsed;
         this.foundError = v.foundError.parsed;

@@ -2,7 +2,6 @@ using MongoDB.Bson;
 using PropertyChanged;
 using Realms;
 using System;
-using Unity.Collections.LowLevel.Unsafe;
 using UnityEngine;
 
 /// <summary>
@@ -48,6 +47,7 @@ public class GraphRowTransmitterDataObject  : RealmObject,ITracked,IEntityMapper
     [MapTo("foundPass"),DoNotNotify]  public bool foundPass   {get;set;} 
     [MapTo("inputUnits"),DoNotNotify] public string inputUnits  {get;set;}
     [MapTo("outputUnits"),DoNotNotify]  public string outputUnits {get;set;}   
+    public GraphRowTransmitterDataObject() {}
     public GraphRowTransmitterDataObject(GraphRowTransmitter t)
     {
       // Each value takes the cell's parsed number, not its displayed text.
@@ -59,6 +59,7 @@ public class GraphRowTransmitterDataObject  : RealmObject,ITracked,IEntityMapper
       foundHMI = t.foundHMI.parsed;
       leftMA = t.leftMA.parsed;
       leftUnits = t.leftUnits.parsed;
+      leftHMI = t.leftHMI.parsed;
       foundError = t.foundError.parsed;
       leftError = t.leftError.parsed;
       // Only the exact text "Pass" counts as passing; "pass", an empty cell or any other text

@@ -112,7 +112,7 @@ public class InputTablePresetValues
 
 	public enum Type
 	{
-		inputValue,
+		inputField,
 		toggleButton,
 		passFailLabel,
 		passFailStamp

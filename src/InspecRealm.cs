@@ -13,7 +13,6 @@ using MongoDB.Bson;
 using Unisave.Facets;
 using Unisave.Facades;
 
-using Ookii.Dialogs;
 using SFB;
 using System.Collections;
 
@@ -22,10 +21,6 @@ using SendGrid;
 using SendGrid.Helpers.Mail;
 using System.Net.Http.Headers;
 
-using PSR2;
-using OSA.Core;
-using AWSSignatureV4_S3_Sample;
-using MHLab.PATCH.Core.PATCH;
 
 
 
@@ -1288,8 +1283,9 @@ public class InspecRealm  : MonoBehaviour
 						userGroup = _realm.All<UserGroup>().Filter("_id == $0", LoggedInUser.userGroupIDs[0].value).FirstOrDefault();
 						if (userGroup == null)
 						{
-							var eiUserGroup = new UserGroup(LoggedInUser.userGroupIDs[0].value, "UserGroup");
+							userGroup = _realm.Add(new UserGroup(LoggedInUser.userGroupIDs[0].value, "UserGroup"));
 						}
+						userGroup.users.Add(LoggedInUser);
 					}
 				});
 

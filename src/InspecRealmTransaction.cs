@@ -187,7 +187,7 @@ public class InspecRealmTransaction : InspecRealmBase
                     subArea = GetValueFromCSV(headers, values, "Hazardous Zone"),
                     location = GetValueFromCSV(headers, values, "Grid Location"),
                     servicesNotes = "P&ID Number"+GetValueFromCSV(headers, values, "P&ID Number"),
-                    equipmentCode = InstrumentUtil.GetEquipmentCode(GetValueFromCSV(headers, values, "Tagname"))
+                    equipmentCode = InstrumentImportEx.AttemptDeriveEquipmentCode(GetValueFromCSV(headers, values, "Tagname"))
 
 
                 };

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnisaveExample.Entities;
 
 
 public class CalibrationSubObjectEntity : TrackedEntity

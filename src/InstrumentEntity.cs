@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Realms;
-using Amazon;
 
 using Newtonsoft.Json;
 

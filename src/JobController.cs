@@ -20,7 +20,7 @@ public class JobController : MonoBehaviour
         get; private set;
     }
     
-    public Realm realm { get { return CynotiaRealm.instance.CurrentRealm; } }
+    public Realm realm { get { return InspecRealm.instance.CurrentRealm; } }
     private List<Type> calibrationTypes;
     private List<Type> checkSheetTypes;
     List<ObjectId> jobsToProcess = new List<ObjectId>();
@@ -127,7 +127,7 @@ public class JobController : MonoBehaviour
     private async void Process(JobPDFObject job)
 {
     ///this job has already been picked up by another machine 
-    Realm realm = CynotiaRealm.instance.CurrentRealm;
+    Realm realm = InspecRealm.instance.CurrentRealm;
     // Waits for pending remote changes so the ID check and the status write below act on the
     // latest synced state of this job.
     await realm.SyncSession.WaitForDownloadAsync();
@@ -149,7 +149,7 @@ public class JobController : MonoBehaviour
     {
         job.status = "Assigned";
     });
-    var query = CynotiaRealm.instance.CurrentRealm.All<CheckSheetWindowPair>().Where(j=>j.ID == job.calibrationID);
+    var query = InspecRealm.instance.CurrentRealm.All<CheckSheetWindowPair>().Where(j=>j.ID == job.calibrationID);
 
     Debug.Log("Trying to find a job - type + id " + job.calibrationType + " " + job.calibrationID.ToString()+" "+query.Count());
     var jobDataObject = FindDataObject(job);
@@ -233,7 +233,7 @@ public class JobController : MonoBehaviour
                 if (newItem is JobPDFObject job)
                 {
                     Debug.Log($"New job added with ID: {job.ID}");
-                    CynotiaRealm.instance.AttemptToClaimJob(job);
+                    InspecRealm.instance.AttemptToClaimJob(job);
                 }
             }
         }
@@ -259,13 +259,13 @@ public class JobController : MonoBehaviour
 
     public async void CreateJob(IDataObject calibration, InstrumentObject instrument, byte[] signature)
     {
-        if(CynotiaRealm.instance.EnvironmentUnisave)
+        if(InspecRealm.instance.EnvironmentUnisave)
         {
             Debug.LogWarning("Job not created due to being a unisave environment");
             return;
         }
        
-        var realm = CynotiaRealm.instance.CurrentRealm;
+        var realm = InspecRealm.instance.CurrentRealm;
         // Pushes local edits first so the calibration this job points to reaches the server before
         // the job does.
         await realm.SyncSession.WaitForUploadAsync();
@@ -310,7 +310,7 @@ public class JobController : MonoBehaviour
     }
     public void LogAllJobs()
     {
-        var realm = CynotiaRealm.instance.CurrentRealm;
+        var realm = InspecRealm.instance.CurrentRealm;
        
     }
 
@@ -325,7 +325,7 @@ public class JobController : MonoBehaviour
 
     private IDataObject FindDataObject(JobPDFObject job)
     {
-        var realm = CynotiaRealm.instance.CurrentRealm;
+        var realm = InspecRealm.instance.CurrentRealm;
         // Matches by simple type name only, so the type stored in calibrationType must be unique
         // across both lists; the first match wins.
         Type objectType = calibrationTypes.Concat(checkSheetTypes).FirstOrDefault(t => t.Name == job.calibrationType);
@@ -383,7 +383,7 @@ public class JobController : MonoBehaviour
     }
     public void LogSetAllJobs()
     {
-        var realm = CynotiaRealm.instance.CurrentRealm;
+        var realm = InspecRealm.instance.CurrentRealm;
         var jobs = realm.All<JobPDFObject>();
         Debug.Log("Total jobs count " + jobs.Count());
         int count = 0;
@@ -420,7 +420,7 @@ public class JobStatusUpdater
     /// </summary>
     public void UpdateStatus( string status)
     {
-        var realm = CynotiaRealm.instance.CurrentRealm;
+        var realm = InspecRealm.instance.CurrentRealm;
         var job = realm.Find<JobPDFObject>(jobID);
         if (job != null)
         {
@@ -433,7 +433,7 @@ public class JobStatusUpdater
 
     public void MarkCompleted()
     {
-        var realm = CynotiaRealm.instance.CurrentRealm;
+        var realm = InspecRealm.instance.CurrentRealm;
         var job = realm.Find<JobPDFObject>(jobID);
         if (job != null)
         {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using System.Linq;
-using Unisave.Authentication;
 using Realms;
 using Object = UnityEngine.Object;
 using Realms.Sync;

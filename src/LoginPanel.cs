@@ -7,7 +7,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Unisave;
-using Unisave.Authentication;
 
 public class LoginPanel : UIPanel
 {

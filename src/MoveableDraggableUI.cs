@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using UnityEngine.Rendering;
-using Wellavio;
 using DG.Tweening;
 
 /// <summary>

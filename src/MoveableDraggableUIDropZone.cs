@@ -1,4 +1,3 @@
-using Wellavio;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

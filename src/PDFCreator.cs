@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using PdfSharp.Drawing;
+using XFontStyle = PdfSharp.Drawing.XFontStyleEx; // PDFsharp 6 renamed the 1.5 font-style enum
 using PdfSharp.Pdf;
 using Sirenix.OdinInspector;
 using TMPro;
@@ -106,7 +107,7 @@ public class PDFCreator : SerializedMonoBehaviour
         // Instrument is looked up from the calibration, and an empty signature array is passed.
         // affixAndUpload is false, so this overload only writes the file and never records or
         // uploads it.
-        return CreatePDF(calibration, CynotiaRealm.instance.FindParentInstrument(calibration), new byte[]{}, path,false, formatSelectors, true);
+        return CreatePDF(calibration, InspecRealm.instance.FindParentInstrument(calibration), new byte[]{}, path,false, formatSelectors, true);
     }
 
     /// <summary>
@@ -142,7 +143,7 @@ public class PDFCreator : SerializedMonoBehaviour
                 {
                     // Handling if PDF exists in local storage
 
-                    var instrument = CynotiaRealm.instance.FindParentInstrument(calibration);
+                    var instrument = InspecRealm.instance.FindParentInstrument(calibration);
                     string tagIdentifier = Util.SanitizeFileName(instrument.tagIdentifier);
                     // With no selectors the name is "<tag> _ <date>.pdf", the same default
                     // CreatePDFSequence uses, so exported copies match saved ones.
@@ -477,12 +478,12 @@ public class PDFCreator : SerializedMonoBehaviour
         PDFCreatorUtilities.CreateSpacer(this, 7);
         PDFCreatorUtilities.CreateHeader(this, "Description");
         var columns = PDFInstrumentUtility.ReadPDFValues(instrument, calibration, .35f);
-        PDFCreatorUtilities.CreateColumnSet(this, columns, OffsetMiddleTable: 2, widthScalar: 13);
+        PDFCreatorUtilities.CreateColumnSet(this, columns, 2, 13);
 
         PDFCreatorUtilities.CreateSpacer(this, 7);
         PDFCreatorUtilities.CreateHeader(this, "Inspection");
         columns = PDFInstrumentUtility.ReadInspectionValues(instrument, calibration, .7f);
-        PDFCreatorUtilities.CreateColumnSet(this, columns, OffsetMiddleTable: 2, widthScalar: 13);
+        PDFCreatorUtilities.CreateColumnSet(this, columns, 2, 13);
 
         PDFCreatorUtilities.CreateSpacer(this, 7); // shortcut to get table post. OK.
         PDFCreatorUtilities.CreateHeader(this, "Test Gear Used");
@@ -640,7 +641,7 @@ public class PDFCreator : SerializedMonoBehaviour
        // Set from internet availability before any upload runs, not from whether the upload
        // succeeded.
        o.UploadedToS3 = Util.IsInternetAvailable();
-       CynotiaRealm.instance.CurrentRealm.Write(() =>
+       InspecRealm.instance.CurrentRealm.Write(() =>
         {
              // The record is written before the upload, so the PDF is listed in the UI even if the
              // upload later fails.
@@ -677,7 +678,7 @@ public class PDFCreator : SerializedMonoBehaviour
         
         pdfObject.linkingID = checkSheet.linkingID; // OLD
         pdfObject.baseObject.linkedID = checkSheet.baseData.linkingIdentifier;
-        CynotiaRealm.instance.CurrentRealm.Write(() =>
+        InspecRealm.instance.CurrentRealm.Write(() =>
         {
             pdfObject.boundCalibration = checkSheet.ID; // for UI relisting right away after generation
             pdfObject.hexSet = checkSheet.baseData.linkingIdentifier.ToString();
@@ -711,7 +712,7 @@ public class PDFCreator : SerializedMonoBehaviour
         
         // Upload success is only recorded after the transfer. isSynced is reset so the record is
         // reconciled again.
-        CynotiaRealm.instance.CurrentRealm.Write(() =>
+        InspecRealm.instance.CurrentRealm.Write(() =>
         {
             pdfObject.UploadedToS3 = container.response.Success;
             pdfObject.isSynced = false; // used to reconcile baseobject too. I should have named that something else. The associated api is misnamed too.

@@ -3,12 +3,12 @@ using System.Collections;
 using System.Collections.Generic;
 using PdfSharp.Drawing;
 using PdfSharp.Drawing.Layout;
+using XFontStyle = PdfSharp.Drawing.XFontStyleEx; // PDFsharp 6 renamed the 1.5 font-style enum
 using UnityEngine;
 using static AttachedFileObject;
 using SystemEx;
 using UnityEngine.UI;
 using TMPro;
-using Sirenix.Utilities;
 
 public static class PDFCreatorUtilities
 {

@@ -6,9 +6,6 @@ using Newtonsoft.Json;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
-using OSA;
-using Unisave.SerializationExtensions.Dictionary;
-using DynamicEntities;
 
 /// <summary>
 /// Holds many methods that helps translating Calibration types to PDF data
@@ -174,8 +171,8 @@ public static class PDFInstrumentUtility
                     for (int j = 0; j < switchSet.elementsBySwitchSet[value].Count; j++)
                     {
 
-                        PDFCreatorUtilities.CreateColumnSetTableElement(c, switchSet.elementsBySwitchSet[value][j], h.columnValues[valuesIndex]);
-                        valuesIndex++;
+                        if (switchSet.elementsBySwitchSet[value][j] is CheckSheetTableElement element)
+                            PDFCreatorUtilities.CreateColumnSetTableElement(c, element, h.columnValues[valuesIndex++]);
                     }
                 }
                 else
@@ -648,8 +645,6 @@ public static class PDFInstrumentUtility
                 list2.Add(cols);
 
                 List<PDFColumn> k = new List<PDFColumn>();
-                // The "as left" checkbox reads foundLocal rather than a left value, so the found
-                // and left local states always show the same tick.
                 k.Add(new PDFColumnImage("Closed:", 1, o.foundLocal ? PDFCreator.static_checkboxTick : PDFCreator.static_checkboxEmpty));
 
                 if (c.loopCheck) k.Add(new PDFColumn(o.foundHMI.ToString(), 1));
@@ -659,7 +654,7 @@ public static class PDFInstrumentUtility
 
                 list2.Add(k);
                 List<PDFColumn> l = new List<PDFColumn>();
-                l.Add(new PDFColumnImage("Closed:", 1, o.foundLocal ? PDFCreator.static_checkboxTick : PDFCreator.static_checkboxEmpty));
+                l.Add(new PDFColumnImage("Closed:", 1, o.leftLocal ? PDFCreator.static_checkboxTick : PDFCreator.static_checkboxEmpty));
 
                 if (c.loopCheck) l.Add(new PDFColumn(o.leftHMI.ToString(), 1));
                 l.Add(new PDFColumn(o.leftPass == "True" ? "Pass" : "Fail", 1));
@@ -680,9 +675,7 @@ public static class PDFInstrumentUtility
 
                 list2.Add(k);
                 List<PDFColumn> l = new List<PDFColumn>();
-                // The same foundLocal value drives both state checkboxes in the pressure switch
-                // layout too.
-                l.Add(new PDFColumnImage("State:", 1, o.foundLocal ? PDFCreator.static_checkboxTick : PDFCreator.static_checkboxEmpty));
+                l.Add(new PDFColumnImage("State:", 1, o.leftLocal ? PDFCreator.static_checkboxTick : PDFCreator.static_checkboxEmpty));
 
                 if (c.loopCheck) l.Add(new PDFColumn(o.leftHMI.ToString(), 1));
                 l.Add(new PDFColumn(o.leftPass == "True" ? "Pass" : "Fail", 1));

@@ -1,4 +1,5 @@
 using PdfSharp.Drawing;
+using XFontStyle = PdfSharp.Drawing.XFontStyleEx; // PDFsharp 6 renamed the 1.5 font-style enum
 using PdfSharp.Pdf;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Wellavio;
 
 public class PanelController : MonoBehaviour
 {

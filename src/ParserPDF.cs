@@ -9,7 +9,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using iTextSharp.text.pdf;
 using iTextSharp.text.pdf.parser;
-using Wellavio;
 using SFB;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;

@@ -1,4 +1,3 @@
-using Wellavio;
 using UnityEngine;
 using UnityEngine.Networking;
 

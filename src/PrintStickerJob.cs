@@ -1,10 +1,10 @@
 using System;
 using System.ComponentModel;
 using System.IO;
-using System.IO.Ports;
 using System.Diagnostics;
 using System.Net;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 public class PrintStickerJob : MonoBehaviour
 {

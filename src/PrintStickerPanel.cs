@@ -117,7 +117,7 @@ public class PrintStickerPanel : UIPanel
 
 
 [System.Serializable]
-public class PrintStickerData
+public class PrintStickerPanelData
 {
     /// <summary>
     /// Date and tag are shown only when both strings are non-empty.
@@ -130,7 +130,7 @@ public class PrintStickerData
     public string qrCode;
     public string tagID;
     public string date;
-    public PrintStickerData(PrintStickerOutputExample p, string cont)
+    public PrintStickerPanelData(PrintStickerOutputExample p, string cont)
     {
         // Options are matched by a substring of the selected radio's label, so renaming a label
         // changes these flags.

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Realms;
 using UnityEngine;
-using Tracker.Client;
-using Realms.Logging;
 
 [Serializable]
 [RealmTracked(true)]
@@ -59,7 +57,7 @@ public class ProjectObject: RealmObject, ITracked, IEntityMapper<ProjectEntity>
         // New definitions are written outside the transaction only when none is open, so this runs
         // either way; the item mapping further down calls realm.Add directly and so needs an open
         // write transaction.
-        var realm = CynotiaRealm.instance.CurrentRealm;
+        var realm = InspecRealm.instance.CurrentRealm;
 
         // When the remote id does not parse, the object keeps its current or newly generated ID
         // and mapping continues.
@@ -149,7 +147,7 @@ public class ProjectObject: RealmObject, ITracked, IEntityMapper<ProjectEntity>
     {
         Debug.Log("calling get project object");
 
-        var projectObj = CynotiaRealm.instance.CurrentRealm.Find<ProjectObject>(projectID);
+        var projectObj = InspecRealm.instance.CurrentRealm.Find<ProjectObject>(projectID);
 
         if (projectObj == null)
         {
@@ -205,7 +203,7 @@ public class ProjectDefinitionObject : RealmObject, ITracked, IEntityMapper<Proj
 
     public void MapFromEntity(ProjectDefinitionEntity remote)
     {
-        var realm = CynotiaRealm.instance.CurrentRealm;
+        var realm = InspecRealm.instance.CurrentRealm;
 
         // An unparseable id keeps the current ID.
         if (ObjectId.TryParse(remote.id, out ObjectId id)) ID = id;
@@ -300,7 +298,7 @@ public class ProjectDefinitionItem : RealmObject, ITracked, IEntityMapper<Projec
 
     public void MapFromEntity(ProjectDefinitionItemEntity remote)
     {
-        var realm = CynotiaRealm.instance.CurrentRealm;
+        var realm = InspecRealm.instance.CurrentRealm;
 
         // An unparseable id leaves ID as it was.
         if (ObjectId.TryParse(remote.id, out ObjectId id)) ID = id;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
-using Tracker.Client;
 /// <summary>
 /// One list row for an instrument: its tag, plant initials and client logo.
 /// </summary>

@@ -13,7 +13,6 @@ using Unisave.Facets;
 using Unisave;
 using Unisave.Entities;
 using System.Linq.Expressions;
-using Unisave.Utils;
 using System.Text;
 using System.Net.Http;
 using System.Threading;

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using TMPro;
 using UnityEngine.Events;
 using System;
-using Towel.Syntax;
 public class ResetPasswordPanel : UIPanel
 {
     public ResetPasswordElements mobile;

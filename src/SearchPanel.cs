@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using RealmPouch;
 using Sirenix.OdinInspector;
 using TMPro;
 using UnityEngine;

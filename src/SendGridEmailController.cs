@@ -14,6 +14,7 @@ public class SendGridEmailController : MonoBehaviour
     private string apiKey =
         "YOUR_SENDGRID_API_KEY";
     private string url = "https://api.sendgrid.com/v3/mail/send";
+    private static string mailHost => System.Environment.GetEnvironmentVariable("INSPEC_MAIL_HOST"); // stand-in mail endpoint on this machine (unset: SendGrid's own host)
 
     private string defaultFromEmail = "support@mailer.example";
     private string defaultFromName = "VALLABEX Team";
@@ -28,7 +29,7 @@ public class SendGridEmailController : MonoBehaviour
 
     public async Task SendEmailAsync(string fromEmail,string toEmail)
     {
-        var client = new SendGridClient(apiKey);
+        var client = new SendGridClient(apiKey, mailHost);
 
         var from = new EmailAddress(fromEmail, "Example User");
 
@@ -49,7 +50,7 @@ public class SendGridEmailController : MonoBehaviour
 
     public async Task ExecuteSend()
     {
-        var client = new SendGridClient(apiKey);
+        var client = new SendGridClient(apiKey, mailHost);
         var from = new EmailAddress("test@example.com", "Example User");
         var subject = "Sending with SendGrid is Fun";
         
@@ -100,7 +101,7 @@ public class SendGridEmailController : MonoBehaviour
     /// </summary>
     public async Task SendEmail(string toEmail,string fromEmail,string fromName,string templateId,Dictionary<string,string> templateData)
     {
-        var client = new SendGridClient(apiKey);
+        var client = new SendGridClient(apiKey, mailHost);
         Debug.Log(fromEmail + " " + fromName);
         var from = new EmailAddress(fromEmail,fromName);
 

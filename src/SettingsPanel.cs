@@ -1,4 +1,3 @@
-using RealmPouch;
 using Sirenix.OdinInspector;
 using UnityEngine;
 

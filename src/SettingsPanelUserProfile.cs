@@ -1,4 +1,3 @@
-using RealmPouch;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -10,7 +10,6 @@ using System;
 using B83.Win32;
 using TMPro;
 using Sirenix.OdinInspector;
-using Unity;
 using UnityEngine.Events;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using UI.Models.Simple;
 using Sirenix.OdinInspector;
 
 public class SubPanel : SerializedMonoBehaviour

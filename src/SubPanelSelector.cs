@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UI.Models.Simple;
 using TMPro;
 using UnityEngine.UI.ProceduralImage;
 using UnityEngine.EventSystems;

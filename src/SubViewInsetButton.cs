@@ -1,9 +1,7 @@
 using UnityEngine;
 using TMPro;
-using UI.Models.Simple;
 using Sirenix.OdinInspector;
 using UnityEngine.EventSystems;
-using UI.Skinning;
 using UnityEngine.UI.ProceduralImage;
 
 public class SubViewInsetButton : SubViewButton

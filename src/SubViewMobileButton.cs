@@ -1,6 +1,5 @@
 using UnityEngine;
 using TMPro;
-using UI.Models.Simple;
 using UnityEngine.EventSystems;
 
 public class SubViewMobileButton : SubViewButton

@@ -1,6 +1,5 @@
 using UnityEngine;
 using TMPro;
-using UI.Models.Simple;
 using Sirenix.OdinInspector;
 using UnityEngine.EventSystems;
 

@@ -1,5 +1,4 @@
 using MongoDB.Bson;
-using Paroxe.PDFRenderer;
 using Realms;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using OSA;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
 using System;
@@ -73,8 +72,8 @@ public class TaskCreationPanel : UIPanel
         _currentTask = t;
 
         //only change after everything is set for current Task.
-        Util.Set(assignee, InspecRealm.instance.GetUsersBelongingToUserGroup().SetToStringList());
-        Util.Set(taskStatus, Util.TaskStatusOptions());
+        Util.Set(assignee, InspecRealm.instance.GetUsersBelongingToUserGroup().SetToStringList(), "");
+        Util.Set(taskStatus, t.taskPriorty);
 
         SetDate(t.taskCreated.Date);
         SetTaskOriginator(taskCreator.fullName);

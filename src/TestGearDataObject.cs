@@ -1,4 +1,3 @@
-using Pelmetra.Nautilus.Interfaces;
 using MongoDB.Bson;
 using PropertyChanged;
 using Realms;
@@ -319,7 +318,7 @@ public class TestGearDataObject : RealmObject, IExportableData, ITracked, IEntit
             // resolves to the realm list that it is copied into.
             IList<StringRealmObject> unmanagedTestGear = target._usedTestGear;
             target._usedTestGear = null;
-            CollectionExtensions.PopulateCollection(unmanagedTestGear, target.usedTestGear, update, skipDefaults);
+            Realms.CollectionExtensions.PopulateCollection(unmanagedTestGear, target.usedTestGear, update, skipDefaults);
         }
 
         [Preserve]

@@ -1,11 +1,9 @@
 using System;
-using Paroxe.PDFRenderer;
 using UnityEngine;
 using Realms;
 using System.Reflection;
 using System.Collections.Generic;
 using MongoDB.Bson;
-using Unisave.Cloud.MongoDBDriver;
 
 [Serializable]
 [RealmTrackedAttribute(false)]

@@ -35,7 +35,7 @@ public class UIActionMenu : MonoBehaviour
     /// </summary>
     public void FastSet(PlantPanel.ActionMenuState a)
     {
-        if (a == PlantPanel.ActionMenuState.hideSelf)
+        if (a == PlantPanel.ActionMenuState.hideCompletly)
         {
             Util.EnableCanvasGroup(self, false);
             Util.EnableCanvasGroup(instrumentCalibration, false);

@@ -10,7 +10,6 @@ using Unity.Services.RemoteConfig;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.ProceduralImage;
-using UuidExtensions;
 
 /// <summary>
 /// Lists the selected instrument's performed activities as rows under buildPoint. Every refresh

@@ -5,7 +5,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.ProceduralImage;
-using UuidExtensions;
 
 /// <summary>
 /// Holds the equipment view for each calibration mode, along with the mode currently in use.

@@ -3,7 +3,7 @@ using Realms;
 using Unity.Services.RemoteConfig;
 using UnityEngine;
 using UnityEngine.UI;
-using UuidExtensions;
+using MongoDB.Bson;
 
 /// <summary>
 /// Reads calibration settings from the form that matches Constants.currentCalibrationMode.
@@ -72,7 +72,7 @@ public class UIAddCalibrationReadWrite : MonoBehaviour
                     }
 
                     break;
-                case CalibrationModesTypes.trasnmitter:
+                case CalibrationModesTypes.transmitter:
                     if (transmitterView != null)
                     {
                         float.TryParse(transmitterView.maxPermissableError.text, out i);
@@ -203,7 +203,7 @@ public class UIAddCalibrationReadWrite : MonoBehaviour
                     break;
                 case CalibrationModesTypes.digitalSwitch:
                     break;
-                case CalibrationModesTypes.trasnmitter:
+                case CalibrationModesTypes.transmitter:
                     float.TryParse(transmitterView.inputRangeMin.text, out v.x);
                     float.TryParse(transmitterView.inputRangeMax.text, out v.y);
                     break;
@@ -241,7 +241,7 @@ public class UIAddCalibrationReadWrite : MonoBehaviour
                     break;
                 case CalibrationModesTypes.digitalSwitch:
                     break;
-                case CalibrationModesTypes.trasnmitter:
+                case CalibrationModesTypes.transmitter:
                     float.TryParse(transmitterView.outputRangeMin.text, out v.x);
                     float.TryParse(transmitterView.outputRangeMax.text, out v.y);
                     break;

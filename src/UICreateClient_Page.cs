@@ -1,4 +1,3 @@
-using Leaf.Runtime;
 
 
 using UnityEngine;

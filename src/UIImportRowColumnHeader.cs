@@ -60,7 +60,7 @@ public class UIImportRowColumnHeader : UIImportRowColumnItem
     /// <summary>
     /// Every property with its score, sorted best first after each SuggestDropdownIndex call.
     /// </summary>
-    public List<(string, double)> potentialMatches = new List<(string, double)>();
+    public List<(string match, double score)> potentialMatches = new List<(string, double)>();
 
     /// <summary>
     /// Returns -1 only when every score is 0 or less; on ties the earliest property wins because

@@ -28,7 +28,7 @@ public class UIInstrumentTagIdentifier : MonoBehaviour
     // Show the details of the selected instrument
     private void OnInstrumentObject(InstrumentObject i)
     {
-        tagID.text = i.clientIdentifier;
+        tagID.text = i.tagIdentifier;
         objetType.text = i.genericDescription;
         description.text = i.description;
     }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnitySourceGeneratedEnums;
 using MongoDB.Bson;
 using TMPro;
 

@@ -53,7 +53,7 @@ public class UIUserSelectable : MonoBehaviour, IPointerClickHandler
         backing.color = selected ? selectedBackingColor : nonSelectedBackingColor;
     }
 
-    internal void Set(UserObject item,CreateNewUserDialog d)
+    internal void Set(UserObject item,CreateUserDialog d)
     {
         Debug.Log(item.fullName + item.ID.ToString());
         reference = item;

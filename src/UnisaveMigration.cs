@@ -29,7 +29,7 @@ public class UnisaveMigration : MonoBehaviour
 
     private IEnumerator MigrateCoroutine()
     {
-        Realm realm = CynotiaRealm.instance.CurrentRealm;
+        Realm realm = InspecRealm.instance.CurrentRealm;
 
         Debug.Log("Count is " + realm.All<InstrumentObject>().ToList().Count);
 

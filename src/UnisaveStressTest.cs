@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEditor;
 using Realms;
 using System;
 using System.Linq;
@@ -24,7 +23,7 @@ public class UnisaveStressTest : MonoBehaviour
             return;
         }
 
-        var realm = CynotiaRealm.instance.CurrentRealm;
+        var realm = InspecRealm.instance.CurrentRealm;
         // One timestamp is shared by every seeded instrument and calibration, so they all carry
         // the same lastModified and date values.
         var utcNow = DateTime.UtcNow;

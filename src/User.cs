@@ -1,9 +1,8 @@
 using Unisave.Entities;
 using Unisave.Facets;
 using System;
-using Unisave.Arango;
 
-[AttributeUsage(AttributeTargets.Method)]
+[AttributeUsage(AttributeTargets.Method | AttributeTargets.Property)]
 public class ReplaceEntireListAttribute : Attribute { }
 
 /// <summary>

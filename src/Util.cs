@@ -1,9 +1,6 @@
 using System;
 using System.IO;
-using Inspector;
 using System.Linq;
-using Vuforia;
-using Lean.Localization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using System.Text;
@@ -12,18 +9,13 @@ using TMPro;
 using System.Globalization;
 using UnityEngine.UI.ProceduralImage;
 using UnityEngine.Networking;
-using UnityEngine.Rendering.Universal;
 using System.Net.NetworkInformation;
-using Signature;
 using UnityEngine.UI;
 using Realms;
 using System.Collections;
 using System.Security.Principal;
 using MongoDB.Bson;
-using Kittens;
 using System.Diagnostics;
-using UserGroups;
-using DavidFDev.DevConsole;
 using System.Reflection;
 using Debug = UnityEngine.Debug;
 
@@ -78,7 +70,7 @@ public static class Util
         return (cursorTicks, cid, windowEndTicks);
     }
 
-    public static void EnableCanvasGroup(this CanvasGroup c,bool b)
+    public static void EnableCanvasGroup(this CanvasGroup c,bool b = true)
     {
         c.blocksRaycasts = c.interactable = b;
         
@@ -936,7 +928,7 @@ public static string GetStringValue(this TMP_Dropdown dropdown)
      public static string GetPlatformPath(string path)
     {
         if((Application.platform == RuntimePlatform.WindowsPlayer || Application.platform == RuntimePlatform.WindowsEditor )){
-            return path.Replace('/', '\\');
+            return path.Replace('/', Path.DirectorySeparatorChar);
         }
         else{
             return path.Replace('\\','/');

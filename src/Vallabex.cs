@@ -6,8 +6,6 @@ using Unisave.Facets;
 using Unisave.Facades;
 using Unisave.Broadcasting;
 using Unisave;
-using Faker;
-using UnisaveExample.Entities;
 using System.Linq;
 using UnityEngine;
 using System.Reflection;

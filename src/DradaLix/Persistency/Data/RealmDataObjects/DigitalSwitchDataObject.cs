@@ -1,8 +1,3 @@
-using DradaLix.Persistency.Data.Entities;
-using Base.Abstract;
-using Base.Interfaces;
-using Base.SpecificCalibrations;
-using Enums;
 using MongoDB.Bson;
 using Realms;
 using System;
@@ -10,9 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.Serialization;
 
-namespace DradaLix.Persistency.Data.RealmDataObjects {
     [Serializable]
     [RealmTracked(false)]
     [PreserveAttribute(true, false)]
@@ -310,4 +303,3 @@ namespace DradaLix.Persistency.Data.RealmDataObjects {
 
 
 
-}

@@ -1,0 +1,121 @@
+// The host's part of screen and input: prints what the open panels show (texts, buttons, fields,
+// dropdowns, toggles) and runs the typed commands that play the user (see README.md).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public class HostScreen
+{
+    string last = "";
+
+    public void PrintChanges()
+    {
+        var now = Render();
+        if (now == last) return;
+        last = now;
+        Console.WriteLine("---- screen ----\n" + now + "----------------");
+    }
+
+    /// <summary>What a person sees: every active object under no hidden CanvasGroup.</summary>
+    public static string Render()
+    {
+        var sb = new StringBuilder();
+        foreach (var root in EngineLoop.RootObjects.ToList()) Walk(root.transform, 0, sb);
+        return sb.ToString();
+    }
+
+    static void Walk(Transform t, int depth, StringBuilder sb)
+    {
+        var go = t.gameObject;
+        if (!go.activeSelf) return;
+        var cg = go.GetComponent<CanvasGroup>();
+        if (cg != null && cg.alpha <= 0) return;
+        string line = Describe(go);
+        if (line != null) { sb.Append(' ', depth * 2).AppendLine(line); depth++; }
+        if (go.GetComponent<Selectable>() is Selectable s && !(s is Toggle)) return; // controls print their own label
+        foreach (Transform c in t) Walk(c, depth, sb);
+    }
+
+    static string Describe(GameObject go)
+    {
+        if (go.GetComponent<UIPanel>() != null) return "== " + go.name + " ==";
+        if (go.GetComponent<Button>() is Button b) return $"[{go.name}] {Label(go)}{(b.interactable ? "" : " (disabled)")}";
+        if (go.GetComponent<TMP_InputField>() is TMP_InputField f) return $"{{{go.name}}} = \"{f.text}\"";
+        if (go.GetComponent<TMP_Dropdown>() is TMP_Dropdown d)
+            return $"<{go.name}> = {(d.options.Count > d.value ? d.options[d.value].text : "")} ({string.Join(" | ", d.options.Select(o => o.text))})";
+        if (go.GetComponent<Toggle>() is Toggle tg) return $"({(tg.isOn ? "x" : " ")}) {go.name}";
+        if (go.GetComponent<TMP_Text>() is TMP_Text tx && !string.IsNullOrWhiteSpace(tx.text)) return "\"" + tx.text + "\"";
+        return null;
+    }
+
+    static string Label(GameObject go) =>
+        go.GetComponentsInChildren<TMP_Text>(true).Select(t => t.text).FirstOrDefault(s => !string.IsNullOrWhiteSpace(s)) ?? "";
+
+    static IEnumerable<GameObject> Visible()
+    {
+        var list = new List<GameObject>();
+        void Add(Transform t)
+        {
+            if (!t.gameObject.activeSelf) return;
+            var cg = t.GetComponent<CanvasGroup>();
+            if (cg != null && cg.alpha <= 0) return;
+            list.Add(t.gameObject);
+            foreach (Transform c in t) Add(c);
+        }
+        foreach (var r in EngineLoop.RootObjects.ToList()) Add(r.transform);
+        return list;
+    }
+
+    /// <summary>Finds the visible object with component T named (or labelled) so; the last one drawn wins.</summary>
+    public static T Find<T>(string name) where T : Component
+    {
+        var all = Visible().Select(g => g.GetComponent<T>()).Where(c => c != null).ToList();
+        return all.LastOrDefault(c => string.Equals(c.gameObject.name, name, StringComparison.OrdinalIgnoreCase))
+            ?? all.LastOrDefault(c => string.Equals(Label(c.gameObject), name, StringComparison.OrdinalIgnoreCase));
+    }
+
+    /// <summary>Runs one typed command; returns the seconds to wait before the next one.</summary>
+    public float Run(string line)
+    {
+        line = line.Trim();
+        if (line.Length == 0 || line.StartsWith("#")) return 0;
+        int sp = line.IndexOf(' ');
+        string cmd = sp < 0 ? line : line[..sp], rest = sp < 0 ? "" : line[(sp + 1)..].Trim();
+        string first = rest, tail = "";
+        if (rest.StartsWith("\"")) { int q = rest.IndexOf('"', 1); first = rest[1..q]; tail = rest[(q + 1)..].Trim(); }
+        else if (rest.IndexOf(' ') is int s2 && s2 > 0) { first = rest[..s2]; tail = rest[(s2 + 1)..]; }
+        try
+        {
+            switch (cmd)
+            {
+                case "show": last = ""; PrintChanges(); break;
+                case "wait": return float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture);
+                case "quit": Application.Quit(); break;
+                case "key": Input.PressKey(Enum.Parse<KeyCode>(rest, true)); break;
+                case "click":
+                    var target = Visible().Where(g => string.Equals(g.name, rest, StringComparison.OrdinalIgnoreCase)
+                            || (g.GetComponent<Button>() != null && string.Equals(Label(g), rest, StringComparison.OrdinalIgnoreCase)))
+                        .LastOrDefault(g => g.GetComponent<IPointerClickHandler>() != null) ?? throw new Exception("nothing to click named " + rest);
+                    foreach (var h in target.GetComponents<IPointerClickHandler>()) h.OnPointerClick(new PointerEventData(EventSystem.current));
+                    break;
+                case "type":
+                    var field = Find<TMP_InputField>(first) ?? throw new Exception("no field " + first);
+                    field.OnSelect(null); field.text = tail; field.SimulateEndEdit(false); break;
+                case "submit": (Find<TMP_InputField>(rest) ?? throw new Exception("no field " + rest)).SimulateEndEdit(true); break;
+                case "pick":
+                    var dd = Find<TMP_Dropdown>(first) ?? throw new Exception("no dropdown " + first);
+                    int i = dd.options.FindIndex(o => string.Equals(o.text, tail, StringComparison.OrdinalIgnoreCase));
+                    dd.value = i >= 0 ? i : int.Parse(tail); break;
+                case "toggle": var tg = Find<Toggle>(rest) ?? throw new Exception("no toggle " + rest); tg.isOn = !tg.isOn; break;
+                default: Console.WriteLine("commands: show | click NAME | type FIELD TEXT | submit FIELD | pick DROPDOWN OPTION | toggle NAME | key KEY | wait SECONDS | quit"); break;
+            }
+        }
+        catch (Exception e) { Console.WriteLine("! " + e.Message); }
+        return 0;
+    }
+}

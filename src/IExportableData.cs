@@ -1,0 +1,7 @@
+/// <summary>
+/// A record whose fields can be read by name for export.
+/// </summary>
+public interface IExportableData
+{
+    string GetFieldValue(string fieldName);
+}

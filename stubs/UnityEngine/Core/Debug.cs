@@ -1,0 +1,55 @@
+// Stand-in for UnityEngine's Debug (the Unity engine can't be had here): logs to the console (warnings
+// and errors to stderr) and raises Debug.Logged so tests can observe what was logged.
+using System;
+
+namespace UnityEngine
+{
+    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+
+    public static class Debug
+    {
+        static readonly object gate = new object();
+
+        /// <summary>Stand-in only: raised for every message (any thread).</summary>
+        public static event Action<LogType, string> Logged;
+
+        /// <summary>Stand-in only: plain Log messages go to the console unless INSPEC_LOG=quiet (or this is false).</summary>
+        public static bool EchoLogs { get; set; } = Environment.GetEnvironmentVariable("INSPEC_LOG") != "quiet";
+
+        public static bool isDebugBuild => true;
+
+        public static void Log(object message) => Write(LogType.Log, message);
+        public static void Log(object message, Object context) => Write(LogType.Log, message);
+        public static void LogWarning(object message) => Write(LogType.Warning, message);
+        public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
+        public static void LogError(object message) => Write(LogType.Error, message);
+        public static void LogError(object message, Object context) => Write(LogType.Error, message);
+        public static void LogException(Exception exception) => Write(LogType.Exception, exception);
+        public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception);
+        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
+        public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
+        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
+
+        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
+        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
+        public static void AssertFormat(bool condition, string format, params object[] args) { if (!condition) Write(LogType.Assert, string.Format(format, args)); }
+
+        public static void Break() { }
+        public static void DrawLine(Vector3 start, Vector3 end) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
+
+        static void Write(LogType type, object message)
+        {
+            string text = message is Exception e ? e.ToString() : message?.ToString() ?? "Null";
+            if (type != LogType.Log || EchoLogs)
+            {
+                lock (gate)
+                {
+                    if (type == LogType.Log) Console.Out.WriteLine(text);
+                    else Console.Error.WriteLine((type == LogType.Warning ? "Warning: " : type == LogType.Exception ? "Exception: " : "Error: ") + text);
+                }
+            }
+            Logged?.Invoke(type, text);
+        }
+    }
+}

@@ -1,0 +1,25 @@
+// Stand-in for UnityEngine.SceneManagement.Scene (the Unity engine can't be had here): a handle to a
+// loaded scene; its root objects are the root GameObjects built into it.
+using System.Linq;
+
+namespace UnityEngine.SceneManagement
+{
+    public struct Scene
+    {
+        internal int handle;
+        internal Scene(int handle) { this.handle = handle; }
+
+        public string name => SceneManager.Data(handle)?.name;
+        public bool isLoaded => SceneManager.Data(handle)?.loaded ?? false;
+        public int buildIndex => SceneManager.Data(handle)?.buildIndex ?? -1;
+        public string path => name == null ? null : "Assets/Scenes/" + name + ".unity";
+        public int rootCount => GetRootGameObjects().Length;
+        public bool IsValid() => SceneManager.Data(handle) != null;
+        public GameObject[] GetRootGameObjects() => EngineCore.RootsOf(handle).ToArray();
+
+        public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
+        public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
+        public override bool Equals(object obj) => obj is Scene s && s.handle == handle;
+        public override int GetHashCode() => handle;
+    }
+}
