@@ -1,14 +1,17 @@
 // The scenes Unity would load from scene files: the splash scene and the main scene, with the
-// inspector data the jobs read. The engine stand-in fills the references a scene leaves null.
+// inspector data the jobs read. The engine stand-in fills the references a scene leaves null; each
+// area's inspector data is set in its own file (Scenes.*.cs).
 using System;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-public static class Scenes
+public static partial class Scenes
 {
     public static void Register()
     {
+        FontSetup.Install();
         SceneManager.RegisterScene("splash", () => new GameObject("Splash", typeof(Starter)));
         SceneManager.RegisterScene("main", BuildMain);
     }
@@ -27,5 +30,43 @@ public static class Scenes
         var panels = new GameObject(nameof(ContextTarget), typeof(ContextTarget)).transform;
         foreach (var t in typeof(UIPanel).Assembly.GetTypes().Where(t => typeof(UIPanel).IsAssignableFrom(t) && !t.IsAbstract).OrderBy(t => t.Name))
             new GameObject(t.Name, t).transform.SetParent(panels);
+        Start(); Navigation(); Accounts(); Clients(); Assets(); Calibrations(); CheckSheets(); Pdfs(); Settings(); Tasks(); Backend();
+    }
+
+    static partial void Start();
+    static partial void Navigation();
+    static partial void Accounts();
+    static partial void Clients();
+    static partial void Assets();
+    static partial void Calibrations();
+    static partial void CheckSheets();
+    static partial void Pdfs();
+    static partial void Settings();
+    static partial void Tasks();
+    static partial void Backend();
+
+    /// <summary>The scene's one object with component T (inactive ones too).</summary>
+    public static T Get<T>() where T : Component => (T)UnityEngine.Object.FindObjectOfType(typeof(T), true);
+
+    /// <summary>Gives a holder's empty component fields new children of parent, as its scene data would.</summary>
+    public static T Holder<T>(T holder, Component parent)
+    {
+        foreach (var f in typeof(T).GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
+            if (f.GetValue(holder) == null && typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
+                f.SetValue(holder, Child(parent, f.FieldType, f.Name));
+        return holder;
+    }
+
+    static Component Child(Component parent, Type t, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go.GetComponent(t) ?? go.AddComponent(t);
+    }
+
+    /// <summary>A new child object of parent with component T.</summary>
+    public static T Child<T>(Component parent, string name = null) where T : Component
+    {
+        return (T)Child(parent, typeof(T), name ?? typeof(T).Name);
     }
 }

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using MongoDB.Bson;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Realms.Exceptions;
@@ -18,6 +19,7 @@ namespace Realms
     {
         private static readonly Dictionary<string, Store> Open = new Dictionary<string, Store>();
         private static Dictionary<string, Type> _typesByName;
+        private static readonly object NullKey = new object();
 
         public readonly string Path;
         public readonly bool Existed;            // the file was there when the store was loaded
@@ -28,6 +30,7 @@ namespace Realms
 
         private readonly Dictionary<Type, List<RealmObjectBase>> _tables = new Dictionary<Type, List<RealmObjectBase>>();
         private readonly Dictionary<long, RealmObjectBase> _rows = new Dictionary<long, RealmObjectBase>();
+        private readonly Dictionary<Type, Dictionary<object, RealmObjectBase>> _keys = new Dictionary<Type, Dictionary<object, RealmObjectBase>>();
         private readonly JObject _unknownTables = new JObject();   // rows of classes this program doesn't have
         private long _nextId = 1;
         private readonly List<RealmObjectBase> _added = new List<RealmObjectBase>();
@@ -73,10 +76,45 @@ namespace Realms
 
         private IEnumerable<RealmObjectBase> AllRows() => _tables.Values.SelectMany(t => t).ToArray();
 
+        /// <summary>The object with this primary key, looked up in the key index (rebuilt after each commit).</summary>
         public RealmObjectBase Find(Type type, object key)
         {
-            var pk = ClassInfo.Of(type).PrimaryKey ?? throw new RealmException(type.Name + " has no primary key.");
-            return Rows(type).FirstOrDefault(o => Values.KeyEquals(pk.Get(o), key));
+            var info = ClassInfo.Of(type);
+            var pk = info.PrimaryKey ?? throw new RealmException(type.Name + " has no primary key.");
+            if (!Keys(type).TryGetValue(KeyOf(info, key), out var obj)) return null;
+            // A key changed since it was indexed: look through the table instead.
+            return Values.KeyEquals(pk.Get(obj), key) ? obj : Table(type).Find(o => Values.KeyEquals(pk.Get(o), key));
+        }
+
+        private Dictionary<object, RealmObjectBase> Keys(Type type)
+        {
+            if (!_keys.TryGetValue(type, out var keys)) _keys[type] = keys = new Dictionary<object, RealmObjectBase>();
+            return keys;
+        }
+
+        private static object KeyOf(ClassInfo info, object key)
+        {
+            if (key is string s && info.PrimaryKey.Property.PropertyType == typeof(ObjectId) && ObjectId.TryParse(s, out var id)) return id;
+            return Values.IsInteger(key) ? Convert.ToInt64(key) : key ?? NullKey;
+        }
+
+        private void Register(RealmObjectBase obj)
+        {
+            Table(obj.GetType()).Add(obj);
+            _rows[obj.RowId] = obj;
+            Index(obj);
+        }
+
+        private void Index(RealmObjectBase obj)
+        {
+            var info = ClassInfo.Of(obj.GetType());
+            if (info.PrimaryKey != null) Keys(info.Type)[KeyOf(info, info.PrimaryKey.Get(obj))] = obj;
+        }
+
+        private void Reindex()
+        {
+            _keys.Clear();
+            foreach (var obj in AllRows()) Index(obj);
         }
 
         // ---- adding and removing ----
@@ -106,8 +144,7 @@ namespace Realms
             var values = info.Props.Where(p => !p.IsList).ToDictionary(p => p, p => p.Get(obj));
             obj.Store = this;
             obj.RowId = _nextId++;
-            Table(info.Type).Add(obj);
-            _rows[obj.RowId] = obj;
+            Register(obj);
             _added.Add(obj);
             if (info.Helper != null)
             {
@@ -170,16 +207,24 @@ namespace Realms
             int index = table.IndexOf(obj);
             table.RemoveAt(index);
             _rows.Remove(obj.RowId);
+            var info = ClassInfo.Of(obj.GetType());
+            if (info.PrimaryKey != null) Keys(info.Type).Remove(KeyOf(info, info.PrimaryKey.Get(obj)));
             obj.Removed = true;
             if (!_added.Remove(obj)) _removed.Add((obj, index));
 
             // As in Realm, links to a removed object become null and lists drop it.
-            foreach (var other in AllRows())
+            foreach (var pair in _tables)
             {
-                foreach (var p in ClassInfo.Of(other.GetType()).Props.Where(p => p.HoldsObjects))
+                var holders = ClassInfo.Of(pair.Key).Props
+                    .Where(p => p.HoldsObjects && (p.ElementType ?? p.Property.PropertyType).IsInstanceOfType(obj)).ToList();
+                if (holders.Count == 0) continue;
+                foreach (var other in pair.Value)
                 {
-                    if (p.IsLink && ReferenceEquals(p.Get(other), obj)) p.Set(other, null);
-                    else if (p.IsList) ListOf(other, p).RemoveObject(obj);
+                    foreach (var p in holders)
+                    {
+                        if (p.IsLink && ReferenceEquals(p.Get(other), obj)) p.Set(other, null);
+                        else if (p.IsList) ListOf(other, p).RemoveObject(obj);
+                    }
                 }
             }
         }
@@ -227,6 +272,7 @@ namespace Realms
             _removed.Clear();
             Transaction = null;
             if (!dirty) return;
+            Reindex();
             Save(Path);
             Notify(changed);
         }
@@ -260,6 +306,7 @@ namespace Realms
                 _added.Clear();
                 _removed.Clear();
                 Transaction = null;
+                Reindex();
             }
         }
 
@@ -382,12 +429,12 @@ namespace Realms
                     var obj = info.CreateInstance();
                     obj.Store = this;
                     obj.RowId = row.Value<long>("$id");
-                    Table(type).Add(obj);
-                    _rows[obj.RowId] = obj;
                     loaded.Add((obj, row));
                 }
             }
+            foreach (var (obj, _) in loaded) Register(obj);
             foreach (var (obj, row) in loaded) Apply(obj, row);
+            Reindex();
             foreach (var (obj, _) in loaded) obj.Snapshot = Capture(obj, false);
         }
 
@@ -493,7 +540,9 @@ namespace Realms
 
             foreach (var watch in _watches.ToList())
             {
-                var now = watch.Evaluate();
+                List<object> now;
+                try { now = watch.Evaluate(); }
+                catch (Exception e) { UnityEngine.Debug.LogException(e); continue; }
                 var changes = ChangeSet.Compare(watch.Last, now, modified);
                 watch.Last = now;
                 if (changes != null) _deliveries.Enqueue(() => watch.Callback(changes));

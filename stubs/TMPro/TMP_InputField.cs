@@ -23,7 +23,23 @@ namespace TMPro
         public SelectionEvent onSelect { get; set; } = new SelectionEvent();
         public TextSelectionEvent onEndTextSelection { get; set; } = new TextSelectionEvent();
 
-        public Graphic placeholder { get; set; }
+        Graphic placeholderGraphic;
+
+        /// <summary>A field made without scene data gets the Placeholder text child TMP's default field has.</summary>
+        public Graphic placeholder
+        {
+            get
+            {
+                if (placeholderGraphic == null)
+                {
+                    var go = new UnityEngine.GameObject("Placeholder");
+                    go.transform.SetParent(transform, false);
+                    placeholderGraphic = go.AddComponent<TextMeshProUGUI>();
+                }
+                return placeholderGraphic;
+            }
+            set => placeholderGraphic = value;
+        }
         public bool onFocusSelectAll { get; set; } = true;
         public int caretPosition { get; set; }
 

@@ -5,17 +5,9 @@ namespace UnityEngine
 {
     public sealed class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
+        public Texture2D texture { get; }
+        public Rect rect { get; }
         public Rect textureRect => rect;
-
-        /// <summary>A blank placeholder sprite (a small white texture), for art that isn't here.</summary>
-        public Sprite()
-        {
-            texture = new Texture2D(4, 4) { name = "placeholder" };
-            texture.Fill(new Color32(255, 255, 255, 255));
-            rect = new Rect(0, 0, texture.width, texture.height);
-        }
 
         Sprite(Texture2D texture, Rect rect)
         {

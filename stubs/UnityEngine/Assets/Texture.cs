@@ -3,7 +3,7 @@ namespace UnityEngine
 {
     public abstract class Texture : Object
     {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
+        public abstract int width { get; }
+        public abstract int height { get; }
     }
 }

@@ -12,7 +12,6 @@ namespace UnityEngine
     {
         int w, h;
         byte[] rgba;
-
         TextureFormat format;
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
@@ -20,11 +19,14 @@ namespace UnityEngine
         {
             if (width <= 0 || height <= 0) throw new ArgumentException($"Texture2D: invalid size {width}x{height}");
             format = textureFormat;
-            Allocate(width, height);
+            w = width; h = height;
+            rgba = new byte[w * h * 4];
+            // A fresh texture holds opaque black in a format without alpha, transparent black otherwise.
+            if (!HasAlpha) Fill(new Color32(0, 0, 0, 255));
         }
 
-        public override int width { get => w; set => throw new NotSupportedException("Texture2D width is read-only"); }
-        public override int height { get => h; set => throw new NotSupportedException("Texture2D height is read-only"); }
+        public override int width => w;
+        public override int height => h;
 
         static Texture2D white;
         public static Texture2D whiteTexture
@@ -40,17 +42,9 @@ namespace UnityEngine
             }
         }
 
-        void Allocate(int width, int height)
-        {
-            w = width; h = height;
-            rgba = new byte[w * h * 4];
-            // A fresh texture holds opaque black in a format without alpha, transparent black otherwise.
-            if (!HasAlpha) Fill(new Color32(0, 0, 0, 255));
-        }
-
         bool HasAlpha => format != TextureFormat.RGB24;
 
-        internal void Fill(Color32 c)
+        void Fill(Color32 c)
         {
             for (int i = 0; i < rgba.Length; i += 4) { rgba[i] = c.r; rgba[i + 1] = c.g; rgba[i + 2] = c.b; rgba[i + 3] = c.a; }
         }
@@ -121,12 +115,11 @@ namespace UnityEngine
 
         // Nothing is uploaded to a GPU here: the pixels are already where they are read from.
         public void Apply() { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
 
         // ---- image files
 
         /// <summary>Decodes PNG or JPEG bytes into this texture, resizing it; false if the bytes are no image.</summary>
-        public bool LoadImage(byte[] data, bool markNonReadable = false)
+        public bool LoadImage(byte[] data)
         {
             if (data == null || data.Length == 0) return false;
             ImageResult img;
@@ -134,15 +127,9 @@ namespace UnityEngine
             catch (Exception) { return false; }
             if (img == null || img.Data == null) return false;
             format = TextureFormat.RGBA32;
-            SetFromTopDown(img.Width, img.Height, img.Data);
+            w = img.Width; h = img.Height;
+            rgba = FlipRows(img.Data, w, h, 4); // image files store the top row first
             return true;
-        }
-
-        // Takes RGBA rows ordered top first (as image files store them).
-        internal void SetFromTopDown(int width, int height, byte[] topDownRgba)
-        {
-            w = width; h = height;
-            rgba = FlipRows(topDownRgba, width, height, 4);
         }
 
         public byte[] EncodeToPNG()
@@ -154,9 +141,7 @@ namespace UnityEngine
             return ms.ToArray();
         }
 
-        public byte[] EncodeToJPG() => EncodeToJPG(75);
-
-        public byte[] EncodeToJPG(int quality)
+        public byte[] EncodeToJPG(int quality = 75)
         {
             byte[] pixels = FlipRows(DropAlpha(rgba), w, h, 3);
             using var ms = new MemoryStream();
@@ -184,8 +169,5 @@ namespace UnityEngine
     public static class ImageConversion
     {
         public static bool LoadImage(Texture2D tex, byte[] data) => tex.LoadImage(data);
-        public static bool LoadImage(Texture2D tex, byte[] data, bool markNonReadable) => tex.LoadImage(data, markNonReadable);
-        public static byte[] EncodeToPNG(Texture2D tex) => tex.EncodeToPNG();
-        public static byte[] EncodeToJPG(Texture2D tex, int quality = 75) => tex.EncodeToJPG(quality);
     }
 }

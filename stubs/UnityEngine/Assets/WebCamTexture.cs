@@ -38,8 +38,8 @@ namespace UnityEngine
         public bool didUpdateThisFrame => isPlaying && Refresh() != null;
 
         // Until a frame arrives the size is a 16x16 placeholder, as in Unity.
-        public override int width { get => Refresh()?.width ?? 16; set { } }
-        public override int height { get => Refresh()?.height ?? 16; set { } }
+        public override int width => Refresh()?.width ?? 16;
+        public override int height => Refresh()?.height ?? 16;
 
         public void Play()
         {

@@ -19,16 +19,10 @@ namespace UnityEngine
         public static string streamingAssetsPath { get; private set; }
         /// <summary>The folder of the running program (a player's *_Data folder).</summary>
         public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
-        public static string temporaryCachePath => Path.Combine(Path.GetTempPath(), "inspec");
         public static RuntimePlatform platform => RuntimePlatform.WindowsPlayer;
         public static bool isPlaying => true;
         public static bool isEditor => false;
-        public static bool isMobilePlatform => false;
         public static string version { get; private set; }
-        public static string productName => "Inspec";
-        public static string companyName => "Inspec";
-        public static bool runInBackground { get; set; } = true;
-        public static int targetFrameRate { get; set; } = -1;
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
 
         internal static void Reload()
@@ -48,12 +42,9 @@ namespace UnityEngine
 
         /// <summary>Ends the host loop (EngineLoop.QuitRequested) after sending OnApplicationQuit.</summary>
         public static void Quit() => EngineLoop.RequestQuit();
-        public static void Quit(int exitCode) => EngineLoop.RequestQuit();
 
         /// <summary>Nothing opens a browser here: the URL is logged.</summary>
         public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
-
-        public static bool HasUserAuthorization(UserAuthorization mode) => true;
 
         public static AsyncOperation RequestUserAuthorization(UserAuthorization mode)
         {

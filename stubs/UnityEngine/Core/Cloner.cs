@@ -38,7 +38,6 @@ namespace UnityEngine
             var go = new GameObject(from.name);
             go.SetActiveFlag(parent == null ? false : from.activeSelf);
             go.tag = from.tag;
-            go.layer = from.layer;
             if (from.transform is RectTransform) go.AddComponentInternal(typeof(RectTransform));
             if (parent != null) go.transform.SetParent(parent, false);
             CopyTransform(from.transform, go.transform);

@@ -67,9 +67,6 @@ namespace UnityEngine
         Action<AsyncOperation> onCompleted;
 
         public virtual bool isDone => done;
-        public virtual float progress => done ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
 
         public event Action<AsyncOperation> completed
         {

@@ -10,8 +10,6 @@ namespace UnityEngine
     {
         internal bool awoken, live, started;
 
-        public bool useGUILayout { get; set; } = true;
-
         // ---- Coroutines (run by Coroutines.cs): stop when the object is destroyed or deactivated.
 
         public Coroutine StartCoroutine(IEnumerator routine) => CoroutineRunner.Start(this, routine);

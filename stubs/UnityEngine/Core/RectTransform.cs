@@ -5,7 +5,6 @@ namespace UnityEngine
     public sealed class RectTransform : Transform
     {
         public enum Axis { Horizontal = 0, Vertical = 1 }
-        public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
 
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
@@ -26,12 +25,6 @@ namespace UnityEngine
         {
             get => (Vector2)localPosition - AnchorReference();
             set { var r = AnchorReference(); localPosition = new Vector3(value.x + r.x, value.y + r.y, localPosition.z); }
-        }
-
-        public Vector3 anchoredPosition3D
-        {
-            get { var a = anchoredPosition; return new Vector3(a.x, a.y, localPosition.z); }
-            set { anchoredPosition = value; localPosition = new Vector3(localPosition.x, localPosition.y, value.z); }
         }
 
         public Rect rect
@@ -76,31 +69,14 @@ namespace UnityEngine
             sizeDelta = s;
         }
 
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            bool horizontal = edge == Edge.Left || edge == Edge.Right;
-            bool far = edge == Edge.Right || edge == Edge.Top;
-            int i = horizontal ? 0 : 1;
-            Vector2 amin = anchorMin, amax = anchorMax, sd = sizeDelta, ap = anchoredPosition;
-            amin[i] = amax[i] = far ? 1f : 0f;
-            sd[i] = size;
-            ap[i] = far ? -inset - size * (1f - pivot[i]) : inset + size * pivot[i];
-            anchorMin = amin; anchorMax = amax; sizeDelta = sd; anchoredPosition = ap;
-        }
-
-        public void GetLocalCorners(Vector3[] corners)
-        {
-            var r = rect;
-            corners[0] = new Vector3(r.xMin, r.yMin, 0f);
-            corners[1] = new Vector3(r.xMin, r.yMax, 0f);
-            corners[2] = new Vector3(r.xMax, r.yMax, 0f);
-            corners[3] = new Vector3(r.xMax, r.yMin, 0f);
-        }
-
+        /// <summary>Bottom left, top left, top right, bottom right, in world space.</summary>
         public void GetWorldCorners(Vector3[] corners)
         {
-            GetLocalCorners(corners);
-            for (int i = 0; i < 4; i++) corners[i] = TransformPoint(corners[i]);
+            var r = rect;
+            corners[0] = TransformPoint(new Vector3(r.xMin, r.yMin, 0f));
+            corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax, 0f));
+            corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax, 0f));
+            corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin, 0f));
         }
 
         public void ForceUpdateRectTransforms() { }

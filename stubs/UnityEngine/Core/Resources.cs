@@ -51,8 +51,6 @@ namespace UnityEngine
         public static Object[] FindObjectsOfTypeAll(Type type) =>
             EngineCore.FindObjects(type, true).Concat(loaded.Values.Where(a => a && type.IsInstanceOfType(a))).Distinct().ToArray();
 
-        public static void UnloadAsset(Object asset) { }
-
         internal static void Clear() => loaded.Clear();
 
         static string FindFile(string path, Type type)

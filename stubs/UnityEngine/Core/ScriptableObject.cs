@@ -10,14 +10,6 @@ namespace UnityEngine
 
         public static ScriptableObject CreateInstance(Type type) => Create(type, null);
 
-        public static ScriptableObject CreateInstance(string className)
-        {
-            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-                foreach (var t in asm.GetTypes())
-                    if (t.Name == className && typeof(ScriptableObject).IsAssignableFrom(t)) return CreateInstance(t);
-            return null;
-        }
-
         /// <summary>Creates the object, lets `fill` set its data (as a loaded asset has it), then Awake/OnEnable.</summary>
         internal static ScriptableObject Create(Type type, Action<ScriptableObject> fill)
         {

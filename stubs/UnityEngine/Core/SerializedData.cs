@@ -70,9 +70,10 @@ namespace UnityEngine
         internal static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
         internal static bool IsSystemType(Type t) => t.Namespace != null && (t.Namespace == "System" || t.Namespace.StartsWith("System."));
 
-        /// <summary>A plain [Serializable] holder class (not an engine object, not a System type).</summary>
-        internal static bool IsPlainSerializableClass(Type t) =>
-            t.IsClass && !t.IsAbstract && t.IsSerializable && !typeof(Object).IsAssignableFrom(t) && !IsSystemType(t)
+        /// <summary>A plain [Serializable] holder class (not an engine object, not a System type); under
+        /// Odin any such class, [Serializable] or not.</summary>
+        internal static bool IsPlainSerializableClass(Type t, bool odin = false) =>
+            t.IsClass && !t.IsAbstract && (t.IsSerializable || odin) && !typeof(Object).IsAssignableFrom(t) && !IsSystemType(t)
             && !typeof(Delegate).IsAssignableFrom(t) && t != typeof(string);
     }
 }

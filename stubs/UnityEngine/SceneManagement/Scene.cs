@@ -11,9 +11,6 @@ namespace UnityEngine.SceneManagement
 
         public string name => SceneManager.Data(handle)?.name;
         public bool isLoaded => SceneManager.Data(handle)?.loaded ?? false;
-        public int buildIndex => SceneManager.Data(handle)?.buildIndex ?? -1;
-        public string path => name == null ? null : "Assets/Scenes/" + name + ".unity";
-        public int rootCount => GetRootGameObjects().Length;
         public bool IsValid() => SceneManager.Data(handle) != null;
         public GameObject[] GetRootGameObjects() => EngineCore.RootsOf(handle).ToArray();
 

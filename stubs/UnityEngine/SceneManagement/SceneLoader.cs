@@ -5,7 +5,7 @@
 //    object named after the field (abstract types: a concrete stand-in, see Concrete);
 //  - a GameObject gets a new child object;
 //  - one of the project's component types gets the scene's object of that type, else a new child with it;
-//  - a [Serializable] holder class gets a new instance (its own null fields filled the same way),
+//  - a [Serializable] holder class (under Odin any class) gets a new instance (its null fields filled too),
 //    a list or array an empty one, a string "" (Unity never leaves a serialized string null);
 //  - a ScriptableObject of the project's gets CreateInstance; other assets stay null.
 // A new child with one of the project's components is filled in turn; past MaxDepth levels of those,
@@ -72,7 +72,7 @@ namespace UnityEngine.SceneManagement
             if (typeof(ScriptableObject).IsAssignableFrom(type))
                 return SerializedData.IsEngineType(type) || type.IsAbstract ? null : ScriptableObject.CreateInstance(type);
             if (typeof(Object).IsAssignableFrom(type)) return null;
-            if (SerializedData.IsPlainSerializableClass(type) && holderDepth < MaxHolderDepth && type.GetConstructor(Type.EmptyTypes) != null)
+            if (SerializedData.IsPlainSerializableClass(type, SerializedData.IsOdin(owner.GetType())) && holderDepth < MaxHolderDepth && type.GetConstructor(Type.EmptyTypes) != null)
             {
                 var holder = Activator.CreateInstance(type);
                 FillFields(holder, owner, depth, holderDepth + 1, filled);

@@ -13,14 +13,13 @@ namespace UnityEngine.SceneManagement
     {
         internal sealed class SceneData
         {
-            public int handle, buildIndex;
+            public int handle;
             public string name;
             public bool loaded;
         }
 
         internal const int DontDestroyHandle = 1, PrefabHandle = -2;
         static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
-        static readonly List<string> buildOrder = new List<string>();
         static readonly List<SceneData> scenes = new List<SceneData>();
         static readonly Queue<(string name, LoadSceneMode mode, AsyncOperation op)> pending = new Queue<(string, LoadSceneMode, AsyncOperation)>();
         static int nextHandle, activeHandle;
@@ -31,19 +30,14 @@ namespace UnityEngine.SceneManagement
         static int buildingPrefab;
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static event UnityAction<Scene> sceneUnloaded;
 
         static SceneManager() { ResetScenes(); }
 
-        public static int sceneCount => scenes.Count(s => s.handle != DontDestroyHandle);
-        public static int sceneCountInBuildSettings => buildOrder.Count;
         public static Scene GetActiveScene() => new Scene(activeHandle);
-        public static Scene GetSceneByName(string name) => new Scene(scenes.FirstOrDefault(s => s.name == name && s.handle != DontDestroyHandle)?.handle ?? 0);
 
-        /// <summary>Stand-in only: registers the code that builds the named scene (its build index is the registration order).</summary>
+        /// <summary>Stand-in only: registers the code that builds the named scene (kept across EngineLoop.Reset).</summary>
         public static void RegisterScene(string name, Action build)
         {
-            if (!buildOrder.Contains(name)) buildOrder.Add(name);
             builders[name] = build;
         }
 
@@ -68,13 +62,8 @@ namespace UnityEngine.SceneManagement
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
         public static void LoadScene(string sceneName, LoadSceneMode mode) => Queue(sceneName, mode);
-        public static void LoadScene(int sceneBuildIndex) => LoadScene(NameAt(sceneBuildIndex));
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => LoadScene(NameAt(sceneBuildIndex), mode);
         public static AsyncOperation LoadSceneAsync(string sceneName) => Queue(sceneName, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Queue(sceneName, mode);
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => Queue(NameAt(sceneBuildIndex), LoadSceneMode.Single);
-
-        static string NameAt(int index) => index >= 0 && index < buildOrder.Count ? buildOrder[index] : null;
 
         static AsyncOperation Queue(string name, LoadSceneMode mode)
         {
@@ -95,8 +84,8 @@ namespace UnityEngine.SceneManagement
         {
             pending.Clear();
             scenes.Clear();
-            scenes.Add(new SceneData { handle = DontDestroyHandle, name = "DontDestroyOnLoad", buildIndex = -1, loaded = true });
-            scenes.Add(new SceneData { handle = 2, name = "Untitled", buildIndex = -1, loaded = true });
+            scenes.Add(new SceneData { handle = DontDestroyHandle, name = "DontDestroyOnLoad", loaded = true });
+            scenes.Add(new SceneData { handle = 2, name = "Untitled", loaded = true });
             activeHandle = 2;
             nextHandle = 3;
             LoadingHandle = 0;
@@ -121,9 +110,8 @@ namespace UnityEngine.SceneManagement
                 {
                     foreach (var root in EngineCore.RootsOf(old.handle)) EngineCore.DestroyNow(root);
                     scenes.Remove(old);
-                    sceneUnloaded?.Invoke(new Scene(old.handle));
                 }
-            var data = new SceneData { handle = nextHandle++, name = name, buildIndex = buildOrder.IndexOf(name) };
+            var data = new SceneData { handle = nextHandle++, name = name };
             scenes.Add(data);
             if (mode == LoadSceneMode.Single) activeHandle = data.handle;
             LoadingHandle = data.handle;
@@ -135,7 +123,6 @@ namespace UnityEngine.SceneManagement
             catch (Exception e) { Debug.LogException(e); }
             finally { LoadingHandle = 0; }
             data.loaded = true;
-            Time.MarkLevelLoad();
             foreach (var root in EngineCore.RootsOf(data.handle)) EngineCore.SyncHierarchy(root);
             try { sceneLoaded?.Invoke(new Scene(data.handle), mode); }
             catch (Exception e) { Debug.LogException(e); }
