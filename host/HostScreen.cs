@@ -25,20 +25,22 @@ public class HostScreen
     public static string Render()
     {
         var sb = new StringBuilder();
-        foreach (var root in EngineLoop.RootObjects.ToList()) Walk(root.transform, 0, sb);
+        foreach (var root in EngineLoop.RootObjects.ToList()) Walk(root.transform, 0, sb, false);
         return sb.ToString();
     }
 
-    static void Walk(Transform t, int depth, StringBuilder sb)
+    // Only what lies under a shown CanvasGroup is on screen (the managers' objects are not UI).
+    static void Walk(Transform t, int depth, StringBuilder sb, bool onScreen)
     {
         var go = t.gameObject;
         if (!go.activeSelf) return;
         var cg = go.GetComponent<CanvasGroup>();
         if (cg != null && cg.alpha <= 0) return;
-        string line = Describe(go);
+        onScreen |= cg != null;
+        string line = onScreen ? Describe(go) : null;
         if (line != null) { sb.Append(' ', depth * 2).AppendLine(line); depth++; }
         if (go.GetComponent<Selectable>() is Selectable s && !(s is Toggle)) return; // controls print their own label
-        foreach (Transform c in t) Walk(c, depth, sb);
+        foreach (Transform c in t) Walk(c, depth, sb, onScreen);
     }
 
     static string Describe(GameObject go)
@@ -59,15 +61,16 @@ public class HostScreen
     static IEnumerable<GameObject> Visible()
     {
         var list = new List<GameObject>();
-        void Add(Transform t)
+        void Add(Transform t, bool onScreen)
         {
             if (!t.gameObject.activeSelf) return;
             var cg = t.GetComponent<CanvasGroup>();
             if (cg != null && cg.alpha <= 0) return;
-            list.Add(t.gameObject);
-            foreach (Transform c in t) Add(c);
+            onScreen |= cg != null;
+            if (onScreen) list.Add(t.gameObject);
+            foreach (Transform c in t) Add(c, onScreen);
         }
-        foreach (var r in EngineLoop.RootObjects.ToList()) Add(r.transform);
+        foreach (var r in EngineLoop.RootObjects.ToList()) Add(r.transform, false);
         return list;
     }
 
@@ -78,6 +81,10 @@ public class HostScreen
         return all.LastOrDefault(c => string.Equals(c.gameObject.name, name, StringComparison.OrdinalIgnoreCase))
             ?? all.LastOrDefault(c => string.Equals(Label(c.gameObject), name, StringComparison.OrdinalIgnoreCase));
     }
+
+    // Space-separated words; a word with spaces goes in quotes.
+    static string[] Words(string s) =>
+        System.Text.RegularExpressions.Regex.Matches(s, "\"([^\"]*)\"|(\\S+)").Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value).ToArray();
 
     /// <summary>Runs one typed command; returns the seconds to wait before the next one.</summary>
     public float Run(string line)
@@ -111,8 +118,10 @@ public class HostScreen
                     var dd = Find<TMP_Dropdown>(first) ?? throw new Exception("no dropdown " + first);
                     int i = dd.options.FindIndex(o => string.Equals(o.text, tail, StringComparison.OrdinalIgnoreCase));
                     dd.value = i >= 0 ? i : int.Parse(tail); break;
+                case "files": SFB.StandaloneFileBrowser.Enqueue(Words(rest)); break;
+                case "drop": B83.Win32.UnityDragAndDropHook.Drop(Words(rest)); break;
                 case "toggle": var tg = Find<Toggle>(rest) ?? throw new Exception("no toggle " + rest); tg.isOn = !tg.isOn; break;
-                default: Console.WriteLine("commands: show | click NAME | type FIELD TEXT | submit FIELD | pick DROPDOWN OPTION | toggle NAME | key KEY | wait SECONDS | quit"); break;
+                default: Console.WriteLine("commands: show | click NAME | type FIELD TEXT | submit FIELD | pick DROPDOWN OPTION | toggle NAME | files PATH... | drop PATH... | key KEY | wait SECONDS | quit"); break;
             }
         }
         catch (Exception e) { Console.WriteLine("! " + e.Message); }

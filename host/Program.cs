@@ -12,6 +12,8 @@ public static class Program
     public static int Main(string[] args)
     {
         Scenes.Register();
+        var outbox = Environment.GetEnvironmentVariable("INSPEC_MAIL_OUTBOX");
+        if (!string.IsNullOrEmpty(outbox)) Environment.SetEnvironmentVariable("INSPEC_MAIL_HOST", MailEndpoint.Start(outbox).Url);
         EngineLoop.UseRealTime = true;
         var lines = new BlockingCollection<string>();
         new Thread(() => { string l; while ((l = Console.In.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();

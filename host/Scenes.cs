@@ -2,6 +2,7 @@
 // inspector data the jobs read. The engine stand-in fills the references a scene leaves null; each
 // area's inspector data is set in its own file (Scenes.*.cs).
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -29,7 +30,11 @@ public static partial class Scenes
         foreach (var t in roots) new GameObject(t.Name, t);
         var panels = new GameObject(nameof(ContextTarget), typeof(ContextTarget)).transform;
         foreach (var t in typeof(UIPanel).Assembly.GetTypes().Where(t => typeof(UIPanel).IsAssignableFrom(t) && !t.IsAbstract).OrderBy(t => t.Name))
-            new GameObject(t.Name, t).transform.SetParent(panels);
+        {
+            var panel = new GameObject(t.Name, t);
+            panel.transform.SetParent(panels);
+            panel.GetComponent<CanvasGroup>().EnableCanvasGroup(false); // saved hidden, as "Set Active in Editor" leaves the others
+        }
         Start(); Navigation(); Accounts(); Clients(); Assets(); Calibrations(); CheckSheets(); Pdfs(); Settings(); Tasks(); Backend();
     }
 
@@ -48,12 +53,16 @@ public static partial class Scenes
     /// <summary>The scene's one object with component T (inactive ones too).</summary>
     public static T Get<T>() where T : Component => (T)UnityEngine.Object.FindObjectOfType(typeof(T), true);
 
+    /// <summary>The toolbar options a panel offers (its inspector list); the others stay hidden.</summary>
+    public static List<ContextOptions.ContextOptionAvailablility> Options(params ContextOptions.ContextOption[] shown) =>
+        shown.Select(o => new ContextOptions.ContextOptionAvailablility(o) { availability = ContextOptions.ContextOptionAvailablility.Availability.always }).ToList();
+
     /// <summary>Gives a holder's empty component fields new children of parent, as its scene data would.</summary>
     public static T Holder<T>(T holder, Component parent)
     {
         foreach (var f in typeof(T).GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
-            if (f.GetValue(holder) == null && typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
-                f.SetValue(holder, Child(parent, f.FieldType, f.Name));
+            if (f.GetValue(holder) == null && typeof(Component).IsAssignableFrom(f.FieldType))
+                f.SetValue(holder, Child(parent, f.FieldType.IsAbstract ? f.FieldType.Assembly.GetTypes().First(t => !t.IsAbstract && f.FieldType.IsAssignableFrom(t)) : f.FieldType, f.Name));
         return holder;
     }
 

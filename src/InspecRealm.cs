@@ -1663,6 +1663,7 @@ public class InspecRealm  : MonoBehaviour
 			try
 			{
 				email = email.ToLowerInvariant();
+				if (_realmApp == null) SetupAppCheckCurrentUser(); // the back-end start opens no sign-in app
 				Debug.Log("s2: Logging async");
 				_realmUser = await _realmApp.LogInAsync(Realms.Sync.Credentials.EmailPassword(email, password));
 				Debug.Log((_realmUser != null) + "s3: openning  realm");

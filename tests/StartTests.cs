@@ -13,14 +13,61 @@ public class StartTests : SceneTest
         SceneManager.RegisterScene("main", () => mainLoaded = true);
         SceneManager.LoadScene("splash");
         EngineLoop.RunFrames(2);
-        var starter = Object.FindObjectOfType<Starter>();
-        var logo = starter.GetComponentsInChildren<Image>().First(i => i.name == "logoIn");
+        var logo = Object.FindObjectOfType<Starter>().GetComponentsInChildren<Image>().First(i => i.name == "logoIn");
         Assert.True(logo.color.a < 0.05f);
         EngineLoop.RunUntil(() => Time.time >= 1.9f);
         Assert.False(mainLoaded);
         Assert.InRange(logo.color.a, 0.3f, 0.5f);
         EngineLoop.RunUntil(() => mainLoaded, 30);
-        Assert.True(mainLoaded);
         Assert.InRange(Time.time, 1.95f, 2.3f);
+    }
+
+    [Fact]
+    public void StartOpensTheLocalRealmSyncsAndShowsTheSearchPanel()
+    {
+        SceneManager.LoadScene("splash");
+        StartToSearchFrom(splash: true);
+        Assert.True(System.IO.File.Exists(InspecRealm.instance.CurrentRealm.Config.DatabasePath));
+        Assert.False(RealmLocal.remoteSyncInProgress);
+        Assert.False(ContextTarget.GetPanel<LoginPanel>().Showing);
+    }
+
+    [Fact]
+    public void LogInWithEmailAndPasswordAndRefuseAWrongOne()
+    {
+        StartToSearch();
+        var app = Realms.Sync.App.Create(new Realms.Sync.AppConfiguration("uni-prod"));
+        app.EmailPasswordAuth.RegisterUserAsync("ann@example.com", "secret1").Wait();
+        Click(ContextOptions.ContextOption.LogOut);
+        var login = ContextTarget.GetPanel<LoginPanel>();
+        Assert.True(login.Showing);
+
+        login.desktop.username.text = "ann@example.com";
+        login.desktop.password.text = "wrong";
+        login.desktop.loginButton.onClick.Invoke();
+        Assert.True(Until(() => login.desktop.statusText.text == "Error logging in"));
+        Assert.True(login.Showing);
+
+        login.desktop.password.text = "secret1";
+        login.desktop.loginButton.onClick.Invoke();
+        Assert.True(Until(() => ContextTarget.GetPanel<SearchPanel>().Showing));
+        Assert.False(login.Showing);
+    }
+
+    [Fact]
+    public void GroupLogInAfterLogOutReturnsToTheSearchPanel()
+    {
+        StartToSearch();
+        Click(ContextOptions.ContextOption.LogOut);
+        var login = ContextTarget.GetPanel<LoginPanel>();
+        Assert.True(login.Showing && !ContextTarget.GetPanel<SearchPanel>().Showing);
+        login.desktop.groupLogin.onClick.Invoke();
+        Assert.True(Until(() => ContextTarget.GetPanel<SearchPanel>().Showing));
+    }
+
+    static void Click(ContextOptions.ContextOption option)
+    {
+        Constants.instance.contextOptions.ContextsOptionsByBase[option].GetComponent<ContextButton>().button.onClick.Invoke();
+        EngineLoop.RunFrames(5);
     }
 }
