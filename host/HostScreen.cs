@@ -51,12 +51,12 @@ public class HostScreen
         if (go.GetComponent<TMP_Dropdown>() is TMP_Dropdown d)
             return $"<{go.name}> = {(d.options.Count > d.value ? d.options[d.value].text : "")} ({string.Join(" | ", d.options.Select(o => o.text))})";
         if (go.GetComponent<Toggle>() is Toggle tg) return $"({(tg.isOn ? "x" : " ")}) {go.name}";
-        if (go.GetComponent<TMP_Text>() is TMP_Text tx && !string.IsNullOrWhiteSpace(tx.text)) return "\"" + tx.text + "\"";
+        if (go.GetComponent<TMP_Text>() is TMP_Text tx && tx.enabled && tx.color.a > 0 && !string.IsNullOrWhiteSpace(tx.text)) return "\"" + tx.text + "\"";
         return null;
     }
 
     static string Label(GameObject go) =>
-        go.GetComponentsInChildren<TMP_Text>(true).Select(t => t.text).FirstOrDefault(s => !string.IsNullOrWhiteSpace(s)) ?? "";
+        go.GetComponentsInChildren<TMP_Text>(true).Select(t => t.GetParsedText()).FirstOrDefault(s => !string.IsNullOrWhiteSpace(s)) ?? "";
 
     static IEnumerable<GameObject> Visible()
     {
@@ -75,11 +75,31 @@ public class HostScreen
     }
 
     /// <summary>Finds the visible object with component T named (or labelled) so; the last one drawn wins.</summary>
-    public static T Find<T>(string name) where T : Component
+    public static T Find<T>(string name) where T : Component =>
+        Pick(Visible().Select(g => g.GetComponent<T>()).Where(c => c != null).ToList(), name, c => c.gameObject);
+
+    // NAME is the last drawn match; NAME#n the n-th (from 1) where several share a name or label.
+    static T Pick<T>(List<T> all, string name, Func<T, GameObject> go) where T : class
     {
-        var all = Visible().Select(g => g.GetComponent<T>()).Where(c => c != null).ToList();
-        return all.LastOrDefault(c => string.Equals(c.gameObject.name, name, StringComparison.OrdinalIgnoreCase))
-            ?? all.LastOrDefault(c => string.Equals(Label(c.gameObject), name, StringComparison.OrdinalIgnoreCase));
+        int n = 0, hash = name.LastIndexOf('#');
+        if (hash > 0 && int.TryParse(name[(hash + 1)..], out n)) name = name[..hash];
+        bool Named(T c) => string.Equals(go(c).name, name, StringComparison.OrdinalIgnoreCase);
+        bool Labelled(T c) => string.Equals(Label(go(c)), name, StringComparison.OrdinalIgnoreCase);
+        var matches = all.Where(Named).ToList();
+        if (matches.Count == 0) matches = all.Where(Labelled).ToList();
+        return n > 0 ? matches.ElementAtOrDefault(n - 1) : matches.LastOrDefault();
+    }
+
+    // Points the mouse at the first character of the visible text link with that id and clicks the text.
+    static void ClickLink(string id)
+    {
+        var text = Visible().Select(g => g.GetComponent<TMP_Text>()).FirstOrDefault(t => t != null && t.textInfo.linkInfo.Any(l => l.GetLinkID() == id))
+            ?? throw new Exception("no link " + id);
+        var link = text.textInfo.linkInfo.First(l => l.GetLinkID() == id);
+        var corners = new Vector3[4];
+        text.rectTransform.GetWorldCorners(corners);
+        Input.SetMousePosition(new Vector2(corners[1].x + (link.linkTextfirstCharacterIndex + 0.5f) * text.fontSize * 0.5f, corners[1].y - 1));
+        foreach (var h in text.GetComponents<IPointerClickHandler>()) h.OnPointerClick(new PointerEventData(EventSystem.current));
     }
 
     // Space-separated words; a word with spaces goes in quotes.
@@ -105,9 +125,8 @@ public class HostScreen
                 case "quit": Application.Quit(); break;
                 case "key": Input.PressKey(Enum.Parse<KeyCode>(rest, true)); break;
                 case "click":
-                    var target = Visible().Where(g => string.Equals(g.name, rest, StringComparison.OrdinalIgnoreCase)
-                            || (g.GetComponent<Button>() != null && string.Equals(Label(g), rest, StringComparison.OrdinalIgnoreCase)))
-                        .LastOrDefault(g => g.GetComponent<IPointerClickHandler>() != null) ?? throw new Exception("nothing to click named " + rest);
+                    var target = Pick(Visible().Where(g => g.GetComponent<IPointerClickHandler>() != null).ToList(), rest, g => g)
+                        ?? throw new Exception("nothing to click named " + rest);
                     foreach (var h in target.GetComponents<IPointerClickHandler>()) h.OnPointerClick(new PointerEventData(EventSystem.current));
                     break;
                 case "type":
@@ -120,8 +139,9 @@ public class HostScreen
                     dd.value = i >= 0 ? i : int.Parse(tail); break;
                 case "files": SFB.StandaloneFileBrowser.Enqueue(Words(rest)); break;
                 case "drop": B83.Win32.UnityDragAndDropHook.Drop(Words(rest)); break;
+                case "link": ClickLink(rest); break;
                 case "toggle": var tg = Find<Toggle>(rest) ?? throw new Exception("no toggle " + rest); tg.isOn = !tg.isOn; break;
-                default: Console.WriteLine("commands: show | click NAME | type FIELD TEXT | submit FIELD | pick DROPDOWN OPTION | toggle NAME | files PATH... | drop PATH... | key KEY | wait SECONDS | quit"); break;
+                default: Console.WriteLine("commands: show | click NAME | type FIELD TEXT | submit FIELD | pick DROPDOWN OPTION | link LINKID | toggle NAME | files PATH... | drop PATH... | key KEY | wait SECONDS | quit"); break;
             }
         }
         catch (Exception e) { Console.WriteLine("! " + e.Message); }

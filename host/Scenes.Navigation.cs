@@ -1,10 +1,16 @@
 // Main scene data for the toolbar, the panels and the client › site › plant › asset browser (J6-J10):
-// the search panel's layouts by position and the selector prefabs it builds.
+// the toolbar items, the panels' draw order and the toolbar's routing, the breadcrumb, the help popup and
+// the confirm dialog, the search panel's layouts by position with the selector prefabs it builds and the
+// asset list, the quick results, and the QR camera panel.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using TMPro;
 using UnityEngine.UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Com.TheFallenGames.OSA.CustomParams;
+using static ContextOptions.ContextOption;
 
 public static partial class Scenes
 {
@@ -18,10 +24,15 @@ public static partial class Scenes
 
     static readonly Dictionary<ContextOptions.ContextOption, Type> toolbarItems = new()
     {
-        [ContextOptions.ContextOption.SearchContext] = typeof(ContextSearch), [ContextOptions.ContextOption.SaveChanges] = typeof(ContextSave),
-        [ContextOptions.ContextOption.Finalize] = typeof(ContextSignCalibrationButton), [ContextOptions.ContextOption.User] = typeof(ContextUserButton),
-        [ContextOptions.ContextOption.EditContext] = typeof(ContextButtonEdit), [ContextOptions.ContextOption.Attach] = typeof(ContextAttach),
+        [SearchContext] = typeof(ContextSearch), [SaveChanges] = typeof(ContextSave),
+        [ContextOptions.ContextOption.Finalize] = typeof(ContextSignCalibrationButton), [User] = typeof(ContextUserButton),
+        [EditContext] = typeof(ContextButtonEdit), [Attach] = typeof(ContextAttach),
     };
+
+    // Draw order under ContextTarget (its UppermostOpenedPanel is the last drawn that shows): the two
+    // pages at the bottom, the forms over them, the overlays the forms open on top.
+    static readonly string[] bottomPanels = { nameof(LoginPanel), nameof(SearchPanel) };
+    static readonly string[] topPanels = { nameof(ScanQRPanel), nameof(AttachPanel), nameof(SignaturePanel), nameof(ViewPDFPanel) };
 
     static partial void Navigation()
     {
@@ -30,14 +41,81 @@ public static partial class Scenes
         options.gameObject.AddComponent<CanvasGroup>();
         foreach (ContextOptions.ContextOption o in Enum.GetValues(typeof(ContextOptions.ContextOption)))
         {
-            if (o == ContextOptions.ContextOption._defunct) continue;
+            if (o == _defunct) continue;
             var item = (ContextBase)Child(options, toolbarItems.TryGetValue(o, out var t) ? t : typeof(ContextButton), o.ToString());
             item.OptionType = o;
             if (item is ContextButton b) b.button = Child<Button>(item, o.ToString());
         }
+
+        // The panels' order and the options that open a panel.
+        var target = Get<ContextTarget>();
+        for (int i = bottomPanels.Length - 1; i >= 0; i--) target.transform.Find(bottomPanels[i]).SetAsFirstSibling();
+        foreach (var name in topPanels) target.transform.Find(name).SetAsLastSibling();
+        target.panelByButtons ??= new Dictionary<ContextOptions.ContextOption, UIPanel>();
+        target.panelByButtons[ScanQRCode] = Get<ScanQRPanel>();
+        target.panelByButtons[Connection] = Get<ConnectionPanel>();
+        target.panelByButtons[CreateAccount] = Get<CreateAccountPanel>();
+
+        // The breadcrumb and the panel title (SystemState), each with its clickable links.
+        var state = Get<SystemState>();
+        state.gameObject.AddComponent<CanvasGroup>();
+        state.gameObject.AddComponent<Canvas>();
+        var crumb = Child<RectTransform>(state, "breadcrumb");
+        crumb.sizeDelta = new Vector2(1600, 40);
+        state.text = crumb.gameObject.AddComponent<TextMeshProUGUI>();
+        state.text.fontSize = 24;
+        crumb.gameObject.AddComponent<SystemStateTextLink>();
+        var title = Child<RectTransform>(state, "modalTitle");
+        title.sizeDelta = new Vector2(1600, 40);
+        Nav.Set(state, "modalTitle", title.gameObject.AddComponent<TextMeshProUGUI>());
+        title.gameObject.AddComponent<TextLink>(); // its help link opens the panel's help
+
+        // The help popup: its texts and buttons under its own canvas group.
+        var popup = Get<PopupPanel>();
+        Nav.Set(popup, "canvas", popup.gameObject.AddComponent<CanvasGroup>());
+        Nav.Set(popup, "title", Child<TextMeshProUGUI>(popup, "title"));
+        Nav.Set(popup, "content", Child<TextMeshProUGUI>(popup, "content"));
+        Nav.Set(popup, "actionOutcomeColorPositive", "<color=#9CB83B>");
+        Nav.Set(popup, "actionOutcomeColorNegative", "<color=#E05050>");
+        Nav.Set(popup, "actionOutcomeColorClose", "</color>");
+        popup.closeWindowButton = Nav.Button(popup, "closeHelp", "CLOSE");
+        popup.breakCaseReplay = Nav.Button(popup, "retryHelp", "RETRY");
+
+        // The confirm dialog: shown by activating its object, hidden until then.
+        var dialog = Get<UIModalDialog>();
+        dialog.gameObject.AddComponent<CanvasGroup>();
+        Nav.Set(dialog, "layoutElement", dialog.gameObject.AddComponent<LayoutElement>());
+        Nav.Set(dialog, "confirmationDialog", Child<TextMeshProUGUI>(dialog, "confirmationDialog"));
+        foreach (var (field, label) in new[] { ("Confirm", "CONFIRM"), ("Cancel", "CANCEL") })
+        {
+            var button = Nav.Button(dialog, "button" + field, label);
+            Nav.Set(dialog, "button" + field, button);
+            Nav.Set(dialog, field.ToLowerInvariant(), button.GetComponentInChildren<TMP_Text>());
+        }
+        dialog.gameObject.SetActive(false);
+
+        // The search panel: its options at the client level and below, and its help.
         var search = Get<SearchPanel>();
+        search.ModalTitle = "CLIENTS";
+        search.contextOptions = Options(SearchContext, Home, ScanQRCode, ShowPopupHelp, LogOut);
+        search.nestedContext = Options(SearchContext, Home, ScanQRCode, ShowPopupHelp, LogOut);
+        search.popupDetail = Nav.Help("Pick a client, then a site and a plant to list its instruments.",
+            "Type part of a tag in the search field to find an instrument; SCAN QR CODE reads an instrument's label.");
+
+        // The search field's quick results: a list under its own canvas group.
         var contextSearch = search.contextSearch = Get<ContextSearch>();
-        var open = contextSearch.searchPanel = Child<ContextSearchOpen>(contextSearch);
+        var mini = Child<ContextSearchMiniResults>(contextSearch, "miniResults");
+        Nav.Set(contextSearch, "miniResults", mini);
+        Nav.Set(mini, "canvasGroup", mini.gameObject.AddComponent<CanvasGroup>());
+        Nav.Set(mini, "miniResult", Prefab<ContextSearchMiniResultsValue>("MiniResult", v =>
+        {
+            v.gameObject.AddComponent<Button>();
+            Nav.Set(v, "baseMini", mini);
+            Nav.Set(v, "textResultValue", Child<TextMeshProUGUI>(v, "textResultValue"));
+        }));
+
+        // The tiles by position: clients, sites (each with its plants), plants, and the asset list.
+        var open = contextSearch.searchPanel = Child<ContextSearchOpen>(search, "searchOpen");
         open.panelsByFormatType = new();
         foreach (PanelLayout.Format f in Enum.GetValues(typeof(PanelLayout.Format)))
         {
@@ -45,15 +123,79 @@ public static partial class Scenes
             open.panelsByFormatType[f] = new PanelLayoutStructure { onOffParent = parent.gameObject, buildPoint = Child<RectTransform>(parent, f == PanelLayout.Format.Split ? "AssetBuildPoint" : "BuildPoint").gameObject };
         }
         foreach (SystemState.Position p in Enum.GetValues(typeof(SystemState.Position)))
-            open.formatBySystemPosition[p] = new PanelLayout { starterFormat = PanelLayout.Format.Grid, onResultsFormat = p >= SystemState.Position.Asset ? PanelLayout.Format.Split : PanelLayout.Format.HorizontalLayout };
-        var plant = Prefab<UIPlantSelector>("PlantSelector");
+            open.formatBySystemPosition[p] = p >= SystemState.Position.Asset
+                ? new PanelLayout { starterFormat = PanelLayout.Format.Split, onResultsFormat = PanelLayout.Format.Split }
+                : new PanelLayout { starterFormat = PanelLayout.Format.Grid, onResultsFormat = PanelLayout.Format.HorizontalLayout };
+        var plant = Prefab<UIPlantSelector>("PlantSelector", s =>
+        {
+            s.gameObject.AddComponent<Button>();
+            Nav.Set(s, "nameLabel", Child<TextMeshProUGUI>(s, "nameLabel")); // first, so the button reads the plant's name where the site tile sets it
+        });
+        var client = Prefab<UIClientSelector>("ClientSelector", s => Nav.Set(s, "button", s.gameObject.AddComponent<Button>()));
+        var newClient = Prefab<UIClientSelector>("CreateNewClient", s =>
+        {
+            Nav.Set(s, "button", s.gameObject.AddComponent<Button>());
+            Nav.Set(s, "title", Child<TextMeshProUGUI>(s, "title"));
+            ((TMP_Text)Nav.Get(s, "title")).text = "NEW CLIENT";
+        });
+        var site = Prefab<UISiteSelector>("SiteSelector", s => s.plantSelectorPrefab = plant);
+        // An asset row (the list's item): the tag, the shut mark, the selection mark.
+        var row = Prefab<RectTransform>("AssetRow", r =>
+        {
+            var selector = r.gameObject.AddComponent<UIAssetSelector>();
+            r.gameObject.AddComponent<Button>();
+            Nav.Set(selector, "title", Child<TextMeshProUGUI>(r, "Title"));
+            Nav.Set(selector, "shutIndicator", Child<TextMeshProUGUI>(r, "shutindicator"));
+            Nav.Set(selector, "selectedIcon", Child<Image>(r, "Selected"));
+        });
+        var asset = row.GetComponent<UIAssetSelector>();
         open.positionObjects = new PositionObjects
         {
-            createNewClientObject = Prefab<UIClientSelector>("CreateNewClient"),
-            clientSplashObject = Prefab<UIClientSelector>("ClientSelector"), clientResultsObject = Prefab<UIClientSelector>("ClientSelector"),
-            siteSplashObject = Prefab<UISiteSelector>("SiteSelector", s => s.plantSelectorPrefab = plant), siteResultsObject = Prefab<UISiteSelector>("SiteSelector", s => s.plantSelectorPrefab = plant),
-            plantSplashObject = plant, plantResultsObject = plant,
-            instrumentSplashObject = Prefab<UIAssetSelector>("AssetSelector"), instrumentResultsObject = Prefab<UIAssetSelector>("AssetSelector"),
+            createNewClientObject = newClient, clientSplashObject = client, clientResultsObject = client,
+            siteSplashObject = site, siteResultsObject = site, plantSplashObject = plant, plantResultsObject = plant,
+            instrumentSplashObject = asset, instrumentResultsObject = asset,
         };
+
+        // The asset list (the split layout's left side) and the selected instrument's identity beside it.
+        var split = open.panelsByFormatType[PanelLayout.Format.Split].onOffParent;
+        var list = Child<SearchPaneListAdapter>(split.transform, "assetList");
+        Get<Constants>().searchPanelListAdapter = list;
+        Nav.Set(list, "_Params", new BaseParamsWithPrefab { ItemPrefab = row, Content = Child<RectTransform>(list, "Content") });
+        Child<UIInstrumentTagIdentifier>(split.transform, "instrumentIdentity");
+
+        // The QR camera: its picture, the framing target, and its toolbar.
+        var scan = Get<ScanQRPanel>();
+        scan.ModalTitle = "SCAN QR CODE";
+        scan.contextOptions = Options(Back, ShowPopupHelp);
+        Nav.Set(scan, "rawImage", Child<RectTransform>(scan, "cameraPicture").gameObject.AddComponent<RawImage>());
+        Nav.Set(scan, "target", Child<RectTransform>(scan, "target").gameObject.AddComponent<Image>());
+        scan.popupDetail = Nav.Help("Hold the instrument's QR code label up to the camera.", "The view jumps to that instrument once the code is read.");
     }
+
+    static class Nav
+    {
+        const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+        /// <summary>Sets a serialized field by name, as the scene data would (private ones too).</summary>
+        public static void Set(object target, string name, object value)
+        {
+            for (var t = target.GetType(); t != null; t = t.BaseType)
+                if (t.GetField(name, Fields | BindingFlags.DeclaredOnly) is FieldInfo f) { f.SetValue(target, value); return; }
+            throw new MissingFieldException(target.GetType().Name, name);
+        }
+
+        public static object Get(object target, string name) => target.GetType().GetField(name, Fields).GetValue(target);
+
+        public static Button Button(Component parent, string name, string label)
+        {
+            var b = Child<Button>(parent, name);
+            Child<TextMeshProUGUI>(b, "label").text = label;
+            return b;
+        }
+
+        /// <summary>A panel's help text, one paragraph an entry.</summary>
+        public static PopupMessage Help(params string[] paragraphs) =>
+            new PopupMessage { infomation = new List<PopupMessageData>(Array.ConvertAll(paragraphs, p => (PopupMessageData)new PopupMessageDataCopy { copy = p })) };
+    }
+
 }

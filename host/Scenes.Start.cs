@@ -15,7 +15,6 @@ public static partial class Scenes
         foreach (var panel in Get<ContextTarget>().GetComponentsInChildren<UIPanel>(true)) panel.panelTarget = target;
 
         var search = Get<SearchPanel>();
-        search.contextOptions = Options(ContextOptions.ContextOption.SearchContext, ContextOptions.ContextOption.Home, ContextOptions.ContextOption.LogOut);
         login.realmSunset = new GameObject("realmSunset");
         login.realmSunset.transform.SetParent(login.transform, false);
         foreach (var mobile in new[] { false, true })

@@ -618,6 +618,7 @@ public static class CheckSheetScriptableEx
             detailed = new(false, false),
             close = new(false, false),
             visual = new(true, false),
+            switchState = DefaultSwitchState(),
         });
         // This replaces rowSets with a new list, so any sets already on the sheet are dropped. The
         // Add order below (equipment, installation, environment) is the order the sections are

@@ -215,9 +215,9 @@ public class ContextTarget : SerializedMonoBehaviour
              return;
          }
 
-        // Back hides the top panel and then reopens whichever panel is now on top, so it can
-        // refresh itself.
-        if( option == ContextOption.Back) {
+        // Back and CloseWindow hide the top panel and then reopen whichever panel is now on top, so
+        // it can refresh itself.
+        if( option == ContextOption.Back || option == ContextOption.CloseWindow) {
             if( panel is AttachPanel) {
                 panel.SendAction( option);
             }

@@ -106,6 +106,7 @@ public class CreateEquipmentDialog : MonoBehaviour {
             deleteButtonText.text = "CONFIRM DELETE";
             return;
         }
+        deleteFirstClick = false;
         cancelDeleteButton.gameObject.SetActive(false);
         // Delete an equipment code
         EquipmentCodeObjects samples = InstrumentUtil.LoadEquipmentObject(null);

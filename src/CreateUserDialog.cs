@@ -294,6 +294,7 @@ public class CreateUserDialog : MonoBehaviour
         firstName.text = lastName.text = emailAddress.text = "";
         // The privilege level is reset here but not written by Create.
         privledgeLevel.value = 0;
+        signaturePad.ClearSignature();
         EditSignatureMode(false);
         SetSignatureView(false);
     }
@@ -318,6 +319,7 @@ public class CreateUserDialog : MonoBehaviour
         lastName.text = t.lastName;
         emailAddress.text = t.email;
 
+        signaturePad.ClearSignature();
         if (t.HasSignature)
         {
             signaturePad.SetSignature(t.signatureData);

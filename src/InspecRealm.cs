@@ -668,10 +668,10 @@ public class InspecRealm  : MonoBehaviour
 		// Handle new sites and plants
 		foreach (var updatedSite in gotoClient.Sites)
 		{
-			var existingSite = initialClientData.Sites.FirstOrDefault(s => s.SiteName == updatedSite.SiteName);
+			var existingSite = initialClientData.Sites.FirstOrDefault(s => s.id == updatedSite.id);
 			foreach (var updatedPlant in updatedSite.Plants)
 			{
-				if (existingSite == null || !existingSite.Plants.Any(p => p.PlantName == updatedPlant.PlantName))
+				if (existingSite == null || !existingSite.Plants.Any(p => p.id == updatedPlant.id))
 				{
 					realm.Write(() =>
 					{
@@ -1615,6 +1615,7 @@ public class InspecRealm  : MonoBehaviour
 	{
 		try
 		{
+			if (_realm == null && EnvironmentUnisave) CreateUnisaveConnection(); // the Unisave environment's data is its local realm, after a log-out too
 			if (_realm == null)
 			{
 				_realm = await Realms.Realm.GetInstanceAsync(new FlexibleSyncConfiguration(_realmUser));
@@ -1762,6 +1763,9 @@ public class InspecRealm  : MonoBehaviour
 		Realms.Realm rualm;
 
 
+		if (EnvironmentUnisave) CreateUnisaveConnection(); // the Unisave environment keeps its users in its local realm
+		else
+		{
 		var user = await _realmApp.LogInAsync(Credentials.Anonymous(true));
 
 		var config = new FlexibleSyncConfiguration(user);
@@ -1776,6 +1780,7 @@ public class InspecRealm  : MonoBehaviour
 
 		await _realm.Subscriptions.WaitForSynchronizationAsync();
 		await _realm.SyncSession.WaitForDownloadAsync();
+		}
 
 		var userObject = _realm.All<UserObject>().FirstOrDefault(u => u.email == email);
 

@@ -147,7 +147,7 @@ public class ParserPDF : SerializedMonoBehaviour
                 {
                     format = "dd_MM_yyyy";
                 }
-                else if (pattern.Contains(@"Jan|Feb|Mar") && pattern.Contains(","))
+                else if (pattern.Contains(@"Jan|Feb|Mar") && pattern.Contains(@",\s"))
                 {
                     format = "MMM d, yyyy"; // October 12, 2024
                 }
@@ -165,8 +165,9 @@ public class ParserPDF : SerializedMonoBehaviour
                 if (!string.IsNullOrEmpty(format))
                 {
                     // A failed parse falls through to the next pattern instead of ending the
-                    // search.
-                    if (DateTime.TryParseExact(matchedDate, format, CultureInfo.InvariantCulture, DateTimeStyles.None, out parsedDate))
+                    // search. Dashes read as slashes, and the format's 2-digit-year and full-month
+                    // forms are tried too, as the patterns above allow them.
+                    if (DateTime.TryParseExact(matchedDate.Replace('-', '/'), new[] { format, format.Replace("yyyy", "yy"), format.Replace("MMM", "MMMM") }, CultureInfo.InvariantCulture, DateTimeStyles.None, out parsedDate))
                     {
                         return parsedDate;
                     }

@@ -88,11 +88,12 @@ public class SignaturePad : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
         {
             return;
         }
-        Draw(eventData.position);
+        // Measured before Draw moves lastPosition to this point.
         if (lastPosition.HasValue)
         {
             totalStrokeLength += Vector2.Distance(lastPosition.Value, eventData.position);
         }
+        Draw(eventData.position);
     }
 
     private float totalStrokeLength = 0f;
@@ -102,8 +103,8 @@ public class SignaturePad : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
     {
         get
         {
-            // This needs over 30 units of accumulated drag; ClearSignature resets the length,
-            // SetSignature leaves it unchanged.
+            // This needs over 30 units of accumulated drag; ClearSignature resets the length, and
+            // a signature loaded by SetSignature counts as drawn.
             return totalStrokeLength > 30.0f;
         }
     }
@@ -245,6 +246,7 @@ public class SignaturePad : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
             tmpTex.LoadImage(signatureBytes);
             tmpTex.Apply();
             signatureTexture = tmpTex;
+            totalStrokeLength = float.MaxValue;
             signatureImage.texture = signatureTexture;
             SetResetSignatureButton(true);
 

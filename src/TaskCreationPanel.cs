@@ -66,6 +66,7 @@ public class TaskCreationPanel : UIPanel
         TaskObject t = new TaskObject();
 
         t.attachedTagIdentifier = i.ID;
+        t.UserGroup = taskCreator.GetUserGroup().identifier;
         t.taskOriginator = taskCreator;
         t.taskCreated = DateTimeOffset.Now;
 

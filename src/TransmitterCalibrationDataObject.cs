@@ -82,8 +82,8 @@ public class TransmitterCalibrationDataObject:
             baseObject = new BaseCalibrationDataObject();
         baseObject.Set(u);
 
-        // Rows are appended to whatever values already holds. Applying a view twice duplicates the
-        // measured points.
+        // Clearing first keeps re-applying the form (a revisit) from duplicating the rows.
+        values.Clear();
         foreach (GraphRowTransmitterDataObject v in u.graphCreation.ReadAsTransmitterObject())
         {
             values.Add(v);

@@ -147,11 +147,11 @@ public class UIClientImportPreview : SerializedMonoBehaviour
     /// </summary>
     public void AllocateDropdownsBasedOnProbability(List<UIImportRowColumnHeader> headers)
     {
-        HashSet<string> allocatedMatches = new HashSet<string>();
-
         bool done;
         do
         {
+            // Claimed afresh on each pass, so a header's own pick from the pass before is no duplicate.
+            HashSet<string> allocatedMatches = new HashSet<string>();
             done = true;
 
             foreach (var header in headers)
@@ -485,7 +485,8 @@ public class UIClientImportPreview : SerializedMonoBehaviour
         if (fileLoaded)
         {
             importProgress.StartProcess();
-
+            // Taken now: the instrument page moves the iterator on to the next plant while this runs.
+            var trio = iterator.GetCurrentSiteAndPlant();
 
             // The header order from the hierarchy sets the column order; header[i] is used for
             // cell i of every row.
@@ -507,9 +508,8 @@ public class UIClientImportPreview : SerializedMonoBehaviour
                     int totalRows = sheetCsv.Count;
                     int maxRow = FindEndOfDataInCsv(sheetCsv);
 
-                    // The header row is imported too, as an instrument built from the header
-                    // texts.
-                    foreach (var row in sheetCsv)
+                    // The header row names the columns; each row below it becomes an instrument.
+                    foreach (var row in sheetCsv.Skip(1))
                     {
                         InstrumentObject newInstrument = new InstrumentObject();
                         for (int i = 0; i < row.Count; i++)
@@ -524,7 +524,6 @@ public class UIClientImportPreview : SerializedMonoBehaviour
                                 }
                             }
                         }
-                        var trio = iterator.GetCurrentSiteAndPlant();
                         newInstrument.siteIdentifier = trio.Item1;
                         newInstrument.plantIdentifier = trio.Item2;
                         newInstrument.clientIdentifier = iterator.clientData.ClientName;
@@ -532,14 +531,11 @@ public class UIClientImportPreview : SerializedMonoBehaviour
 
                         InspecRealm.instance.AddInstrumentToRealm(newInstrument);
 
-                        // Progress is reported before the increment, so it reaches maxRow - 1 of
-                        // maxRow and never the full amount.
                         importProgress.UpdateProgress(iCsv++, maxRow);
                         yield return new WaitForEndOfFrame();
 
-                        // maxRow is the index of the last non-blank row, so this stops one row
-                        // short of it: for rows 0 to 5 with data, maxRow is 5 and rows 0 to 4 are
-                        // stored.
+                        // maxRow, the index of the last non-blank row, is the number of data rows
+                        // below the header: for rows 0 to 5 with data, rows 1 to 5 are stored.
                         if (iCsv > maxRow - 1)
                         {
                             break;
@@ -558,7 +554,7 @@ public class UIClientImportPreview : SerializedMonoBehaviour
                     totalRows = activeSheet.Count;
                     maxRow = FindEndOfDataInXlsx(activeSheet);
 
-                    foreach (var row in activeSheet)
+                    foreach (var row in activeSheet.Skip(1))
                     {
                         InstrumentObject newInstrument = new InstrumentObject();
                         for (int i = 0; i < row.Count; i++)
@@ -572,7 +568,6 @@ public class UIClientImportPreview : SerializedMonoBehaviour
                                 }
                             }
                         }
-                        var trio = iterator.GetCurrentSiteAndPlant();
                         newInstrument.siteIdentifier = trio.Item1;
                         newInstrument.plantIdentifier = trio.Item2;
                         newInstrument.clientIdentifier = iterator.clientData.ClientName;

@@ -75,6 +75,7 @@ public class UICreateClient_Setup : UICreateClient_Page
 
         clientNameInput.interactable = true;
         clientSprite = null;
+        uploadedLogoPath = null;
         clientNameInput.text = siteNameInput.text = "";
 
         Util.DestroyChildren(siteShardBuildPoint);

@@ -280,7 +280,7 @@ public class UserObject : RealmObject, IEntityMapper<UserEntity>, ITracked
                 LastUsedTestGears.Remove(duplicate);
 
             }
-            else if (LastUsedTestGears.Count >= 5)
+            else while (LastUsedTestGears.Count >= 5)
             {
                 //Remove last element
                 LastUsedTestGears.RemoveAt(LastUsedTestGears.Count - 1);

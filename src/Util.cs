@@ -699,7 +699,7 @@ public static class Util
         UnityEngine.Debug.LogWarning($"Cannot find file at: {path}");
         return;
     }
-        Process.Start(path);
+        Process.Start(new ProcessStartInfo(path) { UseShellExecute = true });
    
 }
 
@@ -1149,7 +1149,7 @@ public static bool IsInternetAvailable()
         {
             using (System.Net.NetworkInformation.Ping ping = new System.Net.NetworkInformation.Ping())
             {
-                PingReply reply = ping.Send("www.google.com");
+                PingReply reply = ping.Send(Environment.GetEnvironmentVariable("INSPEC_PING_HOST") ?? "127.0.0.1");
                 if (reply.Status == IPStatus.Success)
                 {
                     return true;

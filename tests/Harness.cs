@@ -1,6 +1,8 @@
 // Each test gets its own data folder and a fresh engine, with the scenes the host registers.
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -16,9 +18,22 @@ public abstract class SceneTest : IDisposable
     {
         Environment.SetEnvironmentVariable("INSPEC_DATA_DIR", dataDir);
         EngineLoop.Reset();
+        ResetProgramStatics();
         Realms.Realm.ResetStandInStateForTests();
         Unisave.Broadcasting.BroadcastHub.Reset();
         Scenes.Register();
+    }
+
+    // One process runs every test: the program's static events still hold the handlers of the previous
+    // test's destroyed objects, and its static position is where that test left it.
+    static void ResetProgramStatics()
+    {
+        foreach (var f in typeof(SystemState).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+                     .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)))
+            if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsLiteral && !f.IsInitOnly && f.GetValue(null) is Delegate d)
+                f.SetValue(null, Delegate.Combine(d.GetInvocationList().Where(h => !(h.Target is UnityEngine.Object o) || o != null).ToArray()));
+        SystemStateDerived.currentPosition = SystemState.Position.Open;
+        SystemState.selectedAssetID = MongoDB.Bson.ObjectId.Empty;
     }
 
     /// <summary>Runs frames until the condition holds; real time passes too, for the code's Task.Delay waits.</summary>

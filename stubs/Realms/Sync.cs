@@ -123,6 +123,17 @@ namespace Realms.Sync
             return Task.CompletedTask;
         }
 
+        internal Task SetPassword(string email, string password)
+        {
+            if (password == null || password.Length < 6 || password.Length > 128)
+                return Task.FromException(new AppException("password must be between 6 and 128 characters", 400));
+            var account = _accounts.Users.First(a => !a.Anonymous && a.Email == email);
+            account.Salt = Convert.ToBase64String(RandomNumberGenerator.GetBytes(16));
+            account.Hash = Hash(password, account.Salt);
+            Save();
+            return Task.CompletedTask;
+        }
+
         internal bool IsRegistered(string email) => _accounts.Users.Any(a => !a.Anonymous && a.Email == email);
 
         internal void LogOut(string userId)
@@ -173,9 +184,23 @@ namespace Realms.Sync
             ? new AppException("no e-mail service is configured for this app", 501)
             : new AppException("user not found", 404));
 
-        /// <summary>The reset function runs on the server, which there isn't: refused.</summary>
-        public Task CallResetPasswordFunctionAsync(string email, string password, params object[] functionArgs) =>
-            Task.FromException(new AppException("function not found: the reset function runs on a server, and this app has none", 404));
+        /// <summary>
+        /// The app's password reset function, which the real service runs on its server: given the e-mail, the
+        /// new password and the call's arguments, true lets the reset through. Set by whoever configures the
+        /// service (the host); unset, there is none and every reset is refused.
+        /// </summary>
+        public static Func<string, string, object[], bool> ResetFunction { get; set; }
+
+        public Task CallResetPasswordFunctionAsync(string email, string password, params object[] functionArgs)
+        {
+            if (ResetFunction == null)
+                return Task.FromException(new AppException("function not found: no password reset function is configured", 404));
+            if (!_app.IsRegistered(email))
+                return Task.FromException(new AppException("user not found", 404));
+            if (!ResetFunction(email, password, functionArgs))
+                return Task.FromException(new AppException("the password reset function refused the reset", 400));
+            return _app.SetPassword(email, password);
+        }
     }
 
     public class UserProfile

@@ -97,7 +97,8 @@ public sealed class MailEndpoint
             body = reader.ReadToEnd();
         int n = Interlocked.Increment(ref count);
         string file = Path.Combine(outboxDir, $"mail-{DateTime.UtcNow:yyyyMMdd-HHmmss-fff}-{n:D4}.json");
-        File.WriteAllText(file, body, new UTF8Encoding(false));
+        File.WriteAllText(file + ".part", body, new UTF8Encoding(false));
+        File.Move(file + ".part", file); // whole, so a reader never sees it half written
         Answer(response, 202, "");
     }
 

@@ -40,6 +40,8 @@ namespace TMPro
             }
             set => placeholderGraphic = value;
         }
+        /// <summary>The text object that shows what is typed: it gets the field's text.</summary>
+        public TMP_Text textComponent { get; set; }
         public bool onFocusSelectAll { get; set; } = true;
         public int caretPosition { get; set; }
 
@@ -47,10 +49,12 @@ namespace TMPro
         public string text
         {
             get => content;
-            set { value ??= ""; if (value == content) return; content = value; onValueChanged.Invoke(value); }
+            set { value ??= ""; if (value == content) return; content = value; Show(); onValueChanged.Invoke(value); }
         }
 
-        public void SetTextWithoutNotify(string value) { content = value ?? ""; }
+        public void SetTextWithoutNotify(string value) { content = value ?? ""; Show(); }
+
+        void Show() { if (textComponent != null) textComponent.text = content; }
 
         /// <summary>Focuses the field for typing (selects it in the event system).</summary>
         public void ActivateInputField() { Select(); }

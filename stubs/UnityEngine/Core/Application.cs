@@ -15,7 +15,7 @@ namespace UnityEngine
 
         /// <summary>INSPEC_DATA_DIR, default ~/.inspec/data (created).</summary>
         public static string persistentDataPath { get; private set; }
-        /// <summary>INSPEC_STREAMING_DIR, default persistentDataPath/StreamingAssets.</summary>
+        /// <summary>INSPEC_STREAMING_DIR, default dataPath/StreamingAssets (the program's, copied there from src/StreamingAssets).</summary>
         public static string streamingAssetsPath { get; private set; }
         /// <summary>The folder of the running program (a player's *_Data folder).</summary>
         public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
@@ -30,7 +30,7 @@ namespace UnityEngine
             string home = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
             persistentDataPath = Env("INSPEC_DATA_DIR") ?? Path.Combine(home, ".inspec", "data");
             Directory.CreateDirectory(persistentDataPath);
-            streamingAssetsPath = Env("INSPEC_STREAMING_DIR") ?? Path.Combine(persistentDataPath, "StreamingAssets");
+            streamingAssetsPath = Env("INSPEC_STREAMING_DIR") ?? Path.Combine(dataPath, "StreamingAssets");
             version = Env("INSPEC_VERSION") ?? "1.0.0";
         }
 

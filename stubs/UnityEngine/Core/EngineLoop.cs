@@ -57,8 +57,8 @@ namespace UnityEngine
             try { Updating?.Invoke(); }
             catch (Exception e) { Debug.LogException(e); }
             EngineCore.RunMessage("LateUpdate");
+            EngineCore.ProcessDestroys(); // as in Unity: objects are gone before rendering and WaitForEndOfFrame
             CoroutineRunner.ResumeEndOfFrame();
-            EngineCore.ProcessDestroys();
             double now = clock.Elapsed.TotalSeconds, elapsed = now - lastReal;
             lastReal = now;
             if (UseRealTime) Time.Advance((float)elapsed, elapsed);

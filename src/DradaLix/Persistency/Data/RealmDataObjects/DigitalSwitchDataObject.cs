@@ -100,17 +100,17 @@ using UnityEngine;
         }
 
         /// <summary>
-        /// This is true only when every row's foundPass text is exactly "True". The comparison is
-        /// case-sensitive, so "true" counts as not passing. With no rows it is true.
+        /// This is true when any row's foundPass text is not exactly "True". The comparison is
+        /// case-sensitive, so "true" counts as not passing. With no rows it is false.
         /// </summary>
         public bool failCalibration {
             get {
                 foreach (GraphRowDigitalSwitchDataObject row in values) {
                     if (row.foundPass != "True") {
-                        return false;
+                        return true;
                     }
                 }
-                return true;
+                return false;
             }
         }
         /// <summary>

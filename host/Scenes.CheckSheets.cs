@@ -1,0 +1,222 @@
+// Main scene data for the check sheets (J26-J29): the sheet templates, built as an author builds them
+// (CheckSheetScriptable's own BuildHazards / BuildLoop / BuildFullInspectionSet, after the header rows
+// the inspector adds); the builder prefabs of CreateCheckSheetPanel; the inspection tag's check-sheet
+// buttons and generic templates; the PDF creator's layouts by sheet.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Types = CreateCheckSheetPanel.CheckSheetTypes;
+using Option = ContextOptions.ContextOption;
+
+public static partial class Scenes
+{
+    static partial void CheckSheets()
+    {
+        var ha = CheckSheetData.Template("Hazardous Area", false, "tagIdentifier", "location", "areaClassification", "apparatusType", "manufacturer",
+            "model", "serialNumber", "ipRating", "certificateNumber", "typeOfProtection", "dustGasGroup", "temperatureClass", "typeOfInspection", "jobNumber");
+        ha.BuildHazards();
+        var loop = ScriptableObject.CreateInstance<CheckSheetScriptable>();
+        loop.BuildLoop();
+        loop.rowSets.InsertRange(0, CheckSheetData.Template("Loop", false, "tagIdentifier", "location", "cableNumber", "areaClassification",
+            "typeOfProtection", "certificateNumber", "associatedCerts", "typeOfInspection", "jobNumber").rowSets);
+        loop.name = "Loop";
+        var generic = CheckSheetData.Generic.ToDictionary(g => g.Key, g =>
+        {
+            var s = CheckSheetData.Template(g.Key, true, "tagIdentifier", "location", "manufacturer", "model", "serialNumber", "jobNumber", "jobName");
+            s.BuildFullInspectionSet(g.Value);
+            return s;
+        });
+
+        var panel = Get<CreateCheckSheetPanel>();
+        panel.scriptableBySheet = new Dictionary<Types, CheckSheetScriptable> { [Types.HazardousArea] = ha, [Types.Loop] = loop };
+        panel.genericScriptablesByName = generic;
+        CheckSheetData.Options(panel.contextOptions = new(), Option.SaveChanges, Option.DiscardChanges, Option.Attach, Option.Finalize);
+        CheckSheetData.Prefabs(panel);
+
+        Get<ToastPanel>().toastContentByType[ToastPanel.ToastType.ChecksheetAdded] = new ToastContent { content = "Checksheet added" };
+
+        var pdf = Get<PDFCreator>();
+        CheckSheetData.Set(pdf, "ha", ha);
+        CheckSheetData.Set(pdf, "loop", loop);
+        pdf.checksheetsByRealmObject = new Dictionary<Type, CheckSheetScriptable> { [typeof(CheckSheetHazardousArea)] = ha, [typeof(CheckSheetLoop)] = loop };
+        pdf.genericPermutationsByRealmObject = generic;
+
+        // The inspection tag: its check-sheet buttons (shown by "ADD CHECKSHEET") and generic templates.
+        var search = Get<SearchPanel>();
+        var tag = search.assetInspectionTag ??= Child<UIAssetInspectionTag>(search, "assetInspectionTag");
+        var kinds = new[] { "JunctionBox", "Pressure", "Temperature", "Level", "FlowMeter", "ControlValve" };
+        var names = generic.Keys.ToArray();
+        for (int i = 0; i < kinds.Length; i++)
+        {
+            CheckSheetData.Set(tag, "add" + kinds[i] + (kinds[i] == "Level" ? "Check" : "") + "Scriptable", generic[names[i]]);
+            CheckSheetData.Label(CheckSheetData.Get<Button>(tag, "add" + kinds[i] + "CheckSheet"), names[i].ToUpper());
+        }
+        var buttons = new[] { "addHACheckSheet", "addLoopCheckSheet" }.Concat(kinds.Select(k => "add" + k + "CheckSheet")).Select(n => CheckSheetData.Get<Button>(tag, n)).ToList();
+        CheckSheetData.Label(buttons[0], "HAZARDOUS AREA");
+        CheckSheetData.Label(buttons[1], "LOOP");
+        CheckSheetData.Set(tag, "checkSheetButtons", buttons);
+        CheckSheetData.Set(tag, "nonChecksheetButtons", new[] { "addNewAsset", "printSticker", "modifyAsset", "attachCalibration", "addNewCalibration", "addNewTask" }
+            .Select(n => CheckSheetData.Get<Button>(tag, n)).ToList());
+    }
+
+    /// <summary>The check sheets' scene data and its helpers.</summary>
+    public static class CheckSheetData
+    {
+        /// <summary>The generic check sheets the inspection tag offers, in the text BuildFullInspectionSet reads:
+        /// runs of "header|header|inspection##inspection##...".</summary>
+        public static readonly Dictionary<string, string> Generic = new()
+        {
+            ["Junction Box"] = "ENCLOSURE|REMARKS|Enclosure is undamaged and correctly labelled##Lid gasket is in good condition##Enclosure is fixed securely|"
+                + "TERMINATIONS|REMARKS|Terminals are tight##Cable glands are tight and of the correct type##Earth bonding is in place",
+            ["Pressure"] = "INSTALLATION|REMARKS|Impulse lines are free of leaks##Isolation and vent valves operate##Gauge or transmitter is mounted securely|"
+                + "FUNCTION|REMARKS|Zero reading is correct with the process isolated##Reading agrees with the local indication",
+            ["Temperature"] = "INSTALLATION|REMARKS|Thermowell and sensor are undamaged##Head and cover are sealed|"
+                + "FUNCTION|REMARKS|Reading agrees with the reference thermometer##Sensor wiring is correct",
+            ["Level"] = "INSTALLATION|REMARKS|Instrument is mounted securely##Process connections are free of leaks|"
+                + "FUNCTION|REMARKS|Level reading agrees with the sight glass##Alarms operate at the set levels",
+            ["Flow Meter"] = "INSTALLATION|REMARKS|Meter is installed in the direction of flow##Straight pipe runs are as specified|"
+                + "FUNCTION|REMARKS|Zero flow reading is correct##Totaliser operates",
+            ["Control Valve"] = "VALVE|REMARKS|Valve body and actuator are undamaged##Stem packing is free of leaks|"
+                + "FUNCTION|REMARKS|Valve strokes fully open and closed##Position feedback agrees with the demand",
+        };
+
+        /// <summary>A template with the rows the inspector puts first: the signing user, then the description
+        /// fields (ChecksheetBaseData properties, which the PDF reads by name).</summary>
+        public static CheckSheetScriptable Template(string name, bool witnesses, params string[] fields)
+        {
+            var s = ScriptableObject.CreateInstance<CheckSheetScriptable>();
+            s.name = name;
+            s.rowSets = new List<CheckSheetTableRow>
+            {
+                new CheckSheetSigningUser { includeWitness = witnesses, includeThirdParty = witnesses },
+                new CheckSheetTable_PropertyDescriptor
+                {
+                    title = "DESCRIPTION",
+                    elements = fields.Select(f => new PropertyDescriptor
+                    {
+                        ReflectedPropertyName = f,
+                        HumanReadableName = f == "tagIdentifier" ? "Tag" : char.ToUpper(f[0]) + System.Text.RegularExpressions.Regex.Replace(f[1..], "([A-Z])", " $1"),
+                        InputType = CheckSheetScriptable.InputType.TMP_InputBox,
+                    }).ToList(),
+                },
+            };
+            return s;
+        }
+
+        public static void Options(List<ContextOptions.ContextOptionAvailablility> list, params Option[] options)
+        {
+            foreach (var o in options) list.Add(new ContextOptions.ContextOptionAvailablility(o) { availability = ContextOptions.ContextOptionAvailablility.Availability.always });
+        }
+
+        /// <summary>The builder's prefabs (templates Instantiate copies), laid out as their scripts expect.</summary>
+        public static void Prefabs(CreateCheckSheetPanel p)
+        {
+            p.columnTemplate = Prefab<HorizontalLayoutGroup>("Columns");
+            p.rowTemplate = Prefab<VerticalLayoutGroup>("Rows");
+            p.buildElement = Prefab<UIBuildableElement>("Field");
+            p.subsectionChecklist = Prefab<RectTransform>("Checklist");
+            p.subheading = Prefab<BuilderSubheading>("Subheading");
+            p.haSwitch = Prefab<BuilderHASwitch>("ProtectionType", s =>
+            {
+                s.ex_I = MakeButton(s, "ex_I", "EX I");
+                s.ex_iD = MakeButton(s, "ex_iD", "EX ID");
+                s.ex_nL = MakeButton(s, "ex_nL", "EX NL");
+                Set(s, "colorClicked", new Color(0.61f, 0.72f, 0.23f));
+                Set(s, "colorNotClicked", Color.white);
+            });
+            p.haHeader = Prefab<RectTransform>("ChecksHeader", t => Text(t, "EQUIPMENT | DETAILED | CLOSE | VISUAL | RESULT | COMMENT"));
+            p.haColumnTitles = Prefab<RectTransform>("ColumnTitles", t => Text(t, "EQUIPMENT | DETAILED | CLOSE | VISUAL | RESULT | COMMENT"));
+            p.haColumn = Prefab<BuilderHAColumn>("Check", c =>
+            {
+                c.resultToggle = Switch(c, "result", null);
+                c.commentInputField = Child<UIBuildableInputField>(c, "comment");
+                var field = Child<TMP_InputField>(c.commentInputField, "commentField");
+                field.placeholder.GetComponent<TMP_Text>().text = "Comment";
+                Set(c.commentInputField, "_inputField", field);
+            });
+            p.haConductee = Prefab<BuilderConductee>("Conductee");
+            p.ckConductee = Prefab<ChecksheetConductee>("Signees", c =>
+            {
+                c.witnessSignature = new ChecksheetConductee.SignableObject { onSignTitle = "WITNESS SIGNATURE" };
+                c.thirdPartySignature = new ChecksheetConductee.SignableObject { onSignTitle = "3RD PARTY INSPECTOR SIGNATURE" };
+                foreach (var (o, name) in new[] { (c.witnessSignature, "witnessSign"), (c.thirdPartySignature, "thirdPartySign") })
+                {
+                    o.signButton = MakeButton(c, name, "SIGN");
+                    o.targetText = o.signButton.GetComponentInChildren<TMP_Text>();
+                }
+                var context = new UIPanel.OverrideContext { overrideTitle = "SIGNATURE", availableOptions = new() };
+                Options(context.availableOptions, Option.Finalize, Option.DiscardChanges);
+                Set(c, "signContext", context);
+            });
+            p.ckColumnHeader = Prefab<ChecksheetColumnHeader>("InspectionHeader", h =>
+            {
+                Set(h, "number", Text(h, "No.").gameObject);
+                Set(h, "columnTitle1", Text(h, ""));
+                Set(h, "columnTitle2", Text(h, ""));
+                Set(h, "passFallNA", Text(h, "PASS / FAIL / N/A").gameObject);
+            });
+            p.ckColumnContent = Prefab<ChecksheetColumnContent>("Inspection", c =>
+            {
+                Set(c, "number", Text(c, ""));
+                Set(c, "inspectionBlurb", Text(c, ""));
+                var remarks = Child<TMP_InputField>(c, "remarks");
+                remarks.placeholder.GetComponent<TMP_Text>().text = "Remarks";
+                Set(c, "remarks", remarks);
+                Set(c, "failPassNA", Switch(c, "result", CheckSheetScriptableEx.DefaultSwitchState()));
+            });
+        }
+
+        /// <summary>A UIBuildableSwitchButton laid out as its Reset expects: a button with its image and label.</summary>
+        static UIBuildableSwitchButton Switch(Component parent, string name, List<UIBuildableSwitchButton.SwitchState> states)
+        {
+            var s = Child<UIBuildableSwitchButton>(parent, name);
+            var b = MakeButton(s, name + "Button", states != null ? states[2].value : "");
+            typeof(UIBuildableSwitchButton).GetMethod("Reset", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(s, null);
+            Set(s, "_states", states ?? new List<UIBuildableSwitchButton.SwitchState>());
+            return s;
+        }
+
+        static Button MakeButton(Component parent, string name, string label)
+        {
+            var b = Child<Image>(parent, name).gameObject.AddComponent<Button>();
+            Text(b, label);
+            return b;
+        }
+
+        static TMP_Text Text(Component parent, string text)
+        {
+            var t = Child<TextMeshProUGUI>(parent, "text");
+            t.text = text;
+            return t;
+        }
+
+        /// <summary>Gives a button of the scene the label a person reads on it.</summary>
+        public static void Label(Button b, string text)
+        {
+            (b.GetComponentInChildren<TMP_Text>(true) ?? Child<TextMeshProUGUI>(b, "label")).text = text;
+        }
+
+        static FieldInfo Field(Type t, string name)
+        {
+            for (; t != null; t = t.BaseType)
+                if (t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f) return f;
+            throw new MissingFieldException(name);
+        }
+
+        public static void Set(object o, string name, object value) => Field(o.GetType(), name).SetValue(o, value);
+
+        /// <summary>A component field of the scene's object; one the scene left empty gets its child now, as the loader would.</summary>
+        public static T Get<T>(Component o, string name) where T : Component
+        {
+            var f = Field(o.GetType(), name);
+            if (f.GetValue(o) is T value && value != null) return value;
+            var made = Child<T>(o, name);
+            f.SetValue(o, made);
+            return made;
+        }
+    }
+}

@@ -1,0 +1,262 @@
+// Main scene data for tasks, projects and label stickers (J39-J44): the task form's toolbar options,
+// the task board's priority groups and row prefab (opened from the toolbar's Tasks item), the project
+// builder (the settings panel's PROJECTS tab) with its CSV column cells and sticker layout radios, and
+// the sticker panel's radios, preview and printer-help steps.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.UI.ProceduralImage;
+using static ContextOptions.ContextOption;
+
+public static partial class Scenes
+{
+    /// <summary>The instrument fields a project's CSV can hold (the drag controller's cells), in their first order.</summary>
+    static readonly (string field, string title)[] csvFields =
+    {
+        ("clientIdentifier", "CLIENT"), ("siteIdentifier", "SITE"), ("plantIdentifier", "PLANT"), ("tagIdentifier", "TAG"),
+        ("tagDescription", "DESCRIPTION"), ("manufacturer", "MANUFACTURER"), ("model", "MODEL"), ("serialNumber", "SERIAL"),
+        ("equipmentCode", "EQUIPMENT CODE"), ("inputSignal", "INPUT SIGNAL"), ("location", "LOCATION"), ("nextCalibrationDue", "CALIBRATION DUE (MONTHS)"),
+    };
+
+    static readonly string[] labelSizes = { "12 mm", "18 mm", "24 mm" };
+    static readonly string[] stickerParts = { "QR CODE", "E&I LOGO", "IANZ LOGO", "TAG IDENTIFIER & DATE" };
+
+    static partial void Tasks()
+    {
+        var target = Get<ContextTarget>();
+        target.panelByButtons ??= new();
+
+        // J39: the task form saves or discards through the toolbar.
+        var task = Get<TaskCreationPanel>();
+        task.ModalTitle = "TASK";
+        task.contextOptions = Options(SaveChanges, DiscardChanges);
+        TaskScene.Set(task, "attachPhotograph", TaskScene.Button(task, "attachPhotograph", "ATTACH PHOTO"));
+        TaskScene.Set(task, "photoFrame", Prefab<TaskPhotoFrame>("TaskPhoto"));
+
+        // J40: the board, one group per priority; a row's assignee and status lists sit beside their cells.
+        var board = Get<TaskOverviewPanel>();
+        board.ModalTitle = "TASKS";
+        board.contextOptions = Options(Home);
+        var row = Prefab<TaskColumn>("TaskRow", r =>
+        {
+            foreach (var name in new[] { "assignee", "status" })
+            {
+                var cell = Child<TaskCellDropdown>(r, name + "Cell");
+                cell.dropdown = Child<TMP_Dropdown>(r, name);
+                TaskScene.Set(r, name, cell);
+            }
+        });
+        board.taskGroupsetsByPriorty = new();
+        foreach (TaskOverviewPanel.TaskPriorty p in Enum.GetValues(typeof(TaskOverviewPanel.TaskPriorty)))
+        {
+            var group = Child<TaskGroupset>(board, p.ToString());
+            TaskScene.Set(group, "header", TaskScene.Text(group, "header", p.ToString().ToUpper()).transform);
+            TaskScene.Set(group, "zeroListComment", TaskScene.Text(group, "zeroListComment", "NO " + p.ToString().ToUpper() + " TASKS").transform);
+            TaskScene.Set(group, "column", row);
+            board.taskGroupsetsByPriorty[p] = group;
+        }
+        target.panelByButtons[ContextOptions.ContextOption.Tasks] = board;
+        var search = Get<SearchPanel>();
+        foreach (var list in new[] { search.contextOptions, search.nestedContext }) list?.AddRange(Options(ContextOptions.ContextOption.Tasks));
+
+        Projects();
+        Stickers();
+    }
+
+    /// <summary>J41-J42: the PROJECTS tab: the overview, the editor with its CSV and sticker tabs, the run view.</summary>
+    static void Projects()
+    {
+        var projects = Child<BuildProjectSubpanel>(Get<SettingsPanel>(), "PROJECTS");
+        projects.canvasGroup = projects.gameObject.AddComponent<CanvasGroup>();
+        var overview = projects.overview = Child<BuildProjectOverview>(projects, "overview");
+        var edit = projects.edit = Child<BuildProjectEdit>(projects, "edit");
+        var action = projects.action = Child<BuildProjectAction>(projects, "action");
+
+        TaskScene.Set(overview, "createNewProject", TaskScene.Button(overview, "createNewProject", "NEW PROJECT"));
+        var client = Prefab<UIProjectClientElement>("ProjectPlant");
+        var item = Prefab<UIProjectItem>("ProjectClient", i =>
+        {
+            var points = Child<RectTransform>(i, "buildPoint");
+            TaskScene.Set(i, "buildPoint", points);
+            TaskScene.Set(i, "title", Child<TextMeshProUGUI>(points, "title"));
+            TaskScene.Set(i, "clientElement", client);
+        });
+        TaskScene.Set(overview, "view", Prefab<UIProjectView>("ProjectRow", v =>
+        {
+            TaskScene.Set(v, "item", item);
+            TaskScene.Set(v, "editButton", TaskScene.Button(v, "editButton", "EDIT"));
+            TaskScene.Set(v, "executeButton", TaskScene.Button(v, "executeButton", "RUN"));
+        }));
+
+        // The editor: tags typed on the left, the CSV and sticker tabs on the right.
+        var tagInsert = Child<TMP_InputField>(edit, "tagInsert");
+        TaskScene.Set(edit, "tagInsert", tagInsert);
+        TaskScene.Set(edit, "tagInsertRect", tagInsert.GetComponent<RectTransform>() ?? tagInsert.gameObject.AddComponent<RectTransform>());
+        TaskScene.Set(edit, "tagItem", Prefab<ProjectTagItem>("ProjectTag", t => TaskScene.Set(t, "removeButton", TaskScene.Button(t, "removeButton", "REMOVE"))));
+        foreach (var (name, label) in new[] { ("clearAll", "CLEAR ALL"), ("deleteProject", "DELETE"), ("saveProject", "SAVE"), ("saveRunProject", "SAVE & RUN") })
+            TaskScene.Set(edit, name, TaskScene.Button(edit, name, label));
+        var csv = Child<BuildProjectDefineCSV>(edit, "CSV");
+        var printer = Child<BuildProjectDefinePrinter>(edit, "STICKER");
+        TaskScene.Set(edit, "defineCSV", csv);
+        TaskScene.Set(edit, "definePrinter", printer);
+        var tabs = Child<SubViewInsetTarget>(edit, "tabs");
+        tabs.targetGroupsByKey = new();
+        foreach (var (key, page) in new (string, Component)[] { ("CSV", csv), ("Printer", printer) })
+        {
+            var tab = Child<SubViewInsetButton>(tabs, key + " tab");
+            tab.ID = key;
+            Child<ProceduralImage>(tab, "backing");
+            TaskScene.Text(tab, "label", key.ToUpper());
+            TaskScene.Set(tab, "target", tabs);
+            tabs.targetGroupsByKey[key] = new SubViewInsetTarget.SubViewInsetGrouping { target = page.gameObject, button = tab };
+        }
+        TaskScene.Set(edit, "target", tabs);
+
+        // The CSV tab: every field starts unused in the home grid; dragged into the drop zone it is a column.
+        var controller = Child<UICSVDragController>(csv, "columns");
+        TaskScene.Set(csv, "controller", controller);
+        controller.csvCells = new()
+        {
+            [UICSVCelloutput.ExportTypes.standard] = new List<FileCreationCSVDataValue>(),
+            [UICSVCelloutput.ExportTypes.instrumentObject] = new List<FileCreationCSVDataValue>(),
+        };
+        foreach (var (field, title) in csvFields)
+            controller.csvCells[UICSVCelloutput.ExportTypes.instrumentObject].Add(new FileCreationCSVDataValue(field, typeof(InstrumentObject)) { humanReadable = title });
+        var home = Child<RectTransform>(controller, "notInUse");
+        TaskScene.Set(controller, "home", home);
+        TaskScene.Set(controller, "gridGroup", home.gameObject.AddComponent<GridLayoutGroup>());
+        var zone = Child<UIOutputDropZone>(controller, "inUse");
+        zone.gameObject.AddComponent<RectTransform>().sizeDelta = new Vector2(40 * csvFields.Length, 200);
+        var placeholder = Child<RectTransform>(zone, "placeholder");
+        placeholder.gameObject.SetActive(false);
+        TaskScene.Set(zone, "pseudoObject", placeholder);
+        TaskScene.Set(controller, "dropZone", zone);
+        TaskScene.Set(controller, "dragPoint", Child<RectTransform>(controller, "dragLayer"));
+        TaskScene.Set(controller, "csvItem", Prefab<UIDraggableCSVItem>("CSVField", c =>
+        {
+            var self = c.GetComponent<RectTransform>() ?? c.gameObject.AddComponent<RectTransform>();
+            self.sizeDelta = new Vector2(200, 40);
+            c.self = self;
+            TaskScene.Set(c, "canvasGroup", c.gameObject.AddComponent<CanvasGroup>());
+            var rotor = c.rotorPoint = Child<RectTransform>(c, "rotorPoint");
+            TaskScene.Set(c, "written", Child<TextMeshProUGUI>(rotor, "written"));
+        }));
+        TaskScene.Set(action, "csv", controller);
+
+        // The sticker tab: label size, sticker parts and the date (today's, or a fixed one typed in).
+        TaskScene.Set(printer, "labelSize", Radios(printer, "labelSize", "ProjectLabelSize", true, labelSizes));
+        TaskScene.Set(printer, "stickerMakeup", Radios(printer, "stickerMakeup", "ProjectStickerContent", false, stickerParts));
+        TaskScene.Set(printer, "dateType", Radios(printer, "dateType", "DateElement", true, "CURRENT DATE", "FIXED DATE"));
+
+        // The run view.
+        foreach (var (name, label) in new[] { ("setDirectory", "CHOOSE FOLDER"), ("showDirectory", "OPEN FOLDER"), ("editButton", "EDIT"), ("executeJob", "RUN") })
+            TaskScene.Set(action, name, TaskScene.Button(action, name, label));
+    }
+
+    /// <summary>J43-J44: the sticker panel (size and parts radios, preview, print) and its printer-help steps.</summary>
+    static void Stickers()
+    {
+        var utility = Get<PrintingUtility>();
+        var job = Child<PrintStickerJob>(utility, "printStickerJob");
+        var write = utility.printWrite = Child<PrintStickerWrite>(utility, "printWrite");
+        TaskScene.Set(utility, "printStickerJob", job);
+
+        var panel = Get<PrintStickerPanel>();
+        panel.ModalTitle = "PRINT STICKER";
+        panel.contextOptions = Options(CloseWindow);
+        TaskScene.Set(panel, "printWrite", write);
+        TaskScene.Set(panel, "printButton", TaskScene.Button(panel, "printButton", "PRINT"));
+        TaskScene.Set(panel, "editTemplate", TaskScene.Button(panel, "editTemplate", "OPEN TEMPLATE"));
+        Radios(panel, "labelSize", "LabelSize", true, labelSizes);
+        var parts = Radios(panel, "stickerContent", "StickerContent", false, stickerParts);
+
+        // The preview: one object per sticker part (the two logos share a row), the date caption and field.
+        var preview = Child<PrintStickerOutputExample>(panel, "preview");
+        preview.stickerProperties = parts;
+        var logos = Child<RectTransform>(preview, "logos");
+        preview.observablePropertiesByFamilyMembers = new()
+        {
+            ["QR CODE"] = Child<Image>(preview, "qrCode").gameObject,
+            ["E&I LOGO"] = Child<Image>(logos, "eiLogo").gameObject,
+            ["IANZ LOGO"] = Child<Image>(logos, "ianzLogo").gameObject,
+            ["TAG IDENTIFIER & DATE"] = Child<RectTransform>(preview, "tagAndDate").gameObject,
+        };
+        preview.calibrationDate = Child<TextMeshProUGUI>(preview.observablePropertiesByFamilyMembers["TAG IDENTIFIER & DATE"].transform, "calibrationDate");
+        TaskScene.Set(preview, "dateField", Child<TMP_InputField>(panel, "dateField"));
+        TaskScene.Set(panel, "printStickerOutput", preview);
+        var warning = Child<CanvasGroup>(panel, "launchInAdminModeWarning");
+        TaskScene.Text(warning, "text", "START THE PROGRAM AS ADMINISTRATOR TO PRINT");
+        TaskScene.Set(panel, "launchInAdminModeWarning", warning);
+
+        // Printer help: the toggle sits outside the steps it shows and hides; each step's answer opens the next.
+        var help = Child<PrinterDiagnostic>(panel, "diagnostic");
+        var toggle = TaskScene.Button(panel, "openDiagonistics", "PRINTER HELP");
+        help.openDiagonistics = toggle;
+        TaskScene.Set(help, "openDiagnosticsPane", toggle.gameObject.AddComponent<ProceduralImage>());
+        TaskScene.Set(help, "printerSticker", job);
+        help.downloadBpacEditor = TaskScene.Button(help, "downloadBpacEditor", "DOWNLOAD LABEL EDITOR");
+        help.sendDiagnosticReport = TaskScene.Button(help, "sendDiagnosticReport", "SEND REPORT");
+        var steps = Child<RectTransform>(help, "steps");
+        TaskScene.Set(help, "startPoint", steps);
+        help.panels = new();
+        foreach (var (key, question) in new[] { ("Printer connected", "IS THE LABEL PRINTER PLUGGED IN AND SWITCHED ON?"), ("Tape loaded", "IS A LABEL TAPE LOADED?"), ("Test label", "DOES THE PRINTER'S OWN TEST LABEL PRINT?") })
+        {
+            var step = Child<CanvasGroup>(steps, key);
+            TaskScene.Text(step, "question", question);
+            help.panels.Add(new PrinterDiagnostic.DiagnosticPanel { key = key, canvas = step, openNextButton = new() { TaskScene.Button(step, key + " YES", "YES"), TaskScene.Button(step, key + " NO", "NO") } });
+        }
+        var report = Child<CanvasGroup>(steps, "Report");
+        TaskScene.Text(report, "question", "ANYTHING ELSE?");
+        TaskScene.Set(help, "reportComment", Child<TMP_InputField>(report, "reportComment"));
+        help.panels.Add(new PrinterDiagnostic.DiagnosticPanel { key = "Report", canvas = report, openNextButton = new() });
+        TaskScene.Set(panel, "diagnostic", help);
+    }
+
+    /// <summary>A radio family under parent: one radio per value (object named by it), each with its tick.</summary>
+    static PrintStickerRadioFamily Radios(Component parent, string name, string familyID, bool singleSelect, params string[] values)
+    {
+        var family = Child<PrintStickerRadioFamily>(parent, name);
+        family.familyID = familyID;
+        family.singleSelect = singleSelect;
+        foreach (var v in values)
+        {
+            var radio = Child<PrintStickerRadio>(family, v);
+            radio.content = TaskScene.Text(radio, "content", v);
+            TaskScene.Set(radio, "tickIcon", Child<Image>(radio, "tick"));
+            TaskScene.Set(radio, "backing", Child<ProceduralImage>(radio, "backing").gameObject.AddComponent<FreeModifier>());
+        }
+        return family;
+    }
+
+    static class TaskScene
+    {
+        /// <summary>Sets a serialized field by name (private ones and the base class's too), as the inspector would.</summary>
+        public static void Set(object target, string name, object value)
+        {
+            for (var t = target.GetType(); t != null; t = t.BaseType)
+                if (t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f)
+                {
+                    f.SetValue(target, value);
+                    return;
+                }
+            throw new MissingFieldException(target.GetType().Name, name);
+        }
+
+        public static TMP_Text Text(Component parent, string name, string text)
+        {
+            var t = Child<TextMeshProUGUI>(parent, name);
+            t.text = text;
+            return t;
+        }
+
+        public static Button Button(Component parent, string name, string label)
+        {
+            var b = Child<Button>(parent, name);
+            Text(b, "label", label);
+            return b;
+        }
+    }
+}
