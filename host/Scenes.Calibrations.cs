@@ -49,9 +49,10 @@ public static partial class Scenes
             (digital, "addCalibrationPoint", "ADD POINT"), (digital, "removeCalibrationPoint", "REMOVE POINT"), (digital, "autofill", "AUTOFILL") })
             Cal.Label((Button)Cal.Get(view, field), label);
 
-        // The row prefabs: each cell a child of its own (the transmitter rows read the transmitter view).
-        Cal.Set(graph, "transmitterRow", Prefab<GraphRowTransmitter>("TransmitterRow", r => { Cal.Set(r, "view", transmitter); Holder(r, r); }));
-        Cal.Set(graph, "controlValveRow", Prefab<GraphRowControlValve>("ControlValveRow", r => Holder(r, r)));
+        // The row prefabs: each cell a child of its own, its field or text named after it (the transmitter
+        // rows read the transmitter view).
+        Cal.Set(graph, "transmitterRow", Prefab<GraphRowTransmitter>("TransmitterRow", r => { Cal.Set(r, "view", transmitter); Cal.Cells(r); }));
+        Cal.Set(graph, "controlValveRow", Prefab<GraphRowControlValve>("ControlValveRow", r => Cal.Cells(r)));
         Cal.Set(graph, "digitalSwitchRow", Prefab<GraphRowDigitalSwitch>("DigitalSwitchRow", r =>
         {
             Holder(r, r);
@@ -193,6 +194,13 @@ public static partial class Scenes
             var c = Scenes.Child<T>(parent, "missing");
             Object.DestroyImmediate(c.gameObject);
             return c;
+        }
+
+        public static void Cells<T>(T row) where T : GraphRow
+        {
+            Holder(row, row);
+            foreach (var piece in row.GetComponentsInChildren<GraphPiece>()) piece.value = Scenes.Child<TMP_InputField>(piece, piece.name);
+            foreach (var label in row.GetComponentsInChildren<GraphPieceLabel>()) label.value = Scenes.Child<TextMeshProUGUI>(label, label.name);
         }
 
         public static void Radio(RadioMenu radio, RadioMenu.RadioMenuType type, params string[] options)

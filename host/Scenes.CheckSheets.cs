@@ -44,6 +44,8 @@ public static partial class Scenes
         CheckSheetData.Set(pdf, "loop", loop);
         pdf.checksheetsByRealmObject = new Dictionary<Type, CheckSheetScriptable> { [typeof(CheckSheetHazardousArea)] = ha, [typeof(CheckSheetLoop)] = loop };
         pdf.genericPermutationsByRealmObject = generic;
+        CheckSheetData.Set(pdf, "checkboxEmpty", Resources.Load<Sprite>("checkboxEmpty"));
+        CheckSheetData.Set(pdf, "checkboxTick", Resources.Load<Sprite>("checkboxTick"));
 
         // The inspection tag: its check-sheet buttons (shown by "ADD CHECKSHEET") and generic templates.
         var search = Get<SearchPanel>();
@@ -58,13 +60,16 @@ public static partial class Scenes
         var buttons = new[] { "addHACheckSheet", "addLoopCheckSheet" }.Concat(kinds.Select(k => "add" + k + "CheckSheet")).Select(n => CheckSheetData.Get<Button>(tag, n)).ToList();
         CheckSheetData.Label(buttons[0], "HAZARDOUS AREA");
         CheckSheetData.Label(buttons[1], "LOOP");
+        var expand = CheckSheetData.Get<Button>(tag, "expandChecksheetView");
+        CheckSheetData.Label(expand, "ADD CHECKSHEET");
+        CheckSheetData.Set(tag, "checksheetText", expand.GetComponentInChildren<TMP_Text>());
         CheckSheetData.Set(tag, "checkSheetButtons", buttons);
         CheckSheetData.Set(tag, "nonChecksheetButtons", new[] { "addNewAsset", "printSticker", "modifyAsset", "attachCalibration", "addNewCalibration", "addNewTask" }
             .Select(n => CheckSheetData.Get<Button>(tag, n)).ToList());
     }
 
     /// <summary>The check sheets' scene data and its helpers.</summary>
-    public static class CheckSheetData
+    static class CheckSheetData
     {
         /// <summary>The generic check sheets the inspection tag offers, in the text BuildFullInspectionSet reads:
         /// runs of "header|header|inspection##inspection##...".</summary>
@@ -132,6 +137,8 @@ public static partial class Scenes
             p.haColumnTitles = Prefab<RectTransform>("ColumnTitles", t => Text(t, "EQUIPMENT | DETAILED | CLOSE | VISUAL | RESULT | COMMENT"));
             p.haColumn = Prefab<BuilderHAColumn>("Check", c =>
             {
+                c.equipmentLabel = Child<UIBuildableLabel>(c, "equipment");
+                Set(c.equipmentLabel, "_label", Text(c.equipmentLabel, ""));
                 c.resultToggle = Switch(c, "result", null);
                 c.commentInputField = Child<UIBuildableInputField>(c, "comment");
                 var field = Child<TMP_InputField>(c.commentInputField, "commentField");

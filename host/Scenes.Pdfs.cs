@@ -1,6 +1,6 @@
 // Main scene data for the PDF certificates (J30-J32): the attach-PDF panel with its row prefab and date
 // picker, and the bulk-import subpanel of the file manager panel (picker, drop hook, parser, preview,
-// viewer and the incoming-file row prefab).
+// viewer and the incoming-file row prefab), opened by the toolbar's BulkFileManager item.
 using System.Collections.Generic;
 using Paroxe.PdfRenderer;
 using Bitsplash.DatePicker;

@@ -1,10 +1,12 @@
 // Main scene data for the settings panel (J33-J38): its four subpanels (profile, test gear, equipment
-// codes, workgroups) with their dialogs and row prefabs, the user dialog's signature pad, and the
-// signing-user panel (ChangeUserPanel) the toolbar's User item opens.
+// codes, workgroups) with their dialogs and row prefabs, the user dialog's signature pad, the
+// signing-user panel (ChangeUserPanel), the toolbar's Settings and User items, and the subpanel tabs'
+// button prefab (the window's subview). SceneFields holds the helpers Scenes.Pdfs.cs shares.
 using System;
 using System.Linq;
 using TMPro;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.UI.ProceduralImage;
 
@@ -54,6 +56,8 @@ public static partial class Scenes
             var palette = Child<SelectablePalette>(g, "palette");
             Child<ProceduralImage>(palette, "backing");
             SceneFields.Set(palette, "targetText", SceneFields.Set(g, "mainText", Child<TextMeshProUGUI>(palette, "mainText")));
+            SceneFields.Set(palette, "targetTextNonHighlight", new Color(0.2f, 0.2f, 0.2f, 1f)); // the resting colours (the editor's Reset)
+            SceneFields.Set(palette, "backNonHighlight", Color.white);
             SceneFields.Set(g, "palette", palette);
             g.edit = SceneFields.Button(g, "edit", "EDIT WORKGROUP");
         }));
@@ -86,9 +90,34 @@ public static partial class Scenes
         var change = Get<ChangeUserPanel>();
         change.ModalTitle = "SIGNING USER";
         change.contextOptions = Options(ContextOptions.ContextOption.Back);
-        SceneFields.Set(change, "userSelectable", Prefab<UIUserSelectable>("SelectableUserRow", u => u.modify = SceneFields.Button(u, "modify", "MODIFY")));
-        SceneFields.Set(change, "newUserDialog", UserDialog(change));
+        SceneFields.Set(change, "userSelectable", Prefab<UIUserSelectable>("SelectableUserRow", u =>
+        {
+            u.gameObject.AddComponent<Button>(); // the row is clicked to pick the user
+            SceneFields.Set(u, "title", Child<TextMeshProUGUI>(u, "title"));
+            u.modify = SceneFields.Button(u, "modify", "MODIFY");
+            SceneFields.Set(u, "selectedTextColor", Color.white);
+            SceneFields.Set(u, "nonSelectedTextColor", new Color(0.2f, 0.2f, 0.2f, 1f));
+            SceneFields.Set(u, "selectedBackingColor", new Color(0.03f, 0.13f, 0.17f, 1f));
+            SceneFields.Set(u, "nonSelectedBackingColor", Color.white);
+        }));
+        var changeDialog = SceneFields.Set(change, "newUserDialog", UserDialog(change));
+        changeDialog.gameObject.SetActive(false); // opened by NEW USER or a row's MODIFY
         SceneFields.Set(change, "createNewUserButton", SceneFields.Button(change, "createNewUserButton", "NEW USER"));
+
+        // The subpanel tabs (the window's subview), which these panels' subpanels need: a tab is a
+        // clickable label (a Button too, so the host clicks it by its title).
+        var window = Get<ContextFramingWindow>();
+        if (window.subview == null)
+        {
+            window.subview = Child<SystemStateSubview>(window, "subview");
+            window.subview.gameObject.AddComponent<CanvasGroup>();
+            SceneFields.Set(window.subview, "selectableViewButton", SceneManager.CreatePrefab("SubviewTab", tab =>
+            {
+                tab.AddComponent<Button>();
+                new GameObject("title").AddComponent<TextMeshProUGUI>().transform.SetParent(tab.transform, false);
+                new GameObject("backing").AddComponent<ProceduralImage>().transform.SetParent(tab.transform, false);
+            }));
+        }
 
         // The toolbar's Settings and User items open these panels from the search panel.
         SceneFields.Toolbar(ContextOptions.ContextOption.SettingsPanel, panel);

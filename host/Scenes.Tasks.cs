@@ -29,7 +29,10 @@ public static partial class Scenes
         var target = Get<ContextTarget>();
         target.panelByButtons ??= new();
 
-        // J39: the task form saves or discards through the toolbar.
+        // J39, J43: the inspection tag's task and sticker buttons; the task form saves or discards through the toolbar.
+        var tag = Get<SearchPanel>().assetInspectionTag;
+        TaskScene.Set(tag, "addNewTask", TaskScene.Button(tag, "addNewTask", "ADD TASK"));
+        TaskScene.Set(tag, "printSticker", TaskScene.Button(tag, "printSticker", "PRINT STICKER"));
         var task = Get<TaskCreationPanel>();
         task.ModalTitle = "TASK";
         task.contextOptions = Options(SaveChanges, DiscardChanges);
@@ -102,9 +105,10 @@ public static partial class Scenes
         var printer = Child<BuildProjectDefinePrinter>(edit, "STICKER");
         TaskScene.Set(edit, "defineCSV", csv);
         TaskScene.Set(edit, "definePrinter", printer);
+        // The tabs mark which part is being set; both parts stay live (saving and loading read both).
         var tabs = Child<SubViewInsetTarget>(edit, "tabs");
         tabs.targetGroupsByKey = new();
-        foreach (var (key, page) in new (string, Component)[] { ("CSV", csv), ("Printer", printer) })
+        foreach (var (key, page) in new (string, Component)[] { ("CSV", TaskScene.Text(csv, "csvHint", "DRAG THE FIELDS THE CSV HOLDS INTO THE IN-USE ROW")), ("Printer", TaskScene.Text(printer, "stickerHint", "PICK THE STICKER'S SIZE, PARTS AND DATE")) })
         {
             var tab = Child<SubViewInsetButton>(tabs, key + " tab");
             tab.ID = key;
@@ -125,9 +129,11 @@ public static partial class Scenes
         };
         foreach (var (field, title) in csvFields)
             controller.csvCells[UICSVCelloutput.ExportTypes.instrumentObject].Add(new FileCreationCSVDataValue(field, typeof(InstrumentObject)) { humanReadable = title });
+        TaskScene.Text(controller, "notInUseTitle", "NOT IN USE:");
         var home = Child<RectTransform>(controller, "notInUse");
         TaskScene.Set(controller, "home", home);
         TaskScene.Set(controller, "gridGroup", home.gameObject.AddComponent<GridLayoutGroup>());
+        TaskScene.Text(controller, "inUseTitle", "IN USE (THE CSV'S COLUMNS, IN ORDER):");
         var zone = Child<UIOutputDropZone>(controller, "inUse");
         zone.gameObject.AddComponent<RectTransform>().sizeDelta = new Vector2(40 * csvFields.Length, 200);
         var placeholder = Child<RectTransform>(zone, "placeholder");
@@ -143,6 +149,8 @@ public static partial class Scenes
             TaskScene.Set(c, "canvasGroup", c.gameObject.AddComponent<CanvasGroup>());
             var rotor = c.rotorPoint = Child<RectTransform>(c, "rotorPoint");
             TaskScene.Set(c, "written", Child<TextMeshProUGUI>(rotor, "written"));
+            foreach (var field in new[] { "dragControl", "home", "dragPoint", "gridGroup", "currentDropZone", "removeButton" }) // given when the cell is made or dropped; no remove button
+                TaskScene.Set(c, field, TaskScene.None(typeof(UIDraggableCSVItem).GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).FieldType));
         }));
         TaskScene.Set(action, "csv", controller);
 
@@ -167,6 +175,7 @@ public static partial class Scenes
         var panel = Get<PrintStickerPanel>();
         panel.ModalTitle = "PRINT STICKER";
         panel.contextOptions = Options(CloseWindow);
+        panel.popupDetail = new PopupMessage { infomation = new() { new PopupMessageDataCopy { copy = "Pick the label size and what the sticker shows, then PRINT. PRINTER HELP goes through the printer's checks." } } };
         TaskScene.Set(panel, "printWrite", write);
         TaskScene.Set(panel, "printButton", TaskScene.Button(panel, "printButton", "PRINT"));
         TaskScene.Set(panel, "editTemplate", TaskScene.Button(panel, "editTemplate", "OPEN TEMPLATE"));
@@ -184,6 +193,7 @@ public static partial class Scenes
             ["IANZ LOGO"] = Child<Image>(logos, "ianzLogo").gameObject,
             ["TAG IDENTIFIER & DATE"] = Child<RectTransform>(preview, "tagAndDate").gameObject,
         };
+        foreach (var part in new[] { "QR CODE", "E&I LOGO", "IANZ LOGO" }) TaskScene.Text(preview.observablePropertiesByFamilyMembers[part].transform, "caption", "(" + part + ")");
         preview.calibrationDate = Child<TextMeshProUGUI>(preview.observablePropertiesByFamilyMembers["TAG IDENTIFIER & DATE"].transform, "calibrationDate");
         TaskScene.Set(preview, "dateField", Child<TMP_InputField>(panel, "dateField"));
         TaskScene.Set(panel, "printStickerOutput", preview);
@@ -243,6 +253,15 @@ public static partial class Scenes
                     return;
                 }
             throw new MissingFieldException(target.GetType().Name, name);
+        }
+
+        /// <summary>A reference the prefab leaves empty ("None"): a destroyed object, which reads as null, so the
+        /// scene loader leaves the field to the code that sets it.</summary>
+        public static Component None(Type type)
+        {
+            var c = new GameObject("none").AddComponent(type);
+            UnityEngine.Object.DestroyImmediate(c.gameObject);
+            return c;
         }
 
         public static TMP_Text Text(Component parent, string name, string text)

@@ -84,7 +84,7 @@ public class BuildProjectEdit : BuildProjectMenu
                 {
                     r.Remove(existingProject);
                 });
-                BuildProjectSubpanel.editProject = null;
+                existingProject = null;
                 projectHome.ShowMenu(null);
             }
         }, () => { });

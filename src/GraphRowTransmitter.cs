@@ -84,9 +84,10 @@ public class GraphRowTransmitter : GraphRow
         }
 
         // Placeholder unit: "Unit" with no view, the input unit in sight gauge mode, and the
-        // output unit otherwise.
-        foundMa.value.placeholder.GetComponentInChildren<TMP_Text>().text = 
-            leftMA.value.placeholder.GetComponentInChildren<TMP_Text>().text = 
+        // output unit otherwise. Hidden rows get this update too, so their placeholders are found
+        // while inactive.
+        foundMa.value.placeholder.GetComponentInChildren<TMP_Text>(true).text = 
+            leftMA.value.placeholder.GetComponentInChildren<TMP_Text>(true).text = 
                 view == null ? "Unit" : Constants.uiStateByKey[Constants.UIUpdateOptions.SightGauge] ?
                 view.inputValue.UnitValue : view.outputValue.UnitValue;
 

@@ -3,7 +3,6 @@
 // form's read-back per form type).
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,17 +11,6 @@ using static ContextOptions.ContextOption;
 
 public class AssetTests : SceneTest
 {
-    // The program's static events as a fresh start has them (an earlier test's destroyed scene stays
-    // subscribed otherwise). Belongs in SceneTest; here until the harness does it.
-    static readonly Dictionary<FieldInfo, object> startEvents = typeof(InspecRealm).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
-        .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-        .Where(f => typeof(System.Delegate).IsAssignableFrom(f.FieldType) && !f.IsLiteral && !f.IsInitOnly).ToDictionary(f => f, f => f.GetValue(null));
-
-    public AssetTests()
-    {
-        foreach (var e in startEvents) e.Key.SetValue(null, e.Value);
-    }
-
     static CreateAssetPanel Form => ContextTarget.GetPanel<CreateAssetPanel>();
     static UIAssetInspectionTag Tag => ContextTarget.GetPanel<SearchPanel>().assetInspectionTag;
     static List<InstrumentObject> Stored => InspecRealm.instance.CurrentRealm.All<InstrumentObject>().ToList();

@@ -29,14 +29,15 @@ public class BackendTests : SceneTest
     [Fact]
     public void LocalChangeIsPushedThenPulledByASecondRunAndOnABroadcast()
     {
-        var (a, _) = Area.StartWithTwoInstruments();
+        StartToSearch();
+        var (a, _) = Area.TwoInstruments();
         var logged = Area.Log();
         var realm = InspecRealm.instance.CurrentRealm;
         WaitForFirstSync();
         realm.Write(() => a.manufacturer = "Yokogawa");
-        Assert.True(RealTimeUntil(() => Stored<InstrumentEntity>().Any(e => e.manufacturer == "Yokogawa")));
+        Assert.True(RealTime(() => Stored<InstrumentEntity>().Any(e => e.manufacturer == "Yokogawa")));
         Assert.True(a.isSynced);
-        Assert.True(RealTimeUntil(() => logged.Contains("Ignoring local sync call"))); // the broadcast went out; this client skips its own
+        Assert.True(RealTime(() => logged.Contains("Ignoring local sync call"))); // the broadcast went out; this client skips its own
 
         SecondRun("second");
         realm = InspecRealm.instance.CurrentRealm;
@@ -44,19 +45,19 @@ public class BackendTests : SceneTest
 
         // Another device pushes a change and broadcasts it: the running program pulls it.
         WaitForFirstSync();
-        Console.Error.WriteLine("STORED " + string.Join(";", Stored<InstrumentEntity>().Select(e => e.id + " " + e.tagIdentifier)) + " a=" + a.ID);
         var entity = Stored<InstrumentEntity>().Single(e => e.id == a.ID.ToString());
         entity.manufacturer = "Siemens";
         entity.lastModified = DateTime.UtcNow;
         FacetClient.CallFacet(this, (FacetSync f) => f.SyncInstrumentObjects(entity));
         FacetClient.CallFacet(this, (FacetSync f) => f.BroadcastUpdate("another device", DateTime.UtcNow));
-        Assert.True(RealTimeUntil(() => realm.Find<InstrumentObject>(a.ID).manufacturer == "Siemens"));
+        Assert.True(RealTime(() => realm.Find<InstrumentObject>(a.ID).manufacturer == "Siemens"));
     }
 
     [Fact]
     public void MigrationSendsEveryLocalRecordAndEachComesBackTheSame()
     {
-        var (a, b) = Area.StartWithTwoInstruments();
+        StartToSearch();
+        var (a, b) = Area.TwoInstruments();
         var realm = InspecRealm.instance.CurrentRealm;
         InstrumentUtil.LoadTestGearListObject();
         InstrumentUtil.LoadEquipmentObject();
@@ -84,7 +85,8 @@ public class BackendTests : SceneTest
     [Fact]
     public void PdfJobReturnsAtOnceInTheBackEndEnvironment()
     {
-        var (a, _) = Area.StartWithTwoInstruments();
+        StartToSearch();
+        var (a, _) = Area.TwoInstruments();
         var logged = Area.Log();
         var calibration = new PDFCalibrationDataObject();
         JobController.instance.CreateJob(calibration, a, new byte[] { 1, 2 });
@@ -102,21 +104,21 @@ public class BackendTests : SceneTest
         Environment.SetEnvironmentVariable("INSPEC_TCP_PORT", ((IPEndPoint)server.LocalEndpoint).Port.ToString());
         try
         {
-            Area.StartToSearch();
+            StartToSearch();
             Area.Click("Connection");
             string Shown(string name) => HostScreen.Find<TMP_Text>(name)?.text;
 
             // A mistake first: an address nothing listens on.
             Area.Type("connectionTargetIP", "127.0.0.2");
             Area.Click("connectButton");
-            Assert.True(RealTimeUntil(() => Shown("connectStatus") == "CONNECTION FAILED"));
+            Assert.True(RealTime(() => Shown("connectStatus") == "CONNECTION FAILED"));
             Assert.StartsWith("Error (", Shown("recievedMessageData"));
 
             Area.Type("connectionTargetIP", "127.0.0.1");
             EngineLoop.RunFrames(30);
             Area.Click("connectButton");
             var accepted = server.AcceptTcpClientAsync();
-            Assert.True(RealTimeUntil(() => Shown("connectStatus") == "CONNECTED"));
+            Assert.True(RealTime(() => Shown("connectStatus") == "CONNECTED"));
             Assert.Equal("127.0.0.1", Shown("ipAddress"));
             using var peer = accepted.Result;
             Area.Type("message", "PING");
@@ -124,12 +126,12 @@ public class BackendTests : SceneTest
             var buffer = new byte[16];
             Assert.Equal("PING", Encoding.UTF8.GetString(buffer, 0, peer.GetStream().Read(buffer, 0, buffer.Length)));
             peer.GetStream().Write(Encoding.UTF8.GetBytes("PONG"));
-            Assert.True(RealTimeUntil(() => Shown("recievedMessageData") == "PONG"));
+            Assert.True(RealTime(() => Shown("recievedMessageData") == "PONG"));
 
             EngineLoop.RunFrames(30);
             Assert.Equal("DISCONNECT", HostScreen.Find<UnityEngine.UI.Button>("connectButton").GetComponentInChildren<TMP_Text>().text);
             Area.Click("connectButton");
-            Assert.True(RealTimeUntil(() => Shown("connectStatus") == "DISCONNECTED"));
+            Assert.True(RealTime(() => Shown("connectStatus") == "DISCONNECTED"));
         }
         finally
         {
@@ -141,14 +143,21 @@ public class BackendTests : SceneTest
     [Fact]
     public void AdminToolsImportRepairAndBuildCheckSheetTemplates()
     {
-        var (a, _) = Area.StartWithTwoInstruments();
+        StartToSearch();
+        var (a, _) = Area.TwoInstruments();
         var realm = InspecRealm.instance.CurrentRealm;
         var tools = InspecRealm.instance.transactions;
         string nl = Environment.NewLine;
         tools.ImportZALVIZO(new TextAsset("Tagname,Description,Manufacturer,Serial Number" + nl + "PT-301,Steam pressure,Rosemount,S1" + nl + "TT-302,Steam temperature,Endress,S2" + nl + "short line"));
         var imported = realm.All<InstrumentObject>().Where(i => i.clientIdentifier == "ZALVIZO").ToList().OrderBy(i => i.tagIdentifier).ToList();
-        Assert.Equal(new[] { "PT-301 Steam pressure Rosemount S1 Tokoroa Drier", "TT-302 Steam temperature Endress S2 Tokoroa Drier" },
-            imported.Select(i => $"{i.tagIdentifier} {i.tagDescription} {i.manufacturer} {i.serialNumber} {i.siteIdentifier} {i.plantIdentifier}"));
+        Assert.Equal(new[] { "PT-301 PT Steam pressure Rosemount S1 Tokoroa Drier", "TT-302 TT Steam temperature Endress S2 Tokoroa Drier" },
+            imported.Select(i => $"{i.tagIdentifier} {i.equipmentCode} {i.tagDescription} {i.manufacturer} {i.serialNumber} {i.siteIdentifier} {i.plantIdentifier}"));
+
+        // The TELDADOR register: a row without an asset number is skipped; the range is read into its parts.
+        string Row(params string[] cells) => string.Join(",", cells.Concat(Enumerable.Repeat("", 44 - cells.Length)));
+        tools.TELDADORImport(new TextAsset(Row("Asset Number", "TELDADOR Tagname", "Range", "Maintenance Cycle (Months)") + nl + Row("A-7", "LT-500", "0-10 bar", "6") + nl + Row("", "LT-501", "", "")));
+        var level = realm.All<InstrumentObject>().Single(i => i.clientIdentifier == "TELDADOR");
+        Assert.Equal("LT-500 A-7 0 10 bar 6", $"{level.tagIdentifier} {level.assetNumber} {level.rangeX} {level.rangeY} {level.rangeValue} {level.calibrationDueEveryXMonthes}");
 
         // A reimport upserts by _id: the existing instrument is replaced, a new one added.
         tools.InstrumentObjectReimport(new TextAsset(new JArray(
@@ -156,7 +165,7 @@ public class BackendTests : SceneTest
                 ["performedPDFCalibrations"] = new JArray(new JObject { ["UploadedToS3"] = true }) },
             new JObject { ["_id"] = new JObject { ["$oid"] = MongoDB.Bson.ObjectId.GenerateNewId().ToString() }, ["clientIdentifier"] = "Acme", ["tagIdentifier"] = "FT-400" }).ToString()));
         Assert.Equal(("ABB", 1), (realm.Find<InstrumentObject>(a.ID).manufacturer, realm.Find<InstrumentObject>(a.ID).performedPDFCalibrations.Count));
-        Assert.Equal(5, realm.All<InstrumentObject>().Count());
+        Assert.Equal(6, realm.All<InstrumentObject>().Count());
         tools.ClearAllInstrumentCalibrations();
         Assert.Empty(realm.Find<InstrumentObject>(a.ID).performedPDFCalibrations);
 
@@ -176,7 +185,7 @@ public class BackendTests : SceneTest
     [Fact]
     public void VersionLabelsShowThenEscapeQuits()
     {
-        Area.StartToSearch();
+        StartToSearch();
         string Shown(string name) => HostScreen.Find<TMP_Text>(name).text;
         Assert.Equal(Application.version, Shown("appVersion"));
         EngineLoop.RunFrames(600);
@@ -195,7 +204,7 @@ public class BackendTests : SceneTest
     [Fact]
     public void LedgerSendsRealLocalEditsOnly()
     {
-        Area.StartToSearch();
+        StartToSearch();
         var decide = typeof(InspecRealm).Assembly.GetType("Ledger").GetMethod("Decide");
         string Decide(string id, string who) => decide.Invoke(null, new object[] { id, Enum.Parse(decide.GetParameters()[1].ParameterType, who) }).ToString();
         Assert.Equal("Ignore", Decide("early", "Local"));
@@ -239,7 +248,7 @@ public class BackendTests : SceneTest
 
         var instruments = Enumerable.Range(0, 401).Select(i => new InstrumentEntity { id = MongoDB.Bson.ObjectId.GenerateNewId().ToString(), tagIdentifier = "T" + i, lastModified = old }).ToList();
         FacetClient.CallFacet(this, (FacetSync f) => f.SyncInstrumentObjectsList(instruments));
-        Area.StartToSearch();
+        StartToSearch();
         Assert.Equal(401, InspecRealm.instance.CurrentRealm.All<InstrumentObject>().Count());
     }
 
@@ -250,11 +259,12 @@ public class BackendTests : SceneTest
     static void WaitForFirstSync() =>
         Assert.True(EngineLoop.RunUntil(() => InspecRealm.instance.CurrentRealm.Find<RealmLocalObject>(0).LastSyncTimeInUTC != DateTimeOffset.MinValue, 700));
 
-    /// <summary>Runs frames until the condition holds or 5 s of real time pass (uploads wait a real second).</summary>
-    static bool RealTimeUntil(Func<bool> condition)
+    /// <summary>Runs frames at about the host's rate until the condition holds or 5 s pass: uploads wait a
+    /// real second, and the Ledger's windows are in game time, so the two must keep pace.</summary>
+    static bool RealTime(Func<bool> condition)
     {
         var end = DateTime.UtcNow.AddSeconds(5);
-        while (!condition() && DateTime.UtcNow < end) { EngineLoop.Frame(); Thread.Sleep(5); }
+        while (!condition() && DateTime.UtcNow < end) { EngineLoop.Frame(); Thread.Sleep(16); }
         return condition();
     }
 
@@ -265,7 +275,7 @@ public class BackendTests : SceneTest
         EngineLoop.Reset();
         Realm.ResetStandInStateForTests();
         BroadcastHub.Reset();
-        Area.StartToSearch();
+        StartToSearch();
     }
 
     /// <summary>Every tracked type's records as the back end receives them, sync stamps left out.</summary>

@@ -20,6 +20,7 @@ public class CalibrationTests : SceneTest
     {
         bucket = Path.Combine(dataDir, "bucket");
         Environment.SetEnvironmentVariable("INSPEC_S3_DIR", bucket);
+        Constants.scriptablePersistantDataPath = null; // an earlier test's path asset: Constants.Awake reloads it only when null
     }
 
     void Do(params string[] commands)
@@ -31,7 +32,6 @@ public class CalibrationTests : SceneTest
     /// the default equipment codes; the person browses to one and opens "add calibration".</summary>
     void OpenNew(string tag)
     {
-        SystemStateDerived.currentPosition = SystemState.Position.Open; // a static an earlier test's scene left at its last position
         StartToSearch();
         InspecRealm.instance.transactions.ImportZALVIZO(new TextAsset(string.Join(Environment.NewLine,
             "Tagname,Description", "PT-101,Boiler drum pressure", "CV-201,Feed water valve", "PS-301,Low pressure switch")), "ACME", "North", "Boiler");
@@ -68,10 +68,10 @@ public class CalibrationTests : SceneTest
         Assert.True(Until(() => Instrument("PT-101").performedPDFCalibrations.Count == 1 && Directory.Exists(bucket) && Directory.GetFiles(bucket, "*.pdf", SearchOption.AllDirectories).Length == 1));
     }
 
-    static string Report(out int images)
+    string Report(out int images)
     {
         var day = DateTime.Now.ToString("dd-MM-yyyy");
-        using var doc = PdfDocument.Open(Path.Combine(Constants.clientLocation, "ACME", "North", "Boiler", "PT-101", day, $"PT_101 _ {day}.pdf"));
+        using var doc = PdfDocument.Open(Path.Combine(dataDir, "client", "ACME", "North", "Boiler", "PT-101", day, $"PT_101 _ {day}.pdf"));
         images = doc.GetPages().Sum(p => p.GetImages().Count());
         return string.Join(" ", doc.GetPages().SelectMany(p => p.GetWords()).Select(w => w.Text));
     }
@@ -190,11 +190,12 @@ public class CalibrationTests : SceneTest
 
         var files = Instrument("PT-101").performedTransmitterCalibrations.Single().baseObject.attachedFileObjects;
         Assert.Equal(new[] { ("gauge.png", 0f, null), ("tagplate.jpg", 90f, "tag plate") }, files.Select(f => (Path.GetFileName(f.urlLink), f.rotation, f.comment)));
-        Assert.All(files, f => Assert.True(File.Exists(Path.Combine(Constants.clientLocation, f.urlLink)) && File.Exists(Path.Combine(bucket, "inspec", f.urlLink))));
+        Assert.All(files, f => Assert.True(File.Exists(Path.Combine(dataDir, "client", f.urlLink)) && File.Exists(Path.Combine(bucket, "inspec", f.urlLink))));
 
-        Do("click rawDataButton");
+        Do("click rawDataButton", "click Attach");
         Assert.Equal(2, ContextTarget.GetPanel<AttachPanel>().photoDatas.Count);
         Assert.Contains("{comment} = \"tag plate\"", HostScreen.Render());
+        Do("click Back");
         Sign();
         Report(out int images);
         Assert.Equal(3, images); // two photographs and the signature
@@ -222,7 +223,7 @@ public class CalibrationTests : SceneTest
         EngineLoop.RunFrames(30);
         Do("click pdfButton");
         Assert.True(ContextTarget.GetPanel<ViewPDFPanel>().Showing);
-        var viewer = Scenes.Get<Paroxe.PdfRenderer.PDFViewer>();
+        var viewer = ContextTarget.GetPanel<ViewPDFPanel>().GetComponentInChildren<Paroxe.PdfRenderer.PDFViewer>(true);
         Assert.Equal((pdf.localPath, 1), (viewer.FilePath, viewer.PageCount));
         Do("click Back");
 
@@ -230,5 +231,56 @@ public class CalibrationTests : SceneTest
         EngineLoop.RunFrames(5);
         Assert.Empty(Instrument("PT-101").performedTransmitterCalibrations);
         Assert.Equal("IMPORTED CALIBRATION", Assert.Single(list.GetComponentsInChildren<UIActionMenuCalibration>()).titleObject.text);
+    }
+    [Fact]
+    public void RowErrorAndPassFailFollowSightGaugeMaxErrorAndReverseActing()
+    {
+        OpenNew("PT-101");
+        Do("type calibrationPoints 5", "type inputRangeMax 1000", "toggle sightGauge");
+        var row = Rows<GraphRowTransmitter>()[1];
+        Assert.Equal("250.00", row.idealMa.value.text); // a sight gauge reads in input units: the ideal is 25 % of 0-1000
+        row.foundMa.value.text = "260";
+        Assert.Equal(("-1.00", "Pass"), (row.foundError.value.text, row.foundPass.value.text)); // % of the input span, at the limit
+        row.foundMa.value.text = "265";
+        Assert.Equal(("-1.50", "Fail"), (row.foundError.value.text, row.foundPass.value.text));
+        Do("type maxPermissableError 2");
+        Assert.Equal("Pass", row.foundPass.value.text);
+
+        Do("click DiscardChanges", "click Exit", "click CV-201", "click addNewCalibration", "type calibrationPoints 5", "toggle reverseActing");
+        var rows = Rows<GraphRowControlValve>();
+        Assert.Equal(new[] { "100.00", "75.00", "50.00", "25.00", "0.00" }, rows.Select(r => r.idealPercentage.value.text));
+        rows[1].foundPercentage.value.text = "76.5";
+        Assert.Equal(("1.50", "Fail"), (rows[1].foundError.value.text, rows[1].foundPass.value.text)); // a valve's error is in % of travel
+    }
+
+    [Theory]
+    [InlineData(5, false, new[] { 0f, 25f, 50f, 75f, 100f })]
+    [InlineData(1, false, new[] { 0f })]
+    [InlineData(0, false, new float[0])]
+    [InlineData(4, true, new[] { 0f, 50f, 100f, 50f })]
+    [InlineData(5, true, new[] { 0f, 50f, 100f, 50f, 0f })]
+    [InlineData(6, true, new[] { 0f, 33.33f, 66.67f, 100f, 66.67f, 33.33f })]
+    [InlineData(1, true, new[] { 0f })]
+    public void CalibrationPointsAreEvenOverTheSpanOrUpThenDown(int count, bool upDown, float[] expected)
+    {
+        var points = upDown ? XCalibration.GetUpDownCalibrationPoints(count) : XCalibration.GetStandardCalibrationPoints(count);
+        Assert.Equal(expected, points.Select(p => MathF.Round(p, 2)));
+    }
+
+    [Fact]
+    public void CsvColumnsReadEachModesFieldsThenItsBaseRecord()
+    {
+        var b = new BaseCalibrationDataObject { inputMin = "0", inputMax = "1000", inputUnit = "kPa", notes = "drift, re-zeroed", failOutput = "Fail High" };
+        var t = new TransmitterCalibrationDataObject { baseObject = b, zeroAdjusted = true };
+        t.values.Add(new GraphRowTransmitterDataObject { leftPass = false });
+        var v = new ControlValveCalibrationDataObject { baseObject = b, upAndDown = true };
+        v.values.Add(new GraphRowControlValveDataObject { leftPass = true });
+        var d = new DigitalSwitchCalibrationDataObject { baseObject = b, normalState = "N/C" };
+        d.values.Add(new GraphRowDigitalSwitchDataObject { foundPass = "False" });
+        string Column(ICalibrationDataObject c, string field) => new FileCreationCSVDataValue(field, c.GetType()).GetValue(c, null);
+
+        Assert.Equal(new[] { "True", "0-1000 kPa", "True", "drift- re-zeroed", "-" }, new[] { "zeroAdjusted", "inputSignal", "failCalibration", "notes", "nonesuch" }.Select(f => Column(t, f)));
+        Assert.Equal(new[] { "True", "0-1000 kPa", "False", "-" }, new[] { "upAndDown", "inputSignal", "failCalibration", "nonesuch" }.Select(f => Column(v, f)));
+        Assert.Equal(new[] { "N/C", "-", "True" }, new[] { "normalState", "inputSignal", "failCalibration" }.Select(f => Column(d, f)));
     }
 }

@@ -5,7 +5,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Option = ContextOptions.ContextOption;
 
 public class CheckSheetTests : SceneTest
 {
@@ -16,15 +15,13 @@ public class CheckSheetTests : SceneTest
     /// <summary>Runs typed commands as a person at the host does.</summary>
     void Do(params string[] commands)
     {
-        foreach (var c in commands) { host.Run(c); EngineLoop.RunFrames(5); System.IO.File.AppendAllText("/tmp/cs-screens.txt", "> " + c + "\n" + string.Join("\n", HostScreen.Render().Split('\n').Where(l => !l.Contains("AssetRow")))); }
+        foreach (var c in commands) { host.Run(c); EngineLoop.RunFrames(5); }
     }
 
     /// <summary>J1, a plant's instruments imported (J12), the browser down to the tag (J7, J9), then the
     /// inspection tag's check-sheet button.</summary>
     InstrumentObject Open(string sheetButton, string tag = "PT-101")
     {
-        SystemStateDerived.currentPosition = SystemState.Position.Open; // TEMP until the harness resets it
-        Debug.Logged += (t, m) => { if (t == LogType.Exception || t == LogType.Error) System.IO.File.AppendAllText("/tmp/cs-log.txt", m + "\n"); };
         StartToSearch();
         InspecRealm.instance.transactions.ImportZALVIZO(new TextAsset("Tagname,Description\nPT-101,Pressure Transmitter\nTT-102,Temperature"), "ACME", "North", "Boiler");
         Do("click Home", "click ACME", "click North", "click PlantSelector(Clone)", "click " + tag, "click expandChecksheetView", "click " + sheetButton);
@@ -41,6 +38,8 @@ public class CheckSheetTests : SceneTest
         EngineLoop.RunFrames(3);
     }
 
+    ChecksheetConductee Signees => panel.buildPoint.GetComponentInChildren<ChecksheetConductee>();
+
     static void Click(Component root, string name) =>
         root.GetComponentsInChildren<Button>().Last(b => b.name == name).OnPointerClick(null);
 
@@ -53,22 +52,17 @@ public class CheckSheetTests : SceneTest
         var instrument = Open("addHACheckSheet");
         Assert.Equal("PT-101", Field("Tag").text);
         Field("Location").text = "Pump house";
-        Click(panel, "ex_iD");
-        EngineLoop.RunFrames(1);
+        Do("click ex_iD");
         var columns = panel.buildPoint.GetComponentsInChildren<BuilderHAColumn>();
         Assert.Equal(9, columns.Length);
         Click(columns[0], "resultButton");
         Click(columns[1], "resultButton");
         Click(columns[1], "resultButton");
-        panel.SendAction(Option.SaveChanges);
-        EngineLoop.RunFrames(2);
+        Do("click SaveChanges");
 
         var sheet = Assert.Single(instrument.performedCheckSheetHA);
-        Assert.Equal("ex_ID", sheet.checkSheetSwitchValue);
-        Assert.Equal("Pump house", sheet.baseData.location);
+        Assert.Equal(("ex_ID", "Pump house", 9), (sheet.checkSheetSwitchValue, sheet.baseData.location, sheet.columnValues.Count));
         Assert.Equal(new[] { "Pass", "Fail", "N/A" }, sheet.columnValues.Take(3).Select(c => c.resultToggle));
-        Assert.True(sheet.columnValues[0].Close.Item1);
-        Assert.False(sheet.columnValues[0].Detailed.Item1);
 
         Reopen(sheet);
         Assert.Equal("Pump house", Field("Location").text);
@@ -87,12 +81,10 @@ public class CheckSheetTests : SceneTest
         Click(columns[33], "resultButton");
         Click(columns[33], "resultButton");
         columns[33].commentInputField.SetValue("Housing wet");
-        panel.SendAction(Option.SaveChanges);
-        EngineLoop.RunFrames(2);
+        Do("click SaveChanges");
 
         var sheet = Assert.Single(instrument.performedCheckSheetLoop);
-        Assert.Equal("C-17", sheet.baseData.cableNumber);
-        Assert.Equal(34, sheet.columnValues.Count);
+        Assert.Equal(("C-17", 34), (sheet.baseData.cableNumber, sheet.columnValues.Count));
         Assert.Equal(("Pass", "Fail", "Housing wet"), (sheet.columnValues[0].resultToggle, sheet.columnValues[33].resultToggle, sheet.columnValues[33].commentInputField));
 
         Reopen(sheet);
@@ -113,7 +105,7 @@ public class CheckSheetTests : SceneTest
             Assert.Equal(panel.genericScriptablesByName[kind].rowSets.OfType<CheckSheetInspectionGroup>().Sum(g => g.inspectionGroupElements.Count), rows.Length);
             Click(rows[0], "resultButton");
             rows[1].GetComponentInChildren<TMP_InputField>().text = kind + " checked";
-            panel.ckConductee.witness.text = "Wendy " + kind;
+            Signees.witness.text = "Wendy " + kind;
             Do("click SaveChanges");
         }
 
@@ -123,8 +115,8 @@ public class CheckSheetTests : SceneTest
 
         Reopen(valve);
         var shown = panel.buildPoint.GetComponentsInChildren<ChecksheetColumnContent>();
-        Assert.Equal(("Pass", "Control Valve checked", "Wendy Control Valve"), (shown[0].GetComponentInChildren<UIBuildableSwitchButton>().GetValue(), shown[1].GetComponentInChildren<TMP_InputField>().text, panel.ckConductee.witness.text));
-        Assert.Contains("Control Valve CHECKSHEET", HostScreen.Render());
+        Assert.Equal(("Pass", "Control Valve checked", "Wendy Control Valve"), (shown[0].GetComponentInChildren<UIBuildableSwitchButton>().GetValue(), shown[1].GetComponentInChildren<TMP_InputField>().text, Signees.witness.text));
+        Assert.Contains("CONTROL VALVE CHECKSHEET", HostScreen.Render());
     }
 
     [Fact]
@@ -137,7 +129,7 @@ public class CheckSheetTests : SceneTest
         var rows = panel.buildPoint.GetComponentsInChildren<ChecksheetColumnContent>();
         Click(rows[0], "resultButton");
         rows[0].GetComponentInChildren<TMP_InputField>().text = "Lid replaced";
-        var signees = panel.ckConductee;
+        var signees = Signees;
         signees.witness.text = "Wendy Witness";
         signees.witnessCompany.text = "Witness Co";
         signees.thirdParty.text = "Ivan Inspector";
@@ -148,14 +140,13 @@ public class CheckSheetTests : SceneTest
         Do("click Finalize");
         Sign();
 
-        Assert.True(Until(() => instrument.performedPDFCalibrations.Count == 1 && System.IO.Directory.Exists(bucket)
-            && System.IO.Directory.GetFiles(bucket, "*.pdf", System.IO.SearchOption.AllDirectories).Length == 1));
+        Assert.True(Until(() => instrument.performedPDFCalibrations.FirstOrDefault()?.UploadedToS3 == true), "no uploaded PDF recorded");
+        var pdf = Assert.Single(instrument.performedPDFCalibrations);
+        var uploaded = System.IO.Path.Combine(bucket, "inspec", Util.s3FriendlyString(pdf.localAndS3Path));
         var sheet = Assert.Single(instrument.performedGenericChecksheets);
-        var pdf = instrument.performedPDFCalibrations[0];
-        Assert.Equal(sheet.linkingID, pdf.linkingID);
-        Assert.True(pdf.UploadedToS3);
+        Assert.Equal((sheet.linkingID, PDFCalibrationDataObject.PDFType.Checksheet), (pdf.linkingID, pdf.PDFValueType));
         Assert.NotEmpty(sheet.signeeWitness.signatureData);
-        using var doc = UglyToad.PdfPig.PdfDocument.Open(pdf.localPath);
+        using var doc = UglyToad.PdfPig.PdfDocument.Open(uploaded);
         var text = string.Join(" ", doc.GetPages().SelectMany(p => p.GetWords()).Select(w => w.Text));
         foreach (var expected in new[] { "JUNCTION BOX", "Tank farm", "Lid replaced", "Wendy Witness", "Witness Co", "Ivan Inspector", "Inspect Ltd" })
             Assert.Contains(expected, text);
@@ -172,4 +163,55 @@ public class CheckSheetTests : SceneTest
         pad.OnPointerUp(e);
         Do("click Finalize");
     }
+
+    [Theory]
+    [InlineData("ex_I", "ex_I", true, true, true)]
+    [InlineData("ex_iD", "ex_ID", false, true, false)]
+    [InlineData("ex_nL", "ex_NL", false, false, true)]
+    public void TheProtectionTypeRebuildsTheChecklistWithItsInspectionGrades(string button, string value, bool detailed, bool close, bool visual)
+    {
+        var instrument = Open("addHACheckSheet");
+        Click(panel.buildPoint.GetComponentInChildren<BuilderHAColumn>(), "resultButton");
+        Do("click " + button);
+        var rows = panel.buildPoint.GetComponentsInChildren<BuilderHAColumn>();
+        Assert.Equal(9, rows.Length);
+        Assert.Equal((detailed, close, visual, "N/A"), (rows[0].detailedCross.GetValue().Item1, rows[0].closeCross.GetValue().Item1, rows[0].visualCross.GetValue().Item1, rows[0].resultToggle.GetValue()));
+        Do("click SaveChanges");
+
+        var sheet = Assert.Single(instrument.performedCheckSheetHA);
+        Assert.Equal((value, 9), (sheet.checkSheetSwitchValue, sheet.columnValues.Count));
+        Assert.Equal((detailed, close, visual), (sheet.columnValues[0].detailedCross, sheet.columnValues[0].closeCross, sheet.columnValues[0].visualCross));
+    }
+
+    [Theory]
+    [InlineData("addHACheckSheet")]
+    [InlineData("addLoopCheckSheet")]
+    [InlineData("addJunctionBoxCheckSheet")]
+    public void SavingAReopenedSheetOverwritesItInPlace(string button)
+    {
+        var instrument = Open(button);
+        Field("Location").text = "Bay 1";
+        Do("click SaveChanges");
+        var first = Assert.Single(instrument.performedCheckSheets);
+        var (id, rows) = (first.ID, Results(first).Length);
+
+        Reopen(first);
+        Assert.Equal("Bay 1", Field("Location").text);
+        Field("Location").text = "Bay 2";
+        panel.buildPoint.GetComponentInChildren<UIBuildableSwitchButton>().OnButtonClick();
+        Do("click SaveChanges");
+
+        var saved = Assert.Single(instrument.performedCheckSheets);
+        Assert.Equal((id, "Bay 2", rows, "Pass"), (saved.ID, saved.baseData.location, Results(saved).Length, Results(saved)[0]));
+        var realm = InspecRealm.instance.CurrentRealm;
+        Assert.Equal(1, saved switch { CheckSheetHazardousArea => realm.All<CheckSheetHazardousArea>().Count(), CheckSheetLoop => realm.All<CheckSheetLoop>().Count(), _ => realm.All<CheckSheetWindowPair>().Count() });
+    }
+
+    static string[] Results(ICheckSheetCommonObject sheet) => sheet switch
+    {
+        CheckSheetHazardousArea h => h.columnValues.Select(c => c.resultToggle).ToArray(),
+        CheckSheetLoop l => l.columnValues.Select(c => c.resultToggle).ToArray(),
+        CheckSheetWindowPair w => w.columnValues.Select(c => c.row3).ToArray(),
+        _ => null,
+    };
 }

@@ -1,7 +1,6 @@
 // PDF certificates (J30-J32): attach to the selected instrument, bulk import with the parser, export a
 // stored one; and the rules they rest on (dates in names and text, the tag match, the record's key).
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Bitsplash.DatePicker;
@@ -17,10 +16,11 @@ public class PdfTests : SceneTest
 {
     static Realms.Realm Realm => InspecRealm.instance.CurrentRealm;
     static string Bucket => SquareBeam.AWS.S3.S3API.RootFolder;
+    public PdfTests() => Environment.SetEnvironmentVariable("INSPEC_S3_DIR", Path.Combine(dataDir, "s3")); // this test's own bucket
+    public override void Dispose() { Environment.SetEnvironmentVariable("INSPEC_S3_DIR", null); base.Dispose(); }
 
-    static T Field<T>(object o, string name) =>
-        (T)o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(o);
-    static void Click(Component c) { ((UnityEngine.EventSystems.IPointerClickHandler)c).OnPointerClick(null); EngineLoop.RunFrames(3); }
+    static T Field<T>(object o, string name) => SettingsTests.Field<T>(o, name);
+    static void Click(Component c) => SettingsTests.Click(c);
 
     /// <summary>A one-page PDF with the lines given, made with PDFsharp.</summary>
     string Pdf(string name, params string[] lines)
@@ -60,18 +60,19 @@ public class PdfTests : SceneTest
         Click(Field<Button>(ContextTarget.GetPanel<SearchPanel>().assetInspectionTag, "attachCalibration"));
         var panel = ContextTarget.GetPanel<AttachPDFPanel>();
         Assert.True(panel.Showing);
-        StandaloneFileBrowser.Enqueue(a, b);
+        StandaloneFileBrowser.Enqueue(a, b, Pdf("wrong file.pdf"));
         Click(Field<Button>(panel, "attachPDFS"));
+        Click(panel.createdAttachments[2].removeEntry);                      // picked by mistake
         Assert.Equal(new[] { new DateTime(2024, 3, 12), new DateTime(2024, 5, 6) }, panel.createdAttachments.Select(r => r.date));
         Click(panel.createdAttachments[1].button);
         Field<DatePickerSettings>(panel, "datepicker").Content.Click(new DateTime(2024, 5, 7));
         Assert.Equal(new DateTime(2024, 5, 7), panel.createdAttachments[1].date);
-
         Click(Field<Button>(panel, "uploadPDFS"));
         Assert.True(Until(() => !panel.Showing));
         var records = Realm.Find<InstrumentObject>(pt.ID).performedPDFCalibrations.OrderBy(r => r.Date).ToList();
         Assert.Equal(new[] { "Acme/Hamilton/Boiler House/PT-101/12-03-2024/PT101_12_03_2024.pdf", "Acme/Hamilton/Boiler House/PT-101/07-05-2024/PT101_cal_2024_05_06.pdf" },
             records.Select(r => r.localAndS3Path));
+        Assert.Equal(2, ContextTarget.GetPanel<SearchPanel>().assetInspectionTag.previousCalibrations.GetComponentsInChildren<UIActionMenuCalibration>().Length);
         foreach (var (record, source) in records.Zip(new[] { a, b }))
             Assert.Equal(File.ReadAllBytes(source), File.ReadAllBytes(Directory.GetFiles(Bucket, Path.GetFileName(record.localAndS3Path), SearchOption.AllDirectories).Single()));
     }
@@ -87,7 +88,7 @@ public class PdfTests : SceneTest
             Pdf("LT200 20-01-2025.pdf", "Level transmitter", "Calibrated January 20, 2025"),
             Pdf("unknown_1-2-2025.pdf", "No such tag"),
         };
-        Click(((ContextButton)Constants.instance.contextOptions.ContextsOptionsByBase[ContextOptions.ContextOption.BulkFileManager]).button);
+        Click(SettingsTests.Toolbar(ContextOptions.ContextOption.BulkFileManager).button);
         var dialog = UnityEngine.Object.FindObjectOfType<StoreFilesAddFileDialog>();
         Assert.True(B83.Win32.UnityDragAndDropHook.Drop(files));
         EngineLoop.RunFrames(3);
@@ -97,11 +98,8 @@ public class PdfTests : SceneTest
         Assert.Equal("Acme\\Boiler House\\PT-101\\", Field<TMP_InputField>(preview, "clientDetail").text);
         Assert.Equal(files[0], UnityEngine.Object.FindObjectOfType<Paroxe.PdfRenderer.PDFViewer>().FilePath);
         Click(Field<Button>(preview, "next"));
-        Console.WriteLine("DBG idx " + dialog.currentlySelectedIndex + " " + Field<Button>(preview, "next").IsActive() + " " + string.Join(",", StoreFilesAddFileDialog.NextIndex.GetInvocationList().Select(d => d.Method.Name)) + " " + preview.gameObject.activeInHierarchy);
         Click(Field<Button>(preview, "next"));
-        Console.WriteLine("DBG idx " + dialog.currentlySelectedIndex);
         Assert.Equal("NON-VIABLE PDF", Field<TMP_Text>(preview, "title").text);
-
         Click(Field<Button>(dialog, "uploadFilesButton"));
         Assert.True(Until(() => Field<TMP_Text>(dialog, "countText").text == "UPLOAD PROCESS COMPLETED"));
         Assert.Equal(new DateTime(2024, 10, 12), Realm.Find<InstrumentObject>(pt.ID).performedPDFCalibrations.Single().Date.Date);
@@ -120,13 +118,11 @@ public class PdfTests : SceneTest
         Realm.Write(() => pt.performedPDFCalibrations.Add(record));
         var outDir = Directory.CreateDirectory(Path.Combine(dataDir, "out")).FullName;
         var creator = Constants.instance.pdfCreator;
-
         Assert.False(record.fileExistsLocally);
         Assert.Equal("", creator.ExportPDF(record, outDir));                  // not local: downloaded, then copied
         Assert.True(Until(() => File.Exists(Path.Combine(outDir, "PT_101 _ 12-03-2024.pdf"))));
         Assert.Equal("", creator.ExportPDF(record, outDir));                  // local now: copied under a free name
         Assert.True(File.Exists(Path.Combine(outDir, "PT_101 _ 12-03-2024 (1).pdf")));
-
         var missing = new PDFCalibrationDataObject(pt, new DateTime(2024, 4, 1), "gone.pdf");
         Realm.Write(() => pt.performedPDFCalibrations.Add(missing));
         creator.ExportPDF(missing, outDir);                                    // not in the bucket either
@@ -135,9 +131,9 @@ public class PdfTests : SceneTest
     }
 
     [Theory]
-    [InlineData("/data/2023_01_01/PT101_12-03-2024.pdf", true, 2024, 3, 12)]   // the folder's digits are not read
+    [InlineData("/data/12-12-2020/PT101_12-03-2024.pdf", true, 2024, 3, 12)]   // only the name is read
+    [InlineData("/data/12-12-2020/FT9 2024_05_06.pdf", true, 2024, 5, 6)]
     [InlineData("C:/in/LT 5-6-24.pdf", true, 2024, 6, 5)]                      // d-M-yy
-    [InlineData("FT9 2024_05_06.pdf", true, 2024, 5, 6)]                       // yyyy_MM_dd
     [InlineData("FT9 06_05_2024.pdf", true, 2024, 5, 6)]                       // dd_MM_yyyy
     [InlineData("Calibrated on 3 Feb 2025 by us", false, 2025, 2, 3)]
     [InlineData("Due: March 9, 2026", false, 2026, 3, 9)]
@@ -160,7 +156,6 @@ public class PdfTests : SceneTest
         Assert.True(search.Query("pt101"));
         Assert.Equal(2, search.FetchObject("P.T_101").Count);
         Assert.False(search.Query("PT-1010"));
-
         var record = new PDFCalibrationDataObject(a, new DateTime(2024, 3, 12), "/in/My Cert (v2).pdf");
         Assert.Equal("Acme Co/Hamilton/Plant (A)/PT-101/12-03-2024/My_Cert__v2_.pdf", record.localAndS3Path);
         Assert.Equal(Path.Combine(Constants.clientLocation, "AcmeCo", "Hamilton", "PlantA", "PT-101", "12-03-2024", "My_Cert__v2_.pdf"), record.localPath);

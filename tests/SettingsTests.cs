@@ -2,12 +2,11 @@
 // signing user; and the rules they rest on (workgroup name cleaning, equipment-code look-ups, the
 // last-used test gear list).
 using System;
+using System.Collections.Generic;
 using System.Linq;
-using MongoDB.Bson;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -15,29 +14,14 @@ public class SettingsTests : SceneTest
 {
     static T Get<T>() where T : Component => Scenes.Get<T>();
     static Realms.Realm Realm => InspecRealm.instance.CurrentRealm;
+    void Start() => StartToSearch();
 
-    void Start()
-    {
-        WGGroup.GroupClick = g => { };
-        WGUserSetActive.OnUserUpdate = u => { };
-        UIUserSelectable.onUserObjectSelected = u => { };
-        SceneManager.LoadScene("main");
-        EngineLoop.RunUntil(() => Get<SearchPanel>() is SearchPanel s && s.Showing, 600);
-        EngineLoop.RunUntil(() => Toolbar(ContextOptions.ContextOption.SettingsPanel).button.IsActive(), 300);
-        EngineLoop.RunFrames(2);
-        // TODO until navigation sets the subview's button prefab
-        var sv = Get<SystemStateSubview>();
-        var f = typeof(SystemStateSubview).GetField("selectableViewButton", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance);
-        if (((GameObject)f.GetValue(sv)).GetComponentInChildren<TMP_Text>() == null)
-            f.SetValue(sv, SceneManager.CreatePrefab("svb", go => { new GameObject("t").AddComponent<TextMeshProUGUI>().transform.SetParent(go.transform); new GameObject("i").AddComponent<UnityEngine.UI.ProceduralImage.ProceduralImage>().transform.SetParent(go.transform); }));
-    }
-
-    static void Click(Component c) { ((IPointerClickHandler)(c as Button ?? (object)c)).OnPointerClick(null); EngineLoop.RunFrames(2); }
+    /// <summary>Clicks as a person does (a button only when it can be clicked).</summary>
+    internal static void Click(Component c) { ((IPointerClickHandler)c).OnPointerClick(null); EngineLoop.RunFrames(3); }
     static void Type(TMP_InputField f, string text) { f.text = text; f.SimulateEndEdit(false); }
     static string[] Texts(Component c) => c.GetComponentsInChildren<TMP_Text>().Select(t => t.text).Where(t => t != "").ToArray();
 
-    static ContextButton Toolbar(ContextOptions.ContextOption o) => (ContextButton)Get<ContextOptions>().ContextsOptionsByBase[o];
-
+    internal static ContextButton Toolbar(ContextOptions.ContextOption o) => (ContextButton)Get<ContextOptions>().ContextsOptionsByBase[o];
     /// <summary>Opens the settings panel from the toolbar and its subpanel through the subview button.</summary>
     static T OpenSettings<T>() where T : SubPanel
     {
@@ -48,13 +32,19 @@ public class SettingsTests : SceneTest
         return sub;
     }
 
-    static T Field<T>(object o, string name) =>
+    /// <summary>A serialized (often private) field, as the inspector shows it.</summary>
+    internal static T Field<T>(object o, string name) =>
         (T)o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(o);
 
-    /// <summary>InstrumentUtil's (internal) look-ups by equipment code or description.</summary>
+    /// <summary>InstrumentUtil's (internal) look-ups by equipment code or description, as calibrations call them.</summary>
     static T Lookup<T>(string method, string code) =>
         (T)typeof(InstrumentUtil).GetMethod(method, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, new object[] { code });
-
+    static CalibrationModesTypes Mode(string code) => Lookup<CalibrationModesTypes>("FuzzyGetInstrumentCalibrationType", code);
+    static (string, string, int) Fuzzy(string s)
+    {
+        var kv = Lookup<KeyValuePair<string, Tuple<string, int>>>("FuzzyGetInstrument", s);
+        return (kv.Key, kv.Value.Item1, kv.Value.Item2);
+    }
     static T[] RowsUnder<T>(object panel) where T : Component =>
         Field<Transform>(panel, "buildPoint").GetComponentsInChildren<T>();
 
@@ -74,14 +64,12 @@ public class SettingsTests : SceneTest
         var gear = OpenSettings<SettingsPanelClientProfile>();
         Assert.Equal(34, RowsUnder<TestGearElement>(gear).Length);
         var dialog = Get<CreateTestAssetDialog>();
-
         Click(Field<Button>(gear, "addNewItem"));
         Type(dialog.assetValue, "AAA Calibrator"); Type(dialog.serialNumber, "S-1"); Type(dialog.calibrationExpiry, "01.01.2026");
         Click(Field<Button>(dialog, "createButton"));
         var rows = RowsUnder<TestGearElement>(gear);
         Assert.Equal(35, rows.Length);
         Assert.Equal(new[] { "AAA Calibrator", "S-1", "01.01.2026" }, Texts(rows[0]));
-
         Click(rows[0].modifyButton);
         Type(dialog.serialNumber, "S-2");
         Click(Field<Button>(dialog, "createButton"));
@@ -89,12 +77,9 @@ public class SettingsTests : SceneTest
         Click(Field<Button>(dialog, "deleteButton"));
         Assert.Equal(35, RowsUnder<TestGearElement>(gear).Length);
         Click(Field<Button>(dialog, "deleteButton"));
-
         var stored = InstrumentUtil.LoadTestGearListObject().SortedTestGearSetDetails;
-        Assert.Equal(34, stored.Count);
-        Assert.Equal("S-2", stored[0].serial);
+        Assert.Equal((34, 34, "S-2"), (stored.Count, RowsUnder<TestGearElement>(gear).Length, stored[0].serial));
         Assert.DoesNotContain(stored, g => g.humanReadable == "AEP Pressure Gauge");
-        Assert.Equal(34, RowsUnder<TestGearElement>(gear).Length);
     }
 
     [Fact]
@@ -104,22 +89,18 @@ public class SettingsTests : SceneTest
         var codes = OpenSettings<SettingsPanelEquipmentCodes>();
         Assert.Equal(37, RowsUnder<EquipmentCodeElement>(codes).Length);
         var dialog = Get<CreateEquipmentDialog>();
-
         Click(Field<Button>(codes, "addNewItem"));
         Type(dialog.equipmentCode, "ZQ"); Type(dialog.itemDescription, "Zone Quencher"); Type(dialog.calibrationCount, "three");
         dialog.calibrationType.value = (int)CalibrationModesTypes.digitalSwitch;
         Click(Field<Button>(dialog, "createButton"));
         var added = RowsUnder<EquipmentCodeElement>(codes).Last();
         Assert.Equal(new[] { "ZQ", "Zone Quencher", "Digital Switch", "5" }, Texts(added));
-        Assert.Equal(CalibrationModesTypes.digitalSwitch, Lookup<CalibrationModesTypes>("FuzzyGetInstrumentCalibrationType", "ZQ"));
-        Assert.Equal("ZQ", Lookup<System.Collections.Generic.KeyValuePair<string, Tuple<string, int>>>("FuzzyGetInstrument", "zone quencher").Value.Item1);
-
+        Assert.Equal((CalibrationModesTypes.digitalSwitch, ("Zone Quencher", "ZQ", 5)), (Mode("ZQ"), Fuzzy("zone quencher")));
         Click(added.modifyButton);
         Type(dialog.itemDescription, "Zone Quench Valve");
         dialog.calibrationType.value = (int)CalibrationModesTypes.controlValve;
         Click(Field<Button>(dialog, "createButton"));
-        Assert.Equal(CalibrationModesTypes.controlValve, Lookup<CalibrationModesTypes>("FuzzyGetInstrumentCalibrationType", "ZQ"));
-
+        Assert.Equal(CalibrationModesTypes.controlValve, Mode("ZQ"));
         Click(RowsUnder<EquipmentCodeElement>(codes).Last().modifyButton);
         Click(Field<Button>(dialog, "deleteButton"));
         Click(Field<Button>(dialog, "deleteButton"));
@@ -136,7 +117,14 @@ public class SettingsTests : SceneTest
     static CreateWorkgroupUserItem[] MemberRows() =>
         Field<Transform>(Get<CreateWorkgroupDialog>(), "workgroupUserBuildPoint").GetComponentsInChildren<CreateWorkgroupUserItem>();
     static void Member(CreateWorkgroupUserItem row, string first, string last) { Type(row.firstName, first); Type(row.lastName, last); EngineLoop.RunFrames(2); }
-    static string[] Names(System.Collections.Generic.IEnumerable<UserObject> users) => users.Select(u => u.fullName).OrderBy(n => n).ToArray();
+    static void NewWorkgroup(SettingsPanelWorkgroup wg, string name, params string[] members)
+    {
+        Click(Field<Button>(wg, "addWorkGroup"));
+        Type(Field<TMP_InputField>(Get<CreateWorkgroupDialog>(), "workgroupName"), name);
+        foreach (var m in members) Member(MemberRows().Last(), m.Split(' ')[0], m.Split(' ')[1]);
+        Click(Field<Button>(Get<CreateWorkgroupDialog>(), "createWorkgroup"));
+    }
+    static string[] Names(IEnumerable<UserObject> users) => users.Select(u => u.fullName).OrderBy(n => n).ToArray();
 
     [Fact]
     public void WorkgroupsCreateUpdateAndDeleteButNotTheMasterGroup()
@@ -144,31 +132,25 @@ public class SettingsTests : SceneTest
         Start();
         var wg = OpenSettings<SettingsPanelWorkgroup>();
         var dialog = Get<CreateWorkgroupDialog>();
-        Click(Field<Button>(wg, "addWorkGroup"));
-        Click(Field<Button>(dialog, "createWorkgroup"));            // no name yet: nothing is made
+        NewWorkgroup(wg, "", "Ann Lee");                              // no name: nothing is made
         Assert.Single(Realm.All<UserGroup>());
-        Type(Field<TMP_InputField>(dialog, "workgroupName"), "North Team #2");
-        Member(MemberRows()[0], "Ann", "Lee");
-        Member(MemberRows()[1], "Bob", "Ray");
-        Click(Field<Button>(dialog, "createWorkgroup"));
+        NewWorkgroup(wg, "North Team #2", "Ann Lee", "Bob Ray");
         var group = Realm.Find<UserGroup>("NorthTeam2");
         Assert.Equal("North Team #2", group.workgroupName);
         Assert.Equal(new[] { "Ann Lee", "Bob Ray" }, Names(group.users));
         Assert.Equal(new[] { "EI", "NorthTeam2" }, Field<Transform>(wg, "workgroupBuildPoint").GetComponentsInChildren<WGGroup>().Select(g => g.target.identifier));
-
         Click(GroupRow(wg, "NorthTeam2").edit);
         Assert.Equal(3, MemberRows().Length);
         Click(MemberRows()[0].deleteButton);
         Member(MemberRows().Last(), "Cid", "Fox");
         Click(Field<Button>(dialog, "createWorkgroup"));
         Assert.Equal(new[] { "Bob Ray", "Cid Fox" }, Names(group.users));
-
         Click(GroupRow(wg, "EI").edit);
         Assert.False(Field<Button>(dialog, "deleteWorkgroup").gameObject.activeSelf);
         Assert.True(Field<GameObject>(dialog, "ownerNoDeleteLabel").activeSelf);
         Click(GroupRow(wg, "NorthTeam2").edit);
         Click(Field<Button>(dialog, "deleteWorkgroup"));
-        Assert.True(group.isActive);
+        Assert.True(group.isActive);                                 // a second click confirms
         Click(Field<Button>(dialog, "deleteWorkgroup"));
         Assert.False(group.isActive);
         Assert.Equal("EI", Field<Transform>(wg, "workgroupBuildPoint").GetComponentsInChildren<WGGroup>().Single().target.identifier);
@@ -200,24 +182,23 @@ public class SettingsTests : SceneTest
         Click(Field<Button>(wg, "addUsers"));
         Type(dialog.firstName, "Eli"); Type(dialog.lastName, "Moss");
         Click(create);
-
         var ei = Realm.Find<UserGroup>("EI");
         var dana = ei.users.Single(u => u.firstName == "Dana");
         Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, dana.signatureData.Take(4));
         Assert.Null(ei.users.Single(u => u.firstName == "Eli").signatureData);
         Assert.Equal(3, Field<Transform>(wg, "userBuildPoint").GetComponentsInChildren<WGUser>().Length);
-
         Click(UserRow(wg, "Dana").edit);
         Type(dialog.emailAddress, "dana.kerr@example.test");
         Click(create);
-        Assert.Equal("dana.kerr@example.test", dana.email);
-        Assert.NotNull(dana.signatureData);
-
+        Assert.Equal(("dana.kerr@example.test", true), (dana.email, dana.signatureData != null));
+        Click(UserRow(wg, "Eli").edit);
+        Type(dialog.emailAddress, "eli@example.test");
+        Click(create);
+        Assert.Null(ei.users.Single(u => u.firstName == "Eli").signatureData);   // Dana's stays hers
         Click(UserRow(wg, "Eli").edit);
         Click(Field<Button>(dialog, "deleteButton"));
         Click(Field<Button>(dialog, "deleteButton"));
-        Assert.DoesNotContain(ei.users, u => u.firstName == "Eli");
-        Assert.Contains(ei.inactiveUsers, u => u.firstName == "Eli");
+        Assert.Equal((false, true), (ei.users.Any(u => u.firstName == "Eli"), ei.inactiveUsers.Any(u => u.firstName == "Eli")));
         Assert.Equal(2, Field<Transform>(wg, "userBuildPoint").GetComponentsInChildren<WGUser>().Length);
     }
 
@@ -230,7 +211,6 @@ public class SettingsTests : SceneTest
         var wg = OpenSettings<SettingsPanelWorkgroup>();
         Click(UserRow(wg, "Fay").GetComponentInChildren<WGUserSetActive>().bindAsActive);
         Assert.Equal("Fay Ng", Constants.instance.currentSigningUser.fullName);
-
         EngineLoop.Reset();                                          // the program restarts
         Realms.Realm.ResetStandInStateForTests();
         Scenes.Register();
@@ -239,7 +219,7 @@ public class SettingsTests : SceneTest
         var toolbarUser = Toolbar(ContextOptions.ContextOption.User);
         Click(toolbarUser.button);
         var change = Get<ChangeUserPanel>();
-        Assert.Equal(new[] { "FN", "Fay Ng" }, new[] { Field<TMP_Text>(change, "intials").text, Field<TMP_Text>(change, "fullName").text });
+        Assert.Equal(("FN", "Fay Ng"), (Field<TMP_Text>(change, "intials").text, Field<TMP_Text>(change, "fullName").text));
         Click(Field<Transform>(change, "buildPoint").GetComponentsInChildren<UIUserSelectable>().Single(u => u.reference.firstName == "Fay"));
         Assert.Equal("FN", Field<TMP_Text>(toolbarUser, "user").text);
     }
@@ -251,11 +231,7 @@ public class SettingsTests : SceneTest
     public void WorkgroupIdentifierKeepsLettersDigitsUnderscoreAndAmpersand(string name, string identifier)
     {
         Start();
-        var wg = OpenSettings<SettingsPanelWorkgroup>();
-        var dialog = Get<CreateWorkgroupDialog>();
-        Click(Field<Button>(wg, "addWorkGroup"));
-        Type(Field<TMP_InputField>(dialog, "workgroupName"), name);
-        Click(Field<Button>(dialog, "createWorkgroup"));
+        NewWorkgroup(OpenSettings<SettingsPanelWorkgroup>(), name);
         Assert.Equal(name, Realm.Find<UserGroup>(identifier).workgroupName);
     }
 
@@ -270,12 +246,6 @@ public class SettingsTests : SceneTest
         Assert.Equal(("Pressure Transmitter", "PT", 5), Fuzzy("pressure TRANSMITTER"));
         Assert.Equal(("Flow Switch", "FS", 2), Fuzzy("fs"));
         Assert.Equal(("Control Valve", "AT", 5), Fuzzy("QQQ"));
-    }
-
-    static (string, string, int) Fuzzy(string s)
-    {
-        var kv = Lookup<System.Collections.Generic.KeyValuePair<string, Tuple<string, int>>>("FuzzyGetInstrument", s);
-        return (kv.Key, kv.Value.Item1, kv.Value.Item2);
     }
 
     [Fact]

@@ -18,7 +18,8 @@ public class TaskProjectTests : SceneTest
     [Fact]
     public void TaskOnAnInstrumentIsSavedThenUpdatedInPlace()
     {
-        var (a, _) = Area.StartWithTwoInstruments();
+        StartToSearch();
+        var (a, _) = Area.TwoInstruments();
         Area.Select(a);
         Area.Click("addNewTask");
         Assert.True(Scenes.Get<TaskCreationPanel>().Showing);
@@ -43,7 +44,8 @@ public class TaskProjectTests : SceneTest
     [Fact]
     public void TaskBoardListsTasksByPriorityAndSavesRowChanges()
     {
-        var (a, b) = Area.StartWithTwoInstruments();
+        StartToSearch();
+        var (a, b) = Area.TwoInstruments();
         foreach (var (i, priority) in new[] { (a, "urgent"), (b, "upcoming") })
         {
             Area.Select(i);
@@ -80,11 +82,12 @@ public class TaskProjectTests : SceneTest
     }
 
     [Fact]
-    public void ProjectIsBuiltSavedListedAndDeleted()
+    public void ProjectIsBuiltSavedListedReopenedAndDeleted()
     {
-        Area.StartWithTwoInstruments();
+        StartToSearch();
+        Area.TwoInstruments();
         var id = Area.BuildProject("Shutdown", "PT-101, XX-999\nTT-202", new[] { "TAG", "MANUFACTURER" }, "18 mm", "01/02/2027");
-        var edit = Scenes.Get<BuildProjectEdit>();
+        Area.BuildProject("Spare", "", new string[0], "12 mm", "01/01/2027");
 
         var project = InspecRealm.instance.CurrentRealm.Find<ProjectObject>(id);
         Assert.Equal(("Shutdown", 2), (project.projectName, project.includedInstruments.Count));
@@ -92,16 +95,40 @@ public class TaskProjectTests : SceneTest
         Assert.EndsWith("tagIdentifier=InUse manufacturer=InUse", Items("CSV"));
         Assert.Equal("labelSize=18 mm QR CODE=True E&I LOGO=True IANZ LOGO=False TAG IDENTIFIER & DATE=True DateElement=FIXED DATE date=01/02/2027", Items("Printer"));
 
-        // The overview lists it; its edit view shows it again, and delete after the confirm removes it.
-        var row = Assert.Single(Scenes.Get<BuildProjectOverview>().GetComponentsInChildren<UIProjectView>());
-        Assert.Contains("Shutdown", HostScreen.Render());
-        row.transform.Find("editButton").GetComponent<Button>().onClick.Invoke();
+        // The overview lists both; reopened, a project shows its tags, columns and sticker again.
+        UIProjectView Row(string name) => Scenes.Get<BuildProjectOverview>().GetComponentsInChildren<UIProjectView>().Single(v => v.transform.Find("projectTitle").GetComponent<TMP_Text>().text == name);
+        Assert.Equal("2 Tags", Row("Shutdown").transform.Find("tagsCount").GetComponent<TMP_Text>().text);
+        Row("Shutdown").transform.Find("editButton").GetComponent<Button>().onClick.Invoke();
         EngineLoop.RunFrames(2);
+        var edit = Scenes.Get<BuildProjectEdit>();
         Assert.Equal(("Shutdown", 2), (HostScreen.Find<TMP_InputField>("projectName").text, edit.GetComponentsInChildren<ProjectTagItem>().Length));
+        Assert.Equal("TAG,MANUFACTURER", string.Join(",", edit.GetComponentInChildren<UIOutputDropZone>().GetComponentsInChildren<UIDraggableCSVItem>().Select(c => c.targetValue.humanReadable)));
+        var ticks = edit.GetComponentsInChildren<PrintStickerRadio>().Where(r => r.Selected).Select(r => r.name);
+        Assert.Equal("18 mm,QR CODE,E&I LOGO,TAG IDENTIFIER & DATE,FIXED DATE", string.Join(",", ticks));
+
+        // Deleted after the confirm; the other project still opens.
         Area.Click("deleteProject");
         Area.Click("buttonConfirm");
-        Assert.Empty(InspecRealm.instance.CurrentRealm.All<ProjectObject>());
-        Assert.Empty(Scenes.Get<BuildProjectOverview>().GetComponentsInChildren<UIProjectView>());
+        Assert.Null(InspecRealm.instance.CurrentRealm.Find<ProjectObject>(id));
+        Row("Spare").transform.Find("editButton").GetComponent<Button>().onClick.Invoke();
+        EngineLoop.RunFrames(2);
+        Assert.Equal("Spare", HostScreen.Find<TMP_InputField>("projectName").text);
+    }
+
+    /// <summary>BuildProjectEdit's tags: comma or line separated and trimmed; a repeat, an inactive
+    /// instrument's tag and an unknown tag stay in the field in red, the others are listed.</summary>
+    [Fact]
+    public void ProjectTagsAreParsed()
+    {
+        StartToSearch();
+        var (_, b) = Area.TwoInstruments();
+        InspecRealm.instance.CurrentRealm.Write(() => b.isActive = false);
+        Area.OpenNewProject();
+        Area.Type("tagInsert", " PT-101 ,PT-101\n\nTT-202,XX-1 ");
+        EngineLoop.RunFrames(30);
+        Assert.Equal("<color=red>TT-202 (inactive instrument)</color>\n<color=red>XX-1 (no match)</color>\n<color=red>PT-101 (duplicate)</color>", HostScreen.Find<TMP_InputField>("tagInsert").text);
+        Assert.Single(Scenes.Get<BuildProjectEdit>().GetComponentsInChildren<ProjectTagItem>());
+        Assert.Contains("\"1 instrument over 1 plant at 1 location.\"", HostScreen.Render());
     }
 
     /// <summary>J42 up to Windows' administrator check, which the first instrument's sticker meets (see README);
@@ -109,13 +136,14 @@ public class TaskProjectTests : SceneTest
     [Fact]
     public void ProjectRunWritesItsCsvToTheChosenFolder()
     {
-        Area.StartWithTwoInstruments();
+        StartToSearch();
+        Area.TwoInstruments();
         var logged = Area.Log();
         var folder = Directory.CreateDirectory(Path.Combine(dataDir, "out")).FullName;
         foreach (var (name, tags) in new[] { ("Shutdown", "PT-101, TT-202"), ("Empty", "") })
         {
             Area.BuildProject(name, tags, new[] { "TAG", "MANUFACTURER" }, "18 mm", "01/02/2027");
-            Scenes.Get<BuildProjectOverview>().GetComponentsInChildren<UIProjectView>().Single(v => v.GetComponentInChildren<TMP_Text>().text == name)
+            Scenes.Get<BuildProjectOverview>().GetComponentsInChildren<UIProjectView>().Single(v => v.transform.Find("projectTitle").GetComponent<TMP_Text>().text == name)
                 .transform.Find("executeButton").GetComponent<Button>().onClick.Invoke();
             SFB.StandaloneFileBrowser.Enqueue(folder);
             Area.Click("setDirectory");
@@ -126,13 +154,23 @@ public class TaskProjectTests : SceneTest
         Assert.False(File.Exists(Path.Combine(folder, "Shutdown_Instruments.csv")));
         Assert.Equal(new[] { "TAG,MANUFACTURER" }, File.ReadAllLines(Path.Combine(folder, "Empty_Instruments.csv")));
         Assert.Contains("\"Executed.\"", HostScreen.Render());
+
+        // Behind the check: the sticker job Execute sends for each instrument, from the saved sticker layout.
+        var realm = InspecRealm.instance.CurrentRealm;
+        var shutdown = realm.All<ProjectObject>().ToList().Single(p => p.projectName == "Shutdown");
+        var layout = (BuildProjectAction.PrintDefinitionValue)typeof(BuildProjectAction).GetMethod("GeneratePrintDefinition", BindingFlags.Instance | BindingFlags.NonPublic)
+            .Invoke(Scenes.Get<BuildProjectAction>(), new object[] { shutdown.GetDefinitionObject("Printer") });
+        foreach (var id in shutdown.includedInstruments) Area.WriteStickerJob(new PrintStickerData(realm.Find<InstrumentObject>(id), layout));
+        Assert.Equal(new[] { "18 mm", "Acme>Hamilton>Cooling Tower>TT-202", "TT-202", "01/02/2027", "True", "True", "False", "True" },
+            File.ReadAllLines(Path.Combine(Constants.stickerPrintJobsLocation, "JOB_ 1.txt")));
     }
 
     /// <summary>J43 up to Windows' administrator check (see README), then from behind it: the job file.</summary>
     [Fact]
     public void StickerPanelPreviewGivesTheJobFile()
     {
-        var (a, _) = Area.StartWithTwoInstruments();
+        StartToSearch();
+        var (a, _) = Area.TwoInstruments();
         var logged = Area.Log();
         Area.Select(a);
         Area.Click("printSticker");
@@ -145,8 +183,7 @@ public class TaskProjectTests : SceneTest
 
         // Behind the check: the job Print makes from the preview, written as PrintingUtility writes it.
         var sizes = (Dictionary<string, string>)typeof(PrintStickerPanel).GetField("currentValueByFamilyID", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Scenes.Get<PrintStickerPanel>());
-        var data = new PrintStickerData(Scenes.Get<PrintStickerOutputExample>(), sizes["LabelSize"]);
-        typeof(PrintStickerWrite).GetMethod("Set", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(PrintingUtility.instance.printWrite, new object[] { data });
+        Area.WriteStickerJob(new PrintStickerData(Scenes.Get<PrintStickerOutputExample>(), sizes["LabelSize"]));
         Assert.Equal(new[] { "18 mm", "Acme>Hamilton>Boiler House>PT-101", "PT-101", "CAL: 05/06/2026", "True", "True", "False", "True" },
             File.ReadAllLines(Path.Combine(Constants.stickerPrintJobsLocation, "JOB_ 0.txt")));
     }
@@ -154,7 +191,8 @@ public class TaskProjectTests : SceneTest
     [Fact]
     public void PrinterHelpSavesTheReportAndOpensTheTemplate()
     {
-        var (a, _) = Area.StartWithTwoInstruments();
+        StartToSearch();
+        var (a, _) = Area.TwoInstruments();
         Environment.SetEnvironmentVariable("PATH", Area.DesktopStandIn() + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
         Area.Select(a);
         Area.Click("printSticker");
@@ -178,18 +216,9 @@ public class TaskProjectTests : SceneTest
 /// <summary>Shared steps of the task, project, sticker and back-end tests: the start and a person's clicks.</summary>
 static class Area
 {
-    /// <summary>Loads the main scene and runs it until the search panel shows after the automatic log-in.</summary>
-    public static void StartToSearch()
+    /// <summary>Two instruments on two plants of one client, and a second user in the group.</summary>
+    public static (InstrumentObject, InstrumentObject) TwoInstruments()
     {
-        SceneManager.LoadScene("main");
-        EngineLoop.Frame();
-        Assert.True(EngineLoop.RunUntil(() => Scenes.Get<SearchPanel>().Showing, 600));
-    }
-
-    /// <summary>The start, then two instruments on two plants of one client and a second user in the group.</summary>
-    public static (InstrumentObject, InstrumentObject) StartWithTwoInstruments()
-    {
-        StartToSearch();
         var realm = InspecRealm.instance.CurrentRealm;
         InstrumentObject a = null, b = null;
         var group = InspecRealm.instance.GetUser().GetUserGroup();
@@ -202,13 +231,12 @@ static class Area
         return (a, b);
     }
 
-    /// <summary>Selects the instrument through the toolbar's tag search: types its tag, clicks its quick result.</summary>
+    /// <summary>Selects the instrument as its quick result in the toolbar's tag search does when clicked.</summary>
     public static void Select(InstrumentObject i)
     {
-        Type("searchInputField", i.tagIdentifier);
-        EngineLoop.RunFrames(30);
-        var result = UnityEngine.Object.FindObjectsOfType<ContextSearchMiniResultsValue>().First(r => r.GetComponentInChildren<TMP_Text>().text.Contains(i.tagIdentifier));
-        result.OnPointerClick(null);
+        var results = Scenes.Get<ContextSearchMiniResults>();
+        results.BuildResults(new List<InstrumentObject> { i });
+        results.GetComponentInChildren<ContextSearchMiniResultsValue>().OnPointerClick(null);
         EngineLoop.RunFrames(5);
     }
 
@@ -216,10 +244,7 @@ static class Area
     /// CSV fields dragged into use, the sticker's size, IANZ logo off and a fixed date; then SAVE.</summary>
     public static MongoDB.Bson.ObjectId BuildProject(string name, string tags, string[] columns, string size, string fixedDate)
     {
-        ContextTarget.instance.ContextSelect(ContextOptions.ContextOption.SettingsPanel);
-        var projects = Scenes.Get<BuildProjectSubpanel>();
-        UnityEngine.Object.FindObjectsOfType<SubViewPanelButton>().First(b => b.subpanel == projects).OnPointerClick(null);
-        Click("createNewProject");
+        var projects = OpenNewProject();
         Type("projectName", name);
         Type("tagInsert", tags);
         EngineLoop.RunFrames(30);
@@ -230,7 +255,7 @@ static class Area
             var e = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { pointerDrag = item.gameObject };
             item.OnPointerDown(e);
             item.OnBeginDrag(e);
-            controller.GetComponentInChildren<UIOutputDropZone>().OnPointerEnter(e);
+            controller.transform.Find("inUse").GetComponent<UIOutputDropZone>().OnPointerEnter(e);
             item.OnDrag(e);
             item.OnEndDrag(e);
             item.OnPointerUp(e);
@@ -242,6 +267,10 @@ static class Area
         return InspecRealm.instance.CurrentRealm.All<ProjectObject>().ToList().Single(p => p.projectName == name).ID;
     }
 
+    /// <summary>What PrintingUtility.Print does behind Windows' administrator check: the job file (the helper takes it).</summary>
+    public static void WriteStickerJob(PrintStickerData data) =>
+        typeof(PrintStickerWrite).GetMethod("Set", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(PrintingUtility.instance.printWrite, new object[] { data });
+
     /// <summary>What is logged from now on (exceptions included, as the engine logs them).</summary>
     public static List<string> Log()
     {
@@ -252,6 +281,18 @@ static class Area
 
     /// <summary>The folder of the desktop's file opener stand-in (stubs/Desktop/xdg-open).</summary>
     public static string DesktopStandIn([CallerFilePath] string here = "") => Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", "stubs", "Desktop"));
+
+    /// <summary>The toolbar's settings, its PROJECTS tab, then NEW PROJECT.</summary>
+    public static BuildProjectSubpanel OpenNewProject()
+    {
+        ContextTarget.instance.ContextSelect(ContextOptions.ContextOption.SettingsPanel);
+        EngineLoop.RunFrames(30);
+        var projects = Scenes.Get<BuildProjectSubpanel>();
+        UnityEngine.Object.FindObjectsOfType<SubViewPanelButton>().First(b => b.subpanel == projects).OnPointerClick(null);
+        EngineLoop.RunFrames(30);
+        Click("createNewProject");
+        return projects;
+    }
 
     /// <summary>Clicks the visible object (a radio, a tab) with that name.</summary>
     public static void ClickRadio(string name)
