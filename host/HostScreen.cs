@@ -102,6 +102,17 @@ public class HostScreen
         foreach (var h in text.GetComponents<IPointerClickHandler>()) h.OnPointerClick(new PointerEventData(EventSystem.current));
     }
 
+    // Presses the pointer on the named object at the first point, drags it through the others, and lifts it.
+    static void Drag(string name, string[] points)
+    {
+        var go = Pick(Visible().Where(g => g.GetComponent<IDragHandler>() != null).ToList(), name, g => g) ?? throw new Exception("nothing to drag on named " + name);
+        var at = points.Select(p => p.Split(',')).Select(p => new Vector2(float.Parse(p[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(p[1], System.Globalization.CultureInfo.InvariantCulture))).ToList();
+        PointerEventData E(Vector2 p) => new PointerEventData(EventSystem.current) { position = p };
+        go.GetComponent<IPointerDownHandler>()?.OnPointerDown(E(at[0]));
+        foreach (var p in at.Skip(1)) go.GetComponent<IDragHandler>().OnDrag(E(p));
+        go.GetComponent<IPointerUpHandler>()?.OnPointerUp(E(at[^1]));
+    }
+
     // Space-separated words; a word with spaces goes in quotes.
     static string[] Words(string s) =>
         System.Text.RegularExpressions.Regex.Matches(s, "\"([^\"]*)\"|(\\S+)").Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value).ToArray();
@@ -140,8 +151,12 @@ public class HostScreen
                 case "files": SFB.StandaloneFileBrowser.Enqueue(Words(rest)); break;
                 case "drop": B83.Win32.UnityDragAndDropHook.Drop(Words(rest)); break;
                 case "link": ClickLink(rest); break;
+                case "drag": Drag(first, Words(tail)); break;
+                case "date":
+                    (Pick(Visible().Select(g => g.GetComponent<Bitsplash.DatePicker.DatePickerContent>()).Where(c => c != null).ToList(), first, c => c.gameObject)
+                        ?? throw new Exception("no date picker " + first)).Click(DateTime.Parse(tail, System.Globalization.CultureInfo.InvariantCulture)); break;
                 case "toggle": var tg = Find<Toggle>(rest) ?? throw new Exception("no toggle " + rest); tg.isOn = !tg.isOn; break;
-                default: Console.WriteLine("commands: show | click NAME | type FIELD TEXT | submit FIELD | pick DROPDOWN OPTION | link LINKID | toggle NAME | files PATH... | drop PATH... | key KEY | wait SECONDS | quit"); break;
+                default: Console.WriteLine("commands: show | click NAME | type FIELD TEXT | submit FIELD | pick DROPDOWN OPTION | link LINKID | drag NAME X,Y... | date PICKER YYYY-MM-DD | toggle NAME | files PATH... | drop PATH... | key KEY | wait SECONDS | quit"); break;
             }
         }
         catch (Exception e) { Console.WriteLine("! " + e.Message); }

@@ -122,7 +122,6 @@ public class AttachPanel : UIPanel
         switch (option)
         {
             case ContextOptions.ContextOption.ClearLinkingID:
-            case ContextOptions.ContextOption.Back:
                 UpdatePhotoData();
                 break;
             default:

@@ -65,8 +65,11 @@ public class CalibrationTests : SceneTest
         pad.OnPointerUp(e);
         Assert.True(pad.HasSignature);
         Do("click Finalize");
-        Assert.True(Until(() => Instrument("PT-101").performedPDFCalibrations.Count == 1 && Directory.Exists(bucket) && Directory.GetFiles(bucket, "*.pdf", SearchOption.AllDirectories).Length == 1));
+        AwaitReport();
     }
+
+    void AwaitReport() =>
+        Assert.True(Until(() => Instrument("PT-101").performedPDFCalibrations.Count == 1 && Directory.Exists(bucket) && Directory.GetFiles(bucket, "*.pdf", SearchOption.AllDirectories).Length == 1));
 
     string Report(out int images)
     {
@@ -96,6 +99,7 @@ public class CalibrationTests : SceneTest
         Assert.Equal(new[] { "BEAMEX MC6" }, c.baseObject.testGearData.usedTestGear.Select(g => g.value));
         Assert.True(c.failCalibration);
     }
+
     [Fact]
     public void ControlValveCalibrationIsSavedWithPositionsAndStrokeTiming()
     {
@@ -132,6 +136,7 @@ public class CalibrationTests : SceneTest
         Assert.Equal(new[] { "True", "False", "True", "True" }, c.values.Select(v => v.foundPass));
         Assert.Equal(new[] { "True", "True", "True", "True" }, c.values.Select(v => v.leftPass));
     }
+
     [Fact]
     public void ReopenedCalibrationIsUpdatedInPlaceOrLeftAsItWasOnDiscard()
     {
@@ -206,7 +211,11 @@ public class CalibrationTests : SceneTest
     {
         OpenNew("PT-101");
         FillTransmitter("4.0", "12.0", "20.0");
-        Sign();
+        var conductor = InspecRealm.instance.GetUsersBelongingToUserGroup().Single();
+        InspecRealm.instance.CurrentRealm.Write(() => conductor.signatureData = new Texture2D(8, 4).EncodeToPNG()); // a signature on file (J37)
+        Do("click Finalize"); // signed with it: no signature panel
+        Assert.False(ContextTarget.GetPanel<SignaturePanel>().Showing);
+        AwaitReport();
         var list = Scenes.Get<UIActionMenuPreviousCalibrations>();
         var row = Assert.Single(list.GetComponentsInChildren<UIActionMenuCalibration>());
         Assert.Equal("CALIBRATION", row.titleObject.text);
@@ -232,6 +241,7 @@ public class CalibrationTests : SceneTest
         Assert.Empty(Instrument("PT-101").performedTransmitterCalibrations);
         Assert.Equal("IMPORTED CALIBRATION", Assert.Single(list.GetComponentsInChildren<UIActionMenuCalibration>()).titleObject.text);
     }
+
     [Fact]
     public void RowErrorAndPassFailFollowSightGaugeMaxErrorAndReverseActing()
     {
