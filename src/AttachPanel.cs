@@ -122,6 +122,7 @@ public class AttachPanel : UIPanel
         switch (option)
         {
             case ContextOptions.ContextOption.ClearLinkingID:
+            case ContextOptions.ContextOption.Back:
                 UpdatePhotoData();
                 break;
             default:

@@ -83,7 +83,7 @@ public class TransmitterCalibrationDataObject:
         baseObject.Set(u);
 
         // Clearing first keeps re-applying the form (a revisit) from duplicating the rows.
-        //values.Clear();
+        values.Clear();
         foreach (GraphRowTransmitterDataObject v in u.graphCreation.ReadAsTransmitterObject())
         {
             values.Add(v);
@@ -206,7 +206,7 @@ public class TransmitterCalibrationDataObject:
 
         // The rows are replaced, not merged. When the entity has no values list, the result is an
         // empty list.
-        //values.Clear();
+        values.Clear();
         if (e.values != null)
         {
             foreach (var ve in e.values)

@@ -20,7 +20,6 @@ public class CalibrationTests : SceneTest
     {
         bucket = Path.Combine(dataDir, "bucket");
         Environment.SetEnvironmentVariable("INSPEC_S3_DIR", bucket);
-        Constants.scriptablePersistantDataPath = null; // an earlier test's path asset: Constants.Awake reloads it only when null
     }
 
     void Do(params string[] commands)
@@ -71,10 +70,11 @@ public class CalibrationTests : SceneTest
     void AwaitReport() =>
         Assert.True(Until(() => Instrument("PT-101").performedPDFCalibrations.Count == 1 && Directory.Exists(bucket) && Directory.GetFiles(bucket, "*.pdf", SearchOption.AllDirectories).Length == 1));
 
-    string Report(out int images)
+    /// <summary>The report's words and how many images it holds: the one PDF under the instrument's client folder.</summary>
+    string Report(out int images, out string path)
     {
-        var day = DateTime.Now.ToString("dd-MM-yyyy");
-        using var doc = PdfDocument.Open(Path.Combine(dataDir, "client", "ACME", "North", "Boiler", "PT-101", day, $"PT_101 _ {day}.pdf"));
+        path = Directory.GetFiles(Path.Combine(dataDir, "client", "ACME", "North", "Boiler", "PT-101"), "*.pdf", SearchOption.AllDirectories).Single();
+        using var doc = PdfDocument.Open(path);
         images = doc.GetPages().Sum(p => p.GetImages().Count());
         return string.Join(" ", doc.GetPages().SelectMany(p => p.GetWords()).Select(w => w.Text));
     }
@@ -175,7 +175,9 @@ public class CalibrationTests : SceneTest
         var pdf = Assert.Single(instrument.performedPDFCalibrations);
         Assert.Equal((c.ID, PDFCalibrationDataObject.PDFType.Calibration), (pdf.boundCalibration, pdf.PDFValueType));
         Assert.True(File.Exists(Path.Combine(bucket, "inspec", Util.s3FriendlyString(pdf.localAndS3Path))));
-        var text = Report(out int images);
+        var text = Report(out int images, out string path);
+        var day = c.Date.LocalDateTime.ToString("dd-MM-yyyy");
+        Assert.Equal(Path.Combine(dataDir, "client", "ACME", "North", "Boiler", "PT-101", day, $"PT_101 _ {day}.pdf"), path);
         foreach (var value in new[] { "PT-101", "ACME", "Boiler drum pressure", "0-1000 kPa", "BEAMEX MC6", "16.3 1.87 Fail", "8.1 0.63 Pass", "Zero trimmed", "EI Shared" })
             Assert.Contains(value, text);
         Assert.Equal(1, images); // the signature
@@ -202,7 +204,7 @@ public class CalibrationTests : SceneTest
         Assert.Contains("{comment} = \"tag plate\"", HostScreen.Render());
         Do("click Back");
         Sign();
-        Report(out int images);
+        Report(out int images, out _);
         Assert.Equal(3, images); // two photographs and the signature
     }
 

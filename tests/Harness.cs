@@ -34,6 +34,7 @@ public abstract class SceneTest : IDisposable
                 f.SetValue(null, Delegate.Combine(d.GetInvocationList().Where(h => !(h.Target is UnityEngine.Object o) || o != null).ToArray()));
         SystemStateDerived.currentPosition = SystemState.Position.Open;
         SystemState.selectedAssetID = MongoDB.Bson.ObjectId.Empty;
+        Constants.scriptablePersistantDataPath = null; // Constants.Awake reloads the path asset only when null
     }
 
     /// <summary>Runs frames until the condition holds; real time passes too, for the code's Task.Delay waits.</summary>

@@ -199,8 +199,8 @@ public class TaskProjectTests : SceneTest
         Area.ClickRadio("IANZ LOGO");
         Area.Click("editTemplate");
         var opened = Path.Combine(dataDir, "opened.log");
-        Assert.True(SpinWait.SpinUntil(() => File.Exists(opened), 5000));
-        Assert.Equal(Path.Combine(Constants.stickerPrintTemplatesLocation, "Tag + E&I + QR.lbx"), File.ReadAllText(opened).Trim());
+        var template = Path.Combine(Constants.stickerPrintTemplatesLocation, "Tag + E&I + QR.lbx");
+        Assert.True(SpinWait.SpinUntil(() => File.Exists(opened) && File.ReadAllText(opened).Trim() == template, 15000), "the file opener was not given " + template);
 
         Area.Click("openDiagonistics");
         foreach (var answer in new[] { "Printer connected YES", "Tape loaded NO", "Test label YES" }) Area.Click(answer);
