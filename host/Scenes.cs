@@ -3,6 +3,7 @@
 // area's inspector data is set in its own file (Scenes.*.cs).
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -12,6 +13,8 @@ public static partial class Scenes
 {
     public static void Register()
     {
+        // The program reads the dates it writes day first, as on the New Zealand Windows it is built for.
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = new CultureInfo(Environment.GetEnvironmentVariable("INSPEC_CULTURE") ?? "en-NZ");
         FontSetup.Install();
         SceneManager.RegisterScene("splash", () => new GameObject("Splash", typeof(Starter)));
         SceneManager.RegisterScene("main", BuildMain);
