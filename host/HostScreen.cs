@@ -103,13 +103,20 @@ public class HostScreen
     }
 
     // Presses the pointer on the named object at the first point, drags it through the others, and lifts it.
+    // "onto TARGET" instead of points: drags the object over the target (its pointer-enter) and lets go there.
     static void Drag(string name, string[] points)
     {
         var go = Pick(Visible().Where(g => g.GetComponent<IDragHandler>() != null).ToList(), name, g => g) ?? throw new Exception("nothing to drag on named " + name);
-        var at = points.Select(p => p.Split(',')).Select(p => new Vector2(float.Parse(p[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(p[1], System.Globalization.CultureInfo.InvariantCulture))).ToList();
-        PointerEventData E(Vector2 p) => new PointerEventData(EventSystem.current) { position = p };
+        var onto = points.Length == 2 && points[0] == "onto" ? Pick(Visible().Where(g => g.GetComponent<IPointerEnterHandler>() != null).ToList(), points[1], g => g)
+            ?? throw new Exception("nothing to drop on named " + points[1]) : null;
+        var at = onto != null ? new List<Vector2> { Vector2.zero, Vector2.zero } : points.Select(p => p.Split(','))
+            .Select(p => new Vector2(float.Parse(p[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(p[1], System.Globalization.CultureInfo.InvariantCulture))).ToList();
+        PointerEventData E(Vector2 p) => new PointerEventData(EventSystem.current) { position = p, pointerDrag = go };
         go.GetComponent<IPointerDownHandler>()?.OnPointerDown(E(at[0]));
+        go.GetComponent<IBeginDragHandler>()?.OnBeginDrag(E(at[0]));
+        onto?.GetComponent<IPointerEnterHandler>().OnPointerEnter(E(at[0]));
         foreach (var p in at.Skip(1)) go.GetComponent<IDragHandler>().OnDrag(E(p));
+        go.GetComponent<IEndDragHandler>()?.OnEndDrag(E(at[^1]));
         go.GetComponent<IPointerUpHandler>()?.OnPointerUp(E(at[^1]));
     }
 
@@ -156,7 +163,7 @@ public class HostScreen
                     (Pick(Visible().Select(g => g.GetComponent<Bitsplash.DatePicker.DatePickerContent>()).Where(c => c != null).ToList(), first, c => c.gameObject)
                         ?? throw new Exception("no date picker " + first)).Click(DateTime.Parse(tail, System.Globalization.CultureInfo.InvariantCulture)); break;
                 case "toggle": var tg = Find<Toggle>(rest) ?? throw new Exception("no toggle " + rest); tg.isOn = !tg.isOn; break;
-                default: Console.WriteLine("commands: show | click NAME | type FIELD TEXT | submit FIELD | pick DROPDOWN OPTION | link LINKID | drag NAME X,Y... | date PICKER YYYY-MM-DD | toggle NAME | files PATH... | drop PATH... | key KEY | wait SECONDS | quit"); break;
+                default: Console.WriteLine("commands: show | click NAME | type FIELD TEXT | submit FIELD | pick DROPDOWN OPTION | link LINKID | drag NAME X,Y...|onto TARGET | date PICKER YYYY-MM-DD | toggle NAME | files PATH... | drop PATH... | key KEY | wait SECONDS | quit"); break;
             }
         }
         catch (Exception e) { Console.WriteLine("! " + e.Message); }
