@@ -17,6 +17,7 @@ public static class Program
         EngineLoop.UseRealTime = true;
         var lines = new BlockingCollection<string>();
         new Thread(() => { string l; while ((l = Console.In.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();
+        SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("== scene \"" + scene.name + "\" loaded ==");
         SceneManager.LoadScene("splash");
         var screen = new HostScreen();
         double waitUntil = 0;

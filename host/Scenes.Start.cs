@@ -23,6 +23,8 @@ public static partial class Scenes
             var e = Holder(new LoginPanel.LoginElements { baseObject = set, onLoginGoto = search, mobile = mobile }, set);
             e.group = Holder(new LoginPanel.LoginTypeSelect(), Child<RectTransform>(set, "group"));
             e.indivudal = Holder(new LoginPanel.LoginTypeSelect(), Child<RectTransform>(set, "individual"));
+            e.group.button.name = "groupTab";
+            e.indivudal.button.name = "individualTab";
             if (mobile) login.mobile = e; else login.desktop = e;
         }
     }
