@@ -33,6 +33,24 @@ public class StartTests : SceneTest
     }
 
     [Fact]
+    public void ARemoteLockStopsTheStartAtTheLogInPanel()
+    {
+        var config = System.IO.Path.Combine(dataDir, "remote-config.json");
+        System.IO.Directory.CreateDirectory(dataDir);
+        System.IO.File.WriteAllText(config, "{\"status\": \"LOCK\"}");
+        System.Environment.SetEnvironmentVariable("INSPEC_REMOTE_CONFIG", config);
+        try
+        {
+            SceneManager.LoadScene("main");
+            Assert.True(Until(() => Object.FindObjectOfType<LoginPanel>()?.desktop.statusText.text.Contains("SYSTEM LOCKED") == true));
+            EngineLoop.RunFrames(30);
+            Assert.False(ContextTarget.GetPanel<SearchPanel>().Showing);
+            Assert.Null(InspecRealm.instance.CurrentRealm);
+        }
+        finally { System.Environment.SetEnvironmentVariable("INSPEC_REMOTE_CONFIG", null); }
+    }
+
+    [Fact]
     public void LogInWithEmailAndPasswordAndRefuseAWrongOne()
     {
         StartToSearch();
