@@ -4,7 +4,6 @@
 // log-in fields, and the sign-in service gets its password reset function (on the real service's server):
 // the token must be the one stored on the user and not expired.
 using System.Linq;
-using System.Reflection;
 using Realms.Sync;
 using TMPro;
 using UnityEngine;
@@ -23,19 +22,6 @@ public static partial class Scenes
         var signup = Get<EmailSignupPanel>();
         var reset = Get<ResetPasswordPanel>();
         (login.contextOptions ??= new()).AddRange(Options(ContextOption.CreateAccount));
-
-        TMP_Text Text(Component parent, string name, string text = "")
-        {
-            var t = Child<TextMeshProUGUI>(parent, name);
-            t.text = text;
-            return t;
-        }
-        Button Button(Component parent, string name, string label)
-        {
-            var b = Child<Button>(parent, name);
-            Text(b, "label", label);
-            return b;
-        }
 
         foreach (var mobile in new[] { false, true })
         {
@@ -73,9 +59,9 @@ public static partial class Scenes
         }
 
         foreach (var name in new[] { "firstName", "lastName", "email", "password", "confirmPassword" })
-            typeof(EmailSignupPanel).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(signup, Child<TMP_InputField>(signup, name));
-        typeof(EmailSignupPanel).GetField("mainPageEmail", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(signup, login.desktop.username);
-        typeof(EmailSignupPanel).GetField("mainPagePassword", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(signup, login.desktop.password);
+            Set(signup, name, Child<TMP_InputField>(signup, name));
+        Set(signup, "mainPageEmail", login.desktop.username);
+        Set(signup, "mainPagePassword", login.desktop.password);
         signup.registerButton = Button(signup, "registerButton", "Register");
         signup.mainPageLoginButton = login.desktop.loginButton;
         signup.statusText = Text(signup, "statusText");

@@ -29,46 +29,46 @@ public static partial class Scenes
             [range] = Prefab<FormRange>("FormRange", i => AssetScene.Item(i, 60)),
             [FormMakeupItem.FormType.derived] = derived,
         };
-        AssetScene.Set(form, "contentPanel", Prefab<UIFillableContent>("FormColumn", c => AssetScene.Height(c, 800)));
-        AssetScene.Set(form, "scrollView", Prefab<UIFillableContentScrollview>("FormScrollView"));
-        AssetScene.Set(form, "buildPoint", Child<RectTransform>(form, "buildPoint"));
-        AssetScene.Set(form, "baseFormTemplate", Resources.Load<FormMakeup>("FormMakeup"));
-        AssetScene.Set(form, "equipmentCode", derived); // a field the code never reads: the prefab, so no stray item
+        Set(form, "contentPanel", Prefab<UIFillableContent>("FormColumn", c => AssetScene.Height(c, 800)));
+        Set(form, "scrollView", Prefab<UIFillableContentScrollview>("FormScrollView"));
+        Set(form, "buildPoint", Child<RectTransform>(form, "buildPoint"));
+        Set(form, "baseFormTemplate", Resources.Load<FormMakeup>("FormMakeup"));
+        Set(form, "equipmentCode", derived); // a field the code never reads: the prefab, so no stray item
 
         // The inspection tag sits beside the asset list, in the search panel's split layout.
         var search = Get<SearchPanel>();
         var split = search.contextSearch.searchPanel.panelsByFormatType[PanelLayout.Format.Split].onOffParent;
         var tag = search.assetInspectionTag ??= Child<UIAssetInspectionTag>(split.transform, "assetInspectionTag");
-        AssetScene.Set(tag, "modifyPanelOverrideContext", new UIPanel.OverrideContext { overrideTitle = "MODIFY ASSET", availableOptions = Options(SaveChanges, DiscardChanges, Delete) });
+        Set(tag, "modifyPanelOverrideContext", new UIPanel.OverrideContext { overrideTitle = "MODIFY ASSET", availableOptions = Options(SaveChanges, DiscardChanges, Delete) });
         // NEW ASSET stays on the tag; the selected instrument's actions and texts lie under its canvas group,
         // hidden until an instrument is selected.
         var group = Child<CanvasGroup>(tag, "canvasGroup");
         tag.canvasGroup = group;
         var labels = new Dictionary<string, string> { ["addNewAsset"] = "NEW ASSET", ["modifyAsset"] = "MODIFY ASSET", ["removeAsset"] = "DELETE ASSET" };
         foreach (var f in typeof(UIAssetInspectionTag).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
-            if (f.FieldType == typeof(Button)) f.SetValue(tag, AssetScene.Button(f.Name == "addNewAsset" ? tag : group, f.Name, labels.GetValueOrDefault(f.Name, "")));
+            if (f.FieldType == typeof(Button)) f.SetValue(tag, Button(f.Name == "addNewAsset" ? tag : group, f.Name, labels.GetValueOrDefault(f.Name, "")));
             else if (f.FieldType == typeof(TMP_Text)) f.SetValue(tag, Child<TextMeshProUGUI>(group, f.Name));
 
         // The confirm dialog: its text and buttons lie under its canvas group, each label on its button.
         var modal = Get<ModalPanel>();
-        AssetScene.Set(modal, "canvas", modal.gameObject.AddComponent<CanvasGroup>());
-        AssetScene.Set(modal, "mainContent", Child<TextMeshProUGUI>(modal, "mainContent"));
+        Set(modal, "canvas", modal.gameObject.AddComponent<CanvasGroup>());
+        Set(modal, "mainContent", Child<TextMeshProUGUI>(modal, "mainContent"));
         foreach (var side in new[] { "left", "right" })
         {
-            var button = AssetScene.Button(modal, side + "Button", "");
-            AssetScene.Set(modal, side + "Button", button);
-            AssetScene.Set(modal, side + "Box", button.GetComponentInChildren<TMP_Text>());
+            var button = Button(modal, side + "Button", "");
+            Set(modal, side + "Button", button);
+            Set(modal, side + "Box", button.GetComponentInChildren<TMP_Text>());
         }
 
         // The toast: its text under its canvas group; the admin prompt's buttons under the prompt's own group.
         var toasts = Get<ToastPanel>();
         var toast = Child<CanvasGroup>(toasts, "toastGroup");
-        AssetScene.Set(toasts, "canvasGroup", toast);
-        AssetScene.Set(toasts, "toast", Child<TextMeshProUGUI>(toast, "toast"));
+        Set(toasts, "canvasGroup", toast);
+        Set(toasts, "toast", Child<TextMeshProUGUI>(toast, "toast"));
         var admin = Child<CanvasGroup>(toasts, "adminPanel");
-        AssetScene.Set(toasts, "adminPanel", admin);
-        AssetScene.Set(toasts, "closeAdminWindow", AssetScene.Button(admin, "closeAdminWindow", "CLOSE"));
-        AssetScene.Set(toasts, "quitAppFromAdmin", AssetScene.Button(admin, "quitAppFromAdmin", "QUIT"));
+        Set(toasts, "adminPanel", admin);
+        Set(toasts, "closeAdminWindow", Button(admin, "closeAdminWindow", "CLOSE"));
+        Set(toasts, "quitAppFromAdmin", Button(admin, "quitAppFromAdmin", "QUIT"));
         toasts.toastContentByType[ToastPanel.ToastType.NewAssetCreated] = new ToastContent { content = "New asset created" };
         toasts.toastContentByType[ToastPanel.ToastType.AssetModified] = new ToastContent { content = "Asset modified" };
     }
@@ -92,17 +92,6 @@ public static partial class Scenes
             var problem = Child<RectTransform>(item, "problemDetail");
             Set(item, "problemDetail", problem.gameObject);
             Set(item, "problemCopy", Child<TextMeshProUGUI>(problem, "problemCopy"));
-        }
-
-        /// <summary>Sets a serialized field by name, as the scene data would (private ones too).</summary>
-        public static void Set(object target, string name, object value) =>
-            target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
-
-        public static Button Button(Component parent, string name, string label)
-        {
-            var b = Child<Button>(parent, name);
-            Child<TextMeshProUGUI>(b, "label").text = label;
-            return b;
         }
     }
 }

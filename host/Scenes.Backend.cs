@@ -16,7 +16,7 @@ public static partial class Scenes
         var listener = new GameObject(nameof(UnisaveEntityBroadcastListener)).AddComponent<UnisaveEntityBroadcastListener>();
         var received = new UnityEvent();
         received.AddListener(Get<RealmLocal>().SyncWithServer);
-        TaskScene.Set(listener, "onEntityUpdateReceived", received);
+        Set(listener, "onEntityUpdateReceived", received);
         // J46
         new GameObject(nameof(UnisaveMigration), typeof(UnisaveMigration));
 
@@ -24,30 +24,28 @@ public static partial class Scenes
         var panel = Get<ConnectionPanel>();
         panel.ModalTitle = "CONNECTION";
         panel.contextOptions = Options(ContextOptions.ContextOption.Home);
-        Get<ContextTarget>().panelByButtons[ContextOptions.ContextOption.Connection] = panel;
-        var search = Get<SearchPanel>();
-        foreach (var list in new[] { search.contextOptions, search.nestedContext }) list?.AddRange(Options(ContextOptions.ContextOption.Connection));
+        SceneFields.Toolbar(ContextOptions.ContextOption.Connection, panel);
         var pages = Child<MA_PageController>(panel, "pages");
         pages.pageByButton = new Dictionary<MA_MenuButton, MA_Page>();
         var connection = Page<MA_PageConnection>(pages, "CONNECTION");
         Page<QRScanProcess>(pages, "SCAN").GetComponent<CanvasGroup>().EnableCanvasGroup(false); // the connection page shows first
 
         var status = ScriptableObject.CreateInstance<ConnectionStatusTypes>();
-        TaskScene.Set(status, "connectionDetailByStatus", new Dictionary<ConnectionStatusTypes.ConnectionStatus, ConnectionStatusTypes.ConnectionStatusDetail>
+        Set(status, "connectionDetailByStatus", new Dictionary<ConnectionStatusTypes.ConnectionStatus, ConnectionStatusTypes.ConnectionStatusDetail>
         {
             [ConnectionStatusTypes.ConnectionStatus.disconnected] = new() { textDescriptor = "DISCONNECTED", statusColor = Color.grey },
             [ConnectionStatusTypes.ConnectionStatus.failed] = new() { textDescriptor = "CONNECTION FAILED", statusColor = Color.red },
             [ConnectionStatusTypes.ConnectionStatus.attemptingConnection] = new() { textDescriptor = "CONNECTING...", statusColor = Color.yellow },
             [ConnectionStatusTypes.ConnectionStatus.connected] = new() { textDescriptor = "CONNECTED", statusColor = Color.green },
         });
-        TaskScene.Set(connection, "connectionStatus", status);
+        Set(connection, "connectionStatus", status);
         var target = Child<TMP_InputField>(connection, "connectionTargetIP");
-        TaskScene.Set(connection, "connectionTargetIP", target);
-        TaskScene.Set(connection, "connectButton", TaskScene.Button(connection, "connectButton", "CONNECT"));
+        Set(connection, "connectionTargetIP", target);
+        Set(connection, "connectButton", Button(connection, "connectButton", "CONNECT"));
         var message = Child<TMP_InputField>(connection, "message");
         message.textComponent = Child<TextMeshProUGUI>(message, "text");
-        TaskScene.Set(connection, "sendMessageData", message.textComponent);
-        TaskScene.Set(connection, "sendMessage", TaskScene.Button(connection, "sendMessage", "SEND"));
+        Set(connection, "sendMessageData", message.textComponent);
+        Set(connection, "sendMessage", Button(connection, "sendMessage", "SEND"));
         var tcp = connection.connection = connection.gameObject.AddComponent<UnityTCPConnection>();
         tcp.onConnectionOpened += connection.OnConnectionOpened;
         tcp.onConnectionClosed += connection.OnConnectionClosed;
@@ -59,8 +57,8 @@ public static partial class Scenes
         foreach (var app in new[] { true, false })
         {
             var label = Child<SetVersion>(footer.transform, app ? "appVersion" : "schemaVersion");
-            TaskScene.Set(label, "target", label.gameObject.AddComponent<TextMeshProUGUI>());
-            TaskScene.Set(label, "applicationOrServer", app);
+            Set(label, "target", label.gameObject.AddComponent<TextMeshProUGUI>());
+            Set(label, "applicationOrServer", app);
         }
     }
 
@@ -68,11 +66,10 @@ public static partial class Scenes
     static T Page<T>(MA_PageController pages, string title) where T : MA_Page
     {
         var page = Child<T>(pages, title);
-        TaskScene.Set(page, "canvasGroup", page.gameObject.AddComponent<CanvasGroup>());
+        Set(page, "canvasGroup", page.gameObject.AddComponent<CanvasGroup>());
         var button = Child<MA_MenuButton>(pages, title + " page");
-        TaskScene.Set(button, "backing", button.gameObject.AddComponent<Image>());
-        var label = Child<TextMeshProUGUI>(button, "label");
-        label.text = title;
+        Set(button, "backing", button.gameObject.AddComponent<Image>());
+        Text(button, "label", title);
         pages.pageByButton[button] = page;
         return page;
     }

@@ -21,16 +21,16 @@ public static partial class Scenes
         panel.ModalTitle = "NEW CALIBRATION";
         panel.contextOptions = Options(SaveChanges, DiscardChanges, Attach, ContextOptions.ContextOption.Finalize);
         panel.revisitCalibrationContext = new UIPanel.OverrideContext { overrideTitle = "CALIBRATION", availableOptions = Options(SaveChanges, DiscardChanges, Attach, ContextOptions.ContextOption.Finalize) };
-        Cal.Set(panel, "autofillOutputToggle", Child<Toggle>(panel, "autofillOutputAsLeft"));
+        Set(panel, "autofillOutputToggle", Child<Toggle>(panel, "autofillOutputAsLeft"));
 
         // The graph: a title row per mode over the rows it builds from its row prefabs.
         var graph = Child<GraphCreation>(panel, "graph");
         graph.builtPoint = Child<RectTransform>(graph, "rows");
         graph.titleElementsByCalibration = new Dictionary<Mode, List<GameObject>>
         {
-            [Mode.transmitter] = new() { Cal.Text(graph, "INPUT % | INPUT | IDEAL | FOUND | FOUND UNITS | FOUND HMI | ERROR | PASS | LEFT | LEFT UNITS | LEFT HMI | ERROR | PASS").gameObject },
-            [Mode.controlValve] = new() { Cal.Text(graph, "INPUT % | INPUT | IDEAL % | FOUND % | FOUND LOOP | FOUND SCADA | ERROR | PASS | LEFT % | LEFT LOOP | LEFT SCADA | ERROR | PASS").gameObject },
-            [Mode.digitalSwitch] = new() { Cal.Text(graph, "SIMULATED | FOUND LOCAL | FOUND HMI | PASS | LEFT LOCAL | LEFT HMI | PASS").gameObject },
+            [Mode.transmitter] = new() { Text(graph, "titles", "INPUT % | INPUT | IDEAL | FOUND | FOUND UNITS | FOUND HMI | ERROR | PASS | LEFT | LEFT UNITS | LEFT HMI | ERROR | PASS").gameObject },
+            [Mode.controlValve] = new() { Text(graph, "titles", "INPUT % | INPUT | IDEAL % | FOUND % | FOUND LOOP | FOUND SCADA | ERROR | PASS | LEFT % | LEFT LOOP | LEFT SCADA | ERROR | PASS").gameObject },
+            [Mode.digitalSwitch] = new() { Text(graph, "titles", "SIMULATED | FOUND LOCAL | FOUND HMI | PASS | LEFT LOCAL | LEFT HMI | PASS").gameObject },
         };
 
         var transmitter = Cal.View<TransmitterView>(panel, graph, "transmitter");
@@ -47,17 +47,21 @@ public static partial class Scenes
         Cal.Radio(digital.failRadio, RadioMenu.RadioMenuType.Fail, "OPEN", "CLOSED", "HOLD LAST");
         foreach (var (view, field, label) in new (Component, string, string)[] { (transmitter, "addCalibrationPoint", "ADD POINT"), (valve, "addCalibrationPoint", "ADD POINT"),
             (digital, "addCalibrationPoint", "ADD POINT"), (digital, "removeCalibrationPoint", "REMOVE POINT"), (digital, "autofill", "AUTOFILL") })
-            Cal.Label((Button)Cal.Get(view, field), label);
+        {
+            var b = (Button)Get(view, field);
+            Label(b, label);
+            b.gameObject.AddComponent<Image>();
+        }
 
         // The row prefabs: each cell a child of its own, its field or text named after it (the transmitter
         // rows read the transmitter view).
-        Cal.Set(graph, "transmitterRow", Prefab<GraphRowTransmitter>("TransmitterRow", r => { Cal.Set(r, "view", transmitter); Cal.Cells(r); }));
-        Cal.Set(graph, "controlValveRow", Prefab<GraphRowControlValve>("ControlValveRow", r => Cal.Cells(r)));
-        Cal.Set(graph, "digitalSwitchRow", Prefab<GraphRowDigitalSwitch>("DigitalSwitchRow", r =>
+        Set(graph, "transmitterRow", Prefab<GraphRowTransmitter>("TransmitterRow", r => { Set(r, "view", transmitter); Cal.Cells(r); }));
+        Set(graph, "controlValveRow", Prefab<GraphRowControlValve>("ControlValveRow", r => Cal.Cells(r)));
+        Set(graph, "digitalSwitchRow", Prefab<GraphRowDigitalSwitch>("DigitalSwitchRow", r =>
         {
             Holder(r, r);
             foreach (var t in new[] { r.foundLocal, r.foundHMI, r.leftLocal, r.leftHMI })
-                Child<TextMeshProUGUI>(t.toggle = Child<Toggle>(t, t.name), "label").text = t.name;
+                Text(t.toggle = Child<Toggle>(t, t.name), "label", t.name);
         }));
 
         // The signature panel: the pad to draw on, its clear button and the picture it shows.
@@ -68,28 +72,28 @@ public static partial class Scenes
         pad.drawingArea = pad.gameObject.AddComponent<RectTransform>();
         pad.drawingArea.sizeDelta = new Vector2(400, 150);
         pad.signatureImage = pad.gameObject.AddComponent<RawImage>();
-        Cal.Set(pad, "resetSignature", Cal.Button(pad, "resetSignature", "CLEAR"));
-        Cal.Set(signature, "signaturePad", pad);
+        Set(pad, "resetSignature", ImageButton(pad, "resetSignature", "CLEAR"));
+        Set(signature, "signaturePad", pad);
 
         // The photo panel: its attach button, the list it builds and the photo prefab.
         var attach = Get<AttachPanel>();
         attach.ModalTitle = "ATTACH PHOTOGRAPHS";
         attach.contextOptions = Options(Back);
-        attach.attachPhotograph = Cal.Button(attach, "attachPhotograph", "ATTACH PHOTOGRAPH");
-        Cal.Set(attach, "photographBuildPoint", Child<RectTransform>(attach, "photographs"));
-        Cal.Set(attach, "photograph", Prefab<UIAttachedPhotograph>("Photograph", p =>
+        attach.attachPhotograph = ImageButton(attach, "attachPhotograph", "ATTACH PHOTOGRAPH");
+        Set(attach, "photographBuildPoint", Child<RectTransform>(attach, "photographs"));
+        Set(attach, "photograph", Prefab<UIAttachedPhotograph>("Photograph", p =>
         {
-            Cal.Set(p, "rotateLeft", Cal.Button(p, "rotateLeft", "ROTATE LEFT"));
-            Cal.Set(p, "rotateRight", Cal.Button(p, "rotateRight", "ROTATE RIGHT"));
-            Cal.Set(p, "deleteQuery", Cal.Button(p, "deleteQuery", "DELETE"));
-            Cal.Set(p, "cancelDelete", Cal.Button(p, "cancelDelete", "CANCEL"));
-            Cal.Set(p, "inputField", Child<TMP_InputField>(p, "comment"));
+            Set(p, "rotateLeft", ImageButton(p, "rotateLeft", "ROTATE LEFT"));
+            Set(p, "rotateRight", ImageButton(p, "rotateRight", "ROTATE RIGHT"));
+            Set(p, "deleteQuery", ImageButton(p, "deleteQuery", "DELETE"));
+            Set(p, "cancelDelete", ImageButton(p, "cancelDelete", "CANCEL"));
+            Set(p, "inputField", Child<TMP_InputField>(p, "comment"));
             var status = Child<UIAttachedPhotographFileStatus>(p, "fileStatus");
             foreach (var (type, copy) in new[] { (UIAttachedPhotographFileStatus.StatusType.uploading, "Uploading"), (UIAttachedPhotographFileStatus.StatusType.inCloud, "In the cloud"),
                 (UIAttachedPhotographFileStatus.StatusType.downloading, "Downloading"), (UIAttachedPhotographFileStatus.StatusType.noInternetToDownload, "No internet to download"),
                 (UIAttachedPhotographFileStatus.StatusType.noInternetToUpload, "No internet to upload"), (UIAttachedPhotographFileStatus.StatusType.foundLocaly, "Found locally") })
                 status.detailyByType[type] = new UIAttachedPhotographFileStatus.StatusDetail { copy = copy };
-            Cal.Set(p, "fileStatus", status);
+            Set(p, "fileStatus", status);
         }));
 
         var viewer = Get<ViewPDFPanel>();
@@ -99,28 +103,30 @@ public static partial class Scenes
         // The inspection tag's add-calibration button and its previous-activities list.
         var search = Get<SearchPanel>();
         var tag = search.assetInspectionTag ??= Child<UIAssetInspectionTag>(search, "assetInspectionTag");
-        Cal.Label(Cal.Child<Button>(tag, "addNewCalibration"), "ADD CALIBRATION");
+        var add = Filled<Button>(tag, "addNewCalibration");
+        Label(add, "ADD CALIBRATION");
+        add.gameObject.AddComponent<Image>();
         var previous = tag.previousCalibrations ??= Child<UIActionMenuPreviousCalibrations>(tag, "previousCalibrations");
-        Cal.Set(previous, "buildPoint", Child<RectTransform>(previous, "activities").gameObject);
+        Set(previous, "buildPoint", Child<RectTransform>(previous, "activities").gameObject);
         var none = Child<CanvasGroup>(previous, "noCalibrations");
-        Child<TextMeshProUGUI>(none, "text").text = "NO PREVIOUS ACTIVITIES";
-        Cal.Set(previous, "noCalibrations", none);
+        Text(none, "text", "NO PREVIOUS ACTIVITIES");
+        Set(previous, "noCalibrations", none);
         var filter = Child<UIActionMenuPreviousCalibrationsViewSelect>(previous, "viewSelect");
         foreach (var (v, label) in new[] { (UIActionMenuPreviousCalibrationsViewSelect.ViewSelect.all, "ALL"),
             (UIActionMenuPreviousCalibrationsViewSelect.ViewSelect.calibrationsOnly, "CALIBRATIONS"), (UIActionMenuPreviousCalibrationsViewSelect.ViewSelect.checksheetsOnly, "CHECKSHEETS") })
         {
-            var b = Cal.Button(filter, "view" + v, label);
+            var b = ImageButton(filter, "view" + v, label);
             filter.buttonsByViewSelect[v] = new UIActionMenuPreviousCalibrationsViewSelectDataSet { button = b, backing = b.gameObject.AddComponent<ProceduralImage>(), title = b.GetComponentInChildren<TMP_Text>() };
         }
-        Cal.Set(previous, "viewSelect", filter);
-        Cal.Set(previous, "calibrationSets", Prefab<UIActionMenuCalibration>("PreviousActivity", m =>
+        Set(previous, "viewSelect", filter);
+        Set(previous, "calibrationSets", Prefab<UIActionMenuCalibration>("PreviousActivity", m =>
         {
             foreach (var (field, label) in new[] { ("rawDataButton", "RAW DATA"), ("pdfButton", "VIEW PDF"), ("checksheetButton", "VIEW CHECKSHEET"), ("deleteButton", "DELETE") })
-                Cal.Set(m, field, Cal.Button(m, field, label));
+                Set(m, field, ImageButton(m, field, label));
             var pages = Child<RectTransform>(m, "buttonBase"); // the page buttons, shown when a row holds several PDFs
-            Cal.Set(m, "buttonBase", pages);
-            Cal.Set(m, "leftButtonPDF", Cal.Button(pages, "leftButtonPDF", "<"));
-            Cal.Set(m, "rightButtonPDF", Cal.Button(pages, "rightButtonPDF", ">"));
+            Set(m, "buttonBase", pages);
+            Set(m, "leftButtonPDF", ImageButton(pages, "leftButtonPDF", "<"));
+            Set(m, "rightButtonPDF", ImageButton(pages, "rightButtonPDF", ">"));
             Holder(m, m);
         }));
 
@@ -130,104 +136,55 @@ public static partial class Scenes
     /// <summary>The calibrations' scene data helpers.</summary>
     static class Cal
     {
-        const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
-        static FieldInfo Field(System.Type t, string name)
-        {
-            for (; t != null; t = t.BaseType)
-                if (t.GetField(name, Fields | BindingFlags.DeclaredOnly) is FieldInfo f) return f;
-            throw new System.MissingFieldException(name);
-        }
-
-        public static void Set(object o, string name, object value) => Field(o.GetType(), name).SetValue(o, value);
-        public static object Get(object o, string name) => Field(o.GetType(), name).GetValue(o);
-
-        /// <summary>A component field of the scene's object; one left empty gets its child now.</summary>
-        public static T Child<T>(Component o, string name) where T : Component
-        {
-            if (Get(o, name) is T value && value != null) return value;
-            var made = Scenes.Child<T>(o, name);
-            Set(o, name, made);
-            return made;
-        }
-
         /// <summary>A view of the panel: every field its own child (the graph shared), its own test-gear list.</summary>
         public static T View<T>(CreateCalibrationPanel panel, GraphCreation graph, string name, params string[] absent) where T : EquipmentView
         {
-            var view = Scenes.Child<T>(panel, name);
+            var view = Child<T>(panel, name);
             view.gameObject.SetActive(false);
             view.graphCreation = graph;
-            foreach (var field in absent) Set(view, field, Missing<TMP_InputField>(view)); // fields the view's layout lacks
-            foreach (var f in typeof(T).GetFields(Fields))
+            foreach (var field in absent) Set(view, field, None(typeof(TMP_InputField))); // fields the view's layout lacks
+            foreach (var f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                 if (f.FieldType == typeof(UIManualUnitToggle))
                 {
                     // A unit: its list, or its own text when "manual" is on (named after the field, for the host).
-                    var unit = Scenes.Child<UIManualUnitToggle>(view, f.Name);
-                    Set(unit, "dropdown", Scenes.Child<TMP_Dropdown>(unit, f.Name + "List"));
-                    Set(unit, "inputField", Scenes.Child<TMP_InputField>(unit, f.Name + "Text"));
-                    Set(unit, "manualSetToggle", Scenes.Child<Toggle>(unit, f.Name + "Manual"));
+                    var unit = Child<UIManualUnitToggle>(view, f.Name);
+                    Set(unit, "dropdown", Child<TMP_Dropdown>(unit, f.Name + "List"));
+                    Set(unit, "inputField", Child<TMP_InputField>(unit, f.Name + "Text"));
+                    Set(unit, "manualSetToggle", Child<Toggle>(unit, f.Name + "Manual"));
                     f.SetValue(view, unit);
                 }
             Holder(view, view);
             Set(view.lastUsedDate, "targetField", view.date);
             var gear = view.testGear;
-            var gearParent = Scenes.Child<RectTransform>(gear, "testGear");
-            var inspections = Scenes.Child<RectTransform>(gear, "inspections");
+            var gearParent = Child<RectTransform>(gear, "testGear");
+            var inspections = Child<RectTransform>(gear, "inspections");
             Set(gear, "menuData", Resources.Load<PrebuiltMenuData>("PrebuiltMenuData"));
             Set(gear, "testGearParent", gearParent);
             Set(gear, "inspectionStateParent", inspections);
             Set(gear, "testGearUI", new TestGearUI { TestGear = new(), toggleBuildPoint = gearParent, togglePrefab = Prefab<ToggleTestGear>("TestGearToggle", t =>
             {
                 // The gear's name and expiry on the toggle itself (a person ticks it by its name).
-                var toggle = Scenes.Child<Toggle>(t, "testGear");
+                var toggle = Child<Toggle>(t, "testGear");
                 Set(t, "toggle", toggle);
-                Set(t, "testGearName", Scenes.Child<TextMeshProUGUI>(toggle, "name"));
-                Set(t, "date", Scenes.Child<TextMeshProUGUI>(toggle, "expiry"));
+                Set(t, "testGearName", Child<TextMeshProUGUI>(toggle, "name"));
+                Set(t, "date", Child<TextMeshProUGUI>(toggle, "expiry"));
             }) });
             Set(gear, "calibrationUI", Holder(new CalibrationInspectionUI(), inspections));
             return view;
         }
 
-        /// <summary>A reference the view leaves unassigned: Unity reads it as null, and the loader leaves it so.</summary>
-        static T Missing<T>(Component parent) where T : Component
-        {
-            var c = Scenes.Child<T>(parent, "missing");
-            Object.DestroyImmediate(c.gameObject);
-            return c;
-        }
-
         public static void Cells<T>(T row) where T : GraphRow
         {
             Holder(row, row);
-            foreach (var piece in row.GetComponentsInChildren<GraphPiece>()) piece.value = Scenes.Child<TMP_InputField>(piece, piece.name);
-            foreach (var label in row.GetComponentsInChildren<GraphPieceLabel>()) label.value = Scenes.Child<TextMeshProUGUI>(label, label.name);
+            foreach (var piece in row.GetComponentsInChildren<GraphPiece>()) piece.value = Child<TMP_InputField>(piece, piece.name);
+            foreach (var label in row.GetComponentsInChildren<GraphPieceLabel>()) label.value = Child<TextMeshProUGUI>(label, label.name);
         }
 
         public static void Radio(RadioMenu radio, RadioMenu.RadioMenuType type, params string[] options)
         {
             radio.MenuType = type;
             radio.associatedOptions = new List<Button>();
-            foreach (var o in options) radio.associatedOptions.Add(Button(radio, o, o));
-        }
-
-        public static Button Button(Component parent, string name, string label)
-        {
-            var b = Scenes.Child<Image>(parent, name).gameObject.AddComponent<Button>();
-            Scenes.Child<TextMeshProUGUI>(b, "label").text = label;
-            return b;
-        }
-
-        public static void Label(Button b, string text)
-        {
-            if (b.GetComponent<Image>() == null) b.gameObject.AddComponent<Image>();
-            (b.GetComponentInChildren<TMP_Text>(true) ?? Scenes.Child<TextMeshProUGUI>(b, "label")).text = text;
-        }
-
-        public static TMP_Text Text(Component parent, string text)
-        {
-            var t = Scenes.Child<TextMeshProUGUI>(parent, "titles");
-            t.text = text;
-            return t;
+            foreach (var o in options) radio.associatedOptions.Add(ImageButton(radio, o, o));
         }
     }
 }

@@ -34,18 +34,18 @@ public static partial class Scenes
         var panel = Get<CreateCheckSheetPanel>();
         panel.scriptableBySheet = new Dictionary<Types, CheckSheetScriptable> { [Types.HazardousArea] = ha, [Types.Loop] = loop };
         panel.genericScriptablesByName = generic;
-        CheckSheetData.Options(panel.contextOptions = new(), Option.SaveChanges, Option.DiscardChanges, Option.Attach, Option.Finalize);
+        panel.contextOptions = Options(Option.SaveChanges, Option.DiscardChanges, Option.Attach, Option.Finalize);
         CheckSheetData.Prefabs(panel);
 
         Get<ToastPanel>().toastContentByType[ToastPanel.ToastType.ChecksheetAdded] = new ToastContent { content = "Checksheet added" };
 
         var pdf = Get<PDFCreator>();
-        CheckSheetData.Set(pdf, "ha", ha);
-        CheckSheetData.Set(pdf, "loop", loop);
+        Set(pdf, "ha", ha);
+        Set(pdf, "loop", loop);
         pdf.checksheetsByRealmObject = new Dictionary<Type, CheckSheetScriptable> { [typeof(CheckSheetHazardousArea)] = ha, [typeof(CheckSheetLoop)] = loop };
         pdf.genericPermutationsByRealmObject = generic;
-        CheckSheetData.Set(pdf, "checkboxEmpty", Resources.Load<Sprite>("checkboxEmpty"));
-        CheckSheetData.Set(pdf, "checkboxTick", Resources.Load<Sprite>("checkboxTick"));
+        Set(pdf, "checkboxEmpty", Resources.Load<Sprite>("checkboxEmpty"));
+        Set(pdf, "checkboxTick", Resources.Load<Sprite>("checkboxTick"));
 
         // The inspection tag: its check-sheet buttons (shown by "ADD CHECKSHEET") and generic templates.
         var search = Get<SearchPanel>();
@@ -54,18 +54,18 @@ public static partial class Scenes
         var names = generic.Keys.ToArray();
         for (int i = 0; i < kinds.Length; i++)
         {
-            CheckSheetData.Set(tag, "add" + kinds[i] + (kinds[i] == "Level" ? "Check" : "") + "Scriptable", generic[names[i]]);
-            CheckSheetData.Label(CheckSheetData.Get<Button>(tag, "add" + kinds[i] + "CheckSheet"), names[i].ToUpper());
+            Set(tag, "add" + kinds[i] + (kinds[i] == "Level" ? "Check" : "") + "Scriptable", generic[names[i]]);
+            Label(Filled<Button>(tag, "add" + kinds[i] + "CheckSheet"), names[i].ToUpper());
         }
-        var buttons = new[] { "addHACheckSheet", "addLoopCheckSheet" }.Concat(kinds.Select(k => "add" + k + "CheckSheet")).Select(n => CheckSheetData.Get<Button>(tag, n)).ToList();
-        CheckSheetData.Label(buttons[0], "HAZARDOUS AREA");
-        CheckSheetData.Label(buttons[1], "LOOP");
-        var expand = CheckSheetData.Get<Button>(tag, "expandChecksheetView");
-        CheckSheetData.Label(expand, "ADD CHECKSHEET");
-        CheckSheetData.Set(tag, "checksheetText", expand.GetComponentInChildren<TMP_Text>());
-        CheckSheetData.Set(tag, "checkSheetButtons", buttons);
-        CheckSheetData.Set(tag, "nonChecksheetButtons", new[] { "addNewAsset", "printSticker", "modifyAsset", "attachCalibration", "addNewCalibration", "addNewTask" }
-            .Select(n => CheckSheetData.Get<Button>(tag, n)).ToList());
+        var buttons = new[] { "addHACheckSheet", "addLoopCheckSheet" }.Concat(kinds.Select(k => "add" + k + "CheckSheet")).Select(n => Filled<Button>(tag, n)).ToList();
+        Label(buttons[0], "HAZARDOUS AREA");
+        Label(buttons[1], "LOOP");
+        var expand = Filled<Button>(tag, "expandChecksheetView");
+        Label(expand, "ADD CHECKSHEET");
+        Set(tag, "checksheetText", expand.GetComponentInChildren<TMP_Text>());
+        Set(tag, "checkSheetButtons", buttons);
+        Set(tag, "nonChecksheetButtons", new[] { "addNewAsset", "printSticker", "modifyAsset", "attachCalibration", "addNewCalibration", "addNewTask" }
+            .Select(n => Filled<Button>(tag, n)).ToList());
     }
 
     /// <summary>The check sheets' scene data and its helpers.</summary>
@@ -112,11 +112,6 @@ public static partial class Scenes
             return s;
         }
 
-        public static void Options(List<ContextOptions.ContextOptionAvailablility> list, params Option[] options)
-        {
-            foreach (var o in options) list.Add(new ContextOptions.ContextOptionAvailablility(o) { availability = ContextOptions.ContextOptionAvailablility.Availability.always });
-        }
-
         /// <summary>The builder's prefabs (templates Instantiate copies), laid out as their scripts expect.</summary>
         public static void Prefabs(CreateCheckSheetPanel p)
         {
@@ -127,18 +122,18 @@ public static partial class Scenes
             p.subheading = Prefab<BuilderSubheading>("Subheading");
             p.haSwitch = Prefab<BuilderHASwitch>("ProtectionType", s =>
             {
-                s.ex_I = MakeButton(s, "ex_I", "EX I");
-                s.ex_iD = MakeButton(s, "ex_iD", "EX ID");
-                s.ex_nL = MakeButton(s, "ex_nL", "EX NL");
+                s.ex_I = ImageButton(s, "ex_I", "EX I", "text");
+                s.ex_iD = ImageButton(s, "ex_iD", "EX ID", "text");
+                s.ex_nL = ImageButton(s, "ex_nL", "EX NL", "text");
                 Set(s, "colorClicked", new Color(0.61f, 0.72f, 0.23f));
                 Set(s, "colorNotClicked", Color.white);
             });
-            p.haHeader = Prefab<RectTransform>("ChecksHeader", t => Text(t, "EQUIPMENT | DETAILED | CLOSE | VISUAL | RESULT | COMMENT"));
-            p.haColumnTitles = Prefab<RectTransform>("ColumnTitles", t => Text(t, "EQUIPMENT | DETAILED | CLOSE | VISUAL | RESULT | COMMENT"));
+            p.haHeader = Prefab<RectTransform>("ChecksHeader", t => Text(t, "text", "EQUIPMENT | DETAILED | CLOSE | VISUAL | RESULT | COMMENT"));
+            p.haColumnTitles = Prefab<RectTransform>("ColumnTitles", t => Text(t, "text", "EQUIPMENT | DETAILED | CLOSE | VISUAL | RESULT | COMMENT"));
             p.haColumn = Prefab<BuilderHAColumn>("Check", c =>
             {
                 c.equipmentLabel = Child<UIBuildableLabel>(c, "equipment");
-                Set(c.equipmentLabel, "_label", Text(c.equipmentLabel, ""));
+                Set(c.equipmentLabel, "_label", Text(c.equipmentLabel, "text", ""));
                 c.resultToggle = Switch(c, "result", null);
                 c.commentInputField = Child<UIBuildableInputField>(c, "comment");
                 var field = Child<TMP_InputField>(c.commentInputField, "commentField");
@@ -152,24 +147,22 @@ public static partial class Scenes
                 c.thirdPartySignature = new ChecksheetConductee.SignableObject { onSignTitle = "3RD PARTY INSPECTOR SIGNATURE" };
                 foreach (var (o, name) in new[] { (c.witnessSignature, "witnessSign"), (c.thirdPartySignature, "thirdPartySign") })
                 {
-                    o.signButton = MakeButton(c, name, "SIGN");
+                    o.signButton = ImageButton(c, name, "SIGN", "text");
                     o.targetText = o.signButton.GetComponentInChildren<TMP_Text>();
                 }
-                var context = new UIPanel.OverrideContext { overrideTitle = "SIGNATURE", availableOptions = new() };
-                Options(context.availableOptions, Option.Finalize, Option.DiscardChanges);
-                Set(c, "signContext", context);
+                Set(c, "signContext", new UIPanel.OverrideContext { overrideTitle = "SIGNATURE", availableOptions = Options(Option.Finalize, Option.DiscardChanges) });
             });
             p.ckColumnHeader = Prefab<ChecksheetColumnHeader>("InspectionHeader", h =>
             {
-                Set(h, "number", Text(h, "No.").gameObject);
-                Set(h, "columnTitle1", Text(h, ""));
-                Set(h, "columnTitle2", Text(h, ""));
-                Set(h, "passFallNA", Text(h, "PASS / FAIL / N/A").gameObject);
+                Set(h, "number", Text(h, "text", "No.").gameObject);
+                Set(h, "columnTitle1", Text(h, "text", ""));
+                Set(h, "columnTitle2", Text(h, "text", ""));
+                Set(h, "passFallNA", Text(h, "text", "PASS / FAIL / N/A").gameObject);
             });
             p.ckColumnContent = Prefab<ChecksheetColumnContent>("Inspection", c =>
             {
-                Set(c, "number", Text(c, ""));
-                Set(c, "inspectionBlurb", Text(c, ""));
+                Set(c, "number", Text(c, "text", ""));
+                Set(c, "inspectionBlurb", Text(c, "text", ""));
                 var remarks = Child<TMP_InputField>(c, "remarks");
                 remarks.placeholder.GetComponent<TMP_Text>().text = "Remarks";
                 Set(c, "remarks", remarks);
@@ -181,49 +174,10 @@ public static partial class Scenes
         static UIBuildableSwitchButton Switch(Component parent, string name, List<UIBuildableSwitchButton.SwitchState> states)
         {
             var s = Child<UIBuildableSwitchButton>(parent, name);
-            var b = MakeButton(s, name + "Button", states != null ? states[2].value : "");
+            var b = ImageButton(s, name + "Button", states != null ? states[2].value : "", "text");
             typeof(UIBuildableSwitchButton).GetMethod("Reset", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(s, null);
             Set(s, "_states", states ?? new List<UIBuildableSwitchButton.SwitchState>());
             return s;
-        }
-
-        static Button MakeButton(Component parent, string name, string label)
-        {
-            var b = Child<Image>(parent, name).gameObject.AddComponent<Button>();
-            Text(b, label);
-            return b;
-        }
-
-        static TMP_Text Text(Component parent, string text)
-        {
-            var t = Child<TextMeshProUGUI>(parent, "text");
-            t.text = text;
-            return t;
-        }
-
-        /// <summary>Gives a button of the scene the label a person reads on it.</summary>
-        public static void Label(Button b, string text)
-        {
-            (b.GetComponentInChildren<TMP_Text>(true) ?? Child<TextMeshProUGUI>(b, "label")).text = text;
-        }
-
-        static FieldInfo Field(Type t, string name)
-        {
-            for (; t != null; t = t.BaseType)
-                if (t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f) return f;
-            throw new MissingFieldException(name);
-        }
-
-        public static void Set(object o, string name, object value) => Field(o.GetType(), name).SetValue(o, value);
-
-        /// <summary>A component field of the scene's object; one the scene left empty gets its child now, as the loader would.</summary>
-        public static T Get<T>(Component o, string name) where T : Component
-        {
-            var f = Field(o.GetType(), name);
-            if (f.GetValue(o) is T value && value != null) return value;
-            var made = Child<T>(o, name);
-            f.SetValue(o, made);
-            return made;
         }
     }
 }

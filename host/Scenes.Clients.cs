@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -18,71 +17,71 @@ public static partial class Scenes
     {
         var panel = Get<UICreateClientPanel>();
         panel.ModalTitle = "CREATE CLIENT";
-        panel.contextOptions = ClientParts.Options(ContextOption.DiscardChanges);
+        panel.contextOptions = Options(ContextOption.DiscardChanges);
         panel.modifyClient = new UIPanel.OverrideContext
         {
             overrideTitle = "EDIT CLIENT",
-            availableOptions = ClientParts.Options(ContextOption.SaveChanges, ContextOption.DiscardChanges, ContextOption.Delete),
+            availableOptions = Options(ContextOption.SaveChanges, ContextOption.DiscardChanges, ContextOption.Delete),
         };
         // The toolbar's edit option opens this panel in edit mode (ContextTarget.ContextSelect); it is
         // offered once a client is open (the search panel's nested options, set in Scenes.Navigation).
         var search = Get<SearchPanel>();
         search.nestedContext ??= new List<ContextOptionAvailablility>();
         if (!search.nestedContext.Any(o => o.contextOption == ContextOption.EditContext))
-            search.nestedContext.AddRange(ClientParts.Options(ContextOption.EditContext));
+            search.nestedContext.AddRange(Options(ContextOption.EditContext));
         var target = Get<ContextTarget>();
         target.panelByButtons ??= new Dictionary<ContextOption, UIPanel>();
         target.panelByButtons[ContextOption.EditContext] = panel;
 
         var overview = Child<UICreateClient_PageOverview>(panel, "overview");
-        ClientParts.Set(panel, "overview", overview);
+        Set(panel, "overview", overview);
         overview.panel = panel;
         var setup = overview.setup = Child<UICreateClient_Setup>(overview, "clientSetup");
         var instrument = overview.instrument = Child<UICreateClient_Instrument>(overview, "instrumentImport");
-        ClientParts.Set(overview, "pages", new List<UICreateClient_Page> { setup, instrument });
+        Set(overview, "pages", new List<UICreateClient_Page> { setup, instrument });
         foreach (UICreateClient_Page page in new UICreateClient_Page[] { setup, instrument })
         {
             page.overview = overview;
-            ClientParts.Set(page, "canvasGroup", page.gameObject.AddComponent<CanvasGroup>());
+            Set(page, "canvasGroup", page.gameObject.AddComponent<CanvasGroup>());
         }
-        overview.prevStepButton = ClientParts.Button(overview, "prevStep", "");
+        overview.prevStepButton = Button(overview, "prevStep", "");
         overview.prevStepText = overview.prevStepButton.GetComponentInChildren<TMP_Text>();
-        overview.nextStepButton = ClientParts.Button(overview, "nextStep", "");
+        overview.nextStepButton = Button(overview, "nextStep", "");
         overview.nextStepText = overview.nextStepButton.GetComponentInChildren<TMP_Text>();
 
         // Page 1: client name, logo, new site name, the site rows.
         setup.clientNameInput = Child<TMP_InputField>(setup, "clientName");
-        setup.clientAlreadyExists = ClientParts.Text(setup, "clientAlreadyExists", "A client with this name already exists").gameObject;
+        setup.clientAlreadyExists = Text(setup, "clientAlreadyExists", "A client with this name already exists").gameObject;
         var logo = Child<CanvasGroup>(setup, "logo");
         var insertLogo = Child<CanvasGroup>(logo, "insertLogoCanvas");
-        setup.insertLogo = ClientParts.Button(insertLogo, "insertLogo", "Insert logo");
+        setup.insertLogo = Button(insertLogo, "insertLogo", "Insert logo");
         var modifyLogo = Child<CanvasGroup>(logo, "modifyLogoCanvas");
         setup.uploadedLogoImage = Child<Image>(modifyLogo, "uploadedLogo");
         var siteName = Child<CanvasGroup>(setup, "siteNameCanvas");
         setup.siteNameInput = Child<TMP_InputField>(siteName, "newSiteName");
-        setup.siteAlreadyExists = ClientParts.Text(siteName, "siteAlreadyExists", "This site already exists").gameObject;
+        setup.siteAlreadyExists = Text(siteName, "siteAlreadyExists", "This site already exists").gameObject;
         var addSite = Child<CanvasGroup>(setup, "addSiteCanvas");
-        setup.addSiteButton = ClientParts.Button(addSite, "addSite", "Add site");
-        ClientParts.Set(setup, "logoCanvas", logo);
-        ClientParts.Set(setup, "insertLogoCanvas", insertLogo);
-        ClientParts.Set(setup, "modifyLogoCanvas", modifyLogo);
-        ClientParts.Set(setup, "siteNameCanvas", siteName);
-        ClientParts.Set(setup, "addSiteCanvas", addSite);
-        ClientParts.Set(setup, "siteShardBuildPoint", Child<RectTransform>(setup, "sites").transform);
-        ClientParts.Set(setup, "siteShard", ClientParts.SiteShardPrefab());
+        setup.addSiteButton = Button(addSite, "addSite", "Add site");
+        Set(setup, "logoCanvas", logo);
+        Set(setup, "insertLogoCanvas", insertLogo);
+        Set(setup, "modifyLogoCanvas", modifyLogo);
+        Set(setup, "siteNameCanvas", siteName);
+        Set(setup, "addSiteCanvas", addSite);
+        Set(setup, "siteShardBuildPoint", Child<RectTransform>(setup, "sites").transform);
+        Set(setup, "siteShard", ClientParts.SiteShardPrefab());
 
         // Page 2: one plant after the other, a spreadsheet or a placeholder for each.
-        instrument.currentTargetText = ClientParts.Text(instrument, "currentTarget", "");
+        instrument.currentTargetText = Text(instrument, "currentTarget", "");
         var noDoc = Child<CanvasGroup>(instrument, "noDocAttachedToPlant");
-        ClientParts.Text(noDoc, "note", "No spreadsheet attached: a placeholder instrument is added for this plant");
-        ClientParts.Set(instrument, "noDocAttachedToPlant", noDoc);
-        instrument.attachDocumentButton = ClientParts.Button(instrument, "attachDocument", "Attach spreadsheet");
-        instrument.importedFilePath = ClientParts.Text(instrument, "importedFilePath", "");
-        instrument.importNumber = ClientParts.Text(instrument, "importNumber", "");
+        Text(noDoc, "note", "No spreadsheet attached: a placeholder instrument is added for this plant");
+        Set(instrument, "noDocAttachedToPlant", noDoc);
+        instrument.attachDocumentButton = Button(instrument, "attachDocument", "Attach spreadsheet");
+        instrument.importedFilePath = Text(instrument, "importedFilePath", "");
+        instrument.importNumber = Text(instrument, "importNumber", "");
         var scroll = Child<ScrollRect>(instrument, "previewScroll");
-        ClientParts.Set(instrument, "rect", scroll);
+        Set(instrument, "rect", scroll);
         var preview = instrument.preview = Child<UIClientImportPreview>(scroll, "preview");
-        instrument.nextTarget = ClientParts.Button(instrument, "nextTarget", "Next plant");
+        instrument.nextTarget = Button(instrument, "nextTarget", "Next plant");
         ClientParts.Preview(preview, instrument);
 
         var toasts = Get<ToastPanel>();
@@ -91,42 +90,13 @@ public static partial class Scenes
 
         // The bucket the logos (and the other uploads) go to; the stand-in keeps it under INSPEC_S3_DIR.
         var aws = Get<AWSBucket>();
-        var config = (AWSConfig)ClientParts.Get(aws, "config") ?? new AWSConfig();
+        var config = (AWSConfig)Get(aws, "config") ?? new AWSConfig();
         if (string.IsNullOrEmpty(config.bucketID)) config.bucketID = "inspec";
-        ClientParts.Set(aws, "config", config);
+        Set(aws, "config", config);
     }
 
     static class ClientParts
     {
-        public static void Set(object o, string field, object value) => Field(o, field).SetValue(o, value);
-
-        public static object Get(object o, string field) => Field(o, field).GetValue(o);
-
-        // A field of the type or of a base type (private ones included).
-        static FieldInfo Field(object o, string field)
-        {
-            for (var t = o.GetType(); t != null; t = t.BaseType)
-                if (t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f) return f;
-            throw new MissingFieldException(o.GetType().Name, field);
-        }
-
-        public static List<ContextOptionAvailablility> Options(params ContextOption[] options) =>
-            options.Select(o => new ContextOptionAvailablility(o) { availability = ContextOptionAvailablility.Availability.always }).ToList();
-
-        public static TMP_Text Text(Component parent, string name, string text)
-        {
-            var t = Child<TextMeshProUGUI>(parent, name);
-            t.text = text;
-            return t;
-        }
-
-        public static Button Button(Component parent, string name, string label)
-        {
-            var b = Child<Button>(parent, name);
-            Text(b, "label", label);
-            return b;
-        }
-
         /// <summary>A site row with its plant rows (UICPSiteShard / UICPPlantShard prefabs).</summary>
         public static UICPSiteShard SiteShardPrefab()
         {

@@ -4,7 +4,6 @@
 // asset list, the quick results, and the QR camera panel.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using TMPro;
 using UnityEngine.UI;
 using UnityEngine;
@@ -67,30 +66,30 @@ public static partial class Scenes
         crumb.gameObject.AddComponent<SystemStateTextLink>();
         var title = Child<RectTransform>(state, "modalTitle");
         title.sizeDelta = new Vector2(1600, 40);
-        Nav.Set(state, "modalTitle", title.gameObject.AddComponent<TextMeshProUGUI>());
+        Set(state, "modalTitle", title.gameObject.AddComponent<TextMeshProUGUI>());
         title.gameObject.AddComponent<TextLink>(); // its help link opens the panel's help
 
         // The help popup: its texts and buttons under its own canvas group.
         var popup = Get<PopupPanel>();
-        Nav.Set(popup, "canvas", popup.gameObject.AddComponent<CanvasGroup>());
-        Nav.Set(popup, "title", Child<TextMeshProUGUI>(popup, "title"));
-        Nav.Set(popup, "content", Child<TextMeshProUGUI>(popup, "content"));
-        Nav.Set(popup, "actionOutcomeColorPositive", "<color=#9CB83B>");
-        Nav.Set(popup, "actionOutcomeColorNegative", "<color=#E05050>");
-        Nav.Set(popup, "actionOutcomeColorClose", "</color>");
-        popup.closeWindowButton = Nav.Button(popup, "closeHelp", "CLOSE");
-        popup.breakCaseReplay = Nav.Button(popup, "retryHelp", "RETRY");
+        Set(popup, "canvas", popup.gameObject.AddComponent<CanvasGroup>());
+        Set(popup, "title", Child<TextMeshProUGUI>(popup, "title"));
+        Set(popup, "content", Child<TextMeshProUGUI>(popup, "content"));
+        Set(popup, "actionOutcomeColorPositive", "<color=#9CB83B>");
+        Set(popup, "actionOutcomeColorNegative", "<color=#E05050>");
+        Set(popup, "actionOutcomeColorClose", "</color>");
+        popup.closeWindowButton = Button(popup, "closeHelp", "CLOSE");
+        popup.breakCaseReplay = Button(popup, "retryHelp", "RETRY");
 
         // The confirm dialog: shown by activating its object, hidden until then.
         var dialog = Get<UIModalDialog>();
         dialog.gameObject.AddComponent<CanvasGroup>();
-        Nav.Set(dialog, "layoutElement", dialog.gameObject.AddComponent<LayoutElement>());
-        Nav.Set(dialog, "confirmationDialog", Child<TextMeshProUGUI>(dialog, "confirmationDialog"));
+        Set(dialog, "layoutElement", dialog.gameObject.AddComponent<LayoutElement>());
+        Set(dialog, "confirmationDialog", Child<TextMeshProUGUI>(dialog, "confirmationDialog"));
         foreach (var (field, label) in new[] { ("Confirm", "CONFIRM"), ("Cancel", "CANCEL") })
         {
-            var button = Nav.Button(dialog, "button" + field, label);
-            Nav.Set(dialog, "button" + field, button);
-            Nav.Set(dialog, field.ToLowerInvariant(), button.GetComponentInChildren<TMP_Text>());
+            var button = Button(dialog, "button" + field, label);
+            Set(dialog, "button" + field, button);
+            Set(dialog, field.ToLowerInvariant(), button.GetComponentInChildren<TMP_Text>());
         }
         dialog.gameObject.SetActive(false);
 
@@ -99,19 +98,19 @@ public static partial class Scenes
         search.ModalTitle = "CLIENTS";
         search.contextOptions = Options(SearchContext, Home, ScanQRCode, ShowPopupHelp, LogOut);
         search.nestedContext = Options(SearchContext, Home, ScanQRCode, ShowPopupHelp, LogOut);
-        search.popupDetail = Nav.Help("Pick a client, then a site and a plant to list its instruments.",
+        search.popupDetail = Help("Pick a client, then a site and a plant to list its instruments.",
             "Type part of a tag in the search field to find an instrument; SCAN QR CODE reads an instrument's label.");
 
         // The search field's quick results: a list under its own canvas group.
         var contextSearch = search.contextSearch = Get<ContextSearch>();
         var mini = Child<ContextSearchMiniResults>(contextSearch, "miniResults");
-        Nav.Set(contextSearch, "miniResults", mini);
-        Nav.Set(mini, "canvasGroup", mini.gameObject.AddComponent<CanvasGroup>());
-        Nav.Set(mini, "miniResult", Prefab<ContextSearchMiniResultsValue>("MiniResult", v =>
+        Set(contextSearch, "miniResults", mini);
+        Set(mini, "canvasGroup", mini.gameObject.AddComponent<CanvasGroup>());
+        Set(mini, "miniResult", Prefab<ContextSearchMiniResultsValue>("MiniResult", v =>
         {
             v.gameObject.AddComponent<Button>();
-            Nav.Set(v, "baseMini", mini);
-            Nav.Set(v, "textResultValue", Child<TextMeshProUGUI>(v, "textResultValue"));
+            Set(v, "baseMini", mini);
+            Set(v, "textResultValue", Child<TextMeshProUGUI>(v, "textResultValue"));
         }));
 
         // The tiles by position: clients, sites (each with its plants), plants, and the asset list.
@@ -129,14 +128,14 @@ public static partial class Scenes
         var plant = Prefab<UIPlantSelector>("PlantSelector", s =>
         {
             s.gameObject.AddComponent<Button>();
-            Nav.Set(s, "nameLabel", Child<TextMeshProUGUI>(s, "nameLabel")); // first, so the button reads the plant's name where the site tile sets it
+            Set(s, "nameLabel", Child<TextMeshProUGUI>(s, "nameLabel")); // first, so the button reads the plant's name where the site tile sets it
         });
-        var client = Prefab<UIClientSelector>("ClientSelector", s => Nav.Set(s, "button", s.gameObject.AddComponent<Button>()));
+        var client = Prefab<UIClientSelector>("ClientSelector", s => Set(s, "button", s.gameObject.AddComponent<Button>()));
         var newClient = Prefab<UIClientSelector>("CreateNewClient", s =>
         {
-            Nav.Set(s, "button", s.gameObject.AddComponent<Button>());
-            Nav.Set(s, "title", Child<TextMeshProUGUI>(s, "title"));
-            ((TMP_Text)Nav.Get(s, "title")).text = "NEW CLIENT";
+            Set(s, "button", s.gameObject.AddComponent<Button>());
+            Set(s, "title", Child<TextMeshProUGUI>(s, "title"));
+            ((TMP_Text)Get(s, "title")).text = "NEW CLIENT";
         });
         var site = Prefab<UISiteSelector>("SiteSelector", s => s.plantSelectorPrefab = plant);
         // An asset row (the list's item): the tag, the shut mark, the selection mark.
@@ -144,9 +143,9 @@ public static partial class Scenes
         {
             var selector = r.gameObject.AddComponent<UIAssetSelector>();
             r.gameObject.AddComponent<Button>();
-            Nav.Set(selector, "title", Child<TextMeshProUGUI>(r, "Title"));
-            Nav.Set(selector, "shutIndicator", Child<TextMeshProUGUI>(r, "shutindicator"));
-            Nav.Set(selector, "selectedIcon", Child<Image>(r, "Selected"));
+            Set(selector, "title", Child<TextMeshProUGUI>(r, "Title"));
+            Set(selector, "shutIndicator", Child<TextMeshProUGUI>(r, "shutindicator"));
+            Set(selector, "selectedIcon", Child<Image>(r, "Selected"));
         });
         var asset = row.GetComponent<UIAssetSelector>();
         open.positionObjects = new PositionObjects
@@ -160,42 +159,19 @@ public static partial class Scenes
         var split = open.panelsByFormatType[PanelLayout.Format.Split].onOffParent;
         var list = Child<SearchPaneListAdapter>(split.transform, "assetList");
         Get<Constants>().searchPanelListAdapter = list;
-        Nav.Set(list, "_Params", new BaseParamsWithPrefab { ItemPrefab = row, Content = Child<RectTransform>(list, "Content") });
+        Set(list, "_Params", new BaseParamsWithPrefab { ItemPrefab = row, Content = Child<RectTransform>(list, "Content") });
         Child<UIInstrumentTagIdentifier>(split.transform, "instrumentIdentity");
 
         // The QR camera: its picture, the framing target, and its toolbar.
         var scan = Get<ScanQRPanel>();
         scan.ModalTitle = "SCAN QR CODE";
         scan.contextOptions = Options(Back, ShowPopupHelp);
-        Nav.Set(scan, "rawImage", Child<RectTransform>(scan, "cameraPicture").gameObject.AddComponent<RawImage>());
-        Nav.Set(scan, "target", Child<RectTransform>(scan, "target").gameObject.AddComponent<Image>());
-        scan.popupDetail = Nav.Help("Hold the instrument's QR code label up to the camera.", "The view jumps to that instrument once the code is read.");
+        Set(scan, "rawImage", Child<RectTransform>(scan, "cameraPicture").gameObject.AddComponent<RawImage>());
+        Set(scan, "target", Child<RectTransform>(scan, "target").gameObject.AddComponent<Image>());
+        scan.popupDetail = Help("Hold the instrument's QR code label up to the camera.", "The view jumps to that instrument once the code is read.");
     }
 
-    static class Nav
-    {
-        const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
-        /// <summary>Sets a serialized field by name, as the scene data would (private ones too).</summary>
-        public static void Set(object target, string name, object value)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-                if (t.GetField(name, Fields | BindingFlags.DeclaredOnly) is FieldInfo f) { f.SetValue(target, value); return; }
-            throw new MissingFieldException(target.GetType().Name, name);
-        }
-
-        public static object Get(object target, string name) => target.GetType().GetField(name, Fields).GetValue(target);
-
-        public static Button Button(Component parent, string name, string label)
-        {
-            var b = Child<Button>(parent, name);
-            Child<TextMeshProUGUI>(b, "label").text = label;
-            return b;
-        }
-
-        /// <summary>A panel's help text, one paragraph an entry.</summary>
-        public static PopupMessage Help(params string[] paragraphs) =>
-            new PopupMessage { infomation = new List<PopupMessageData>(Array.ConvertAll(paragraphs, p => (PopupMessageData)new PopupMessageDataCopy { copy = p })) };
-    }
-
+    /// <summary>A panel's help text, one paragraph an entry.</summary>
+    public static PopupMessage Help(params string[] paragraphs) =>
+        new PopupMessage { infomation = new List<PopupMessageData>(Array.ConvertAll(paragraphs, p => (PopupMessageData)new PopupMessageDataCopy { copy = p })) };
 }

@@ -16,17 +16,16 @@ public static partial class Scenes
         var attach = Get<AttachPDFPanel>();
         attach.ModalTitle = "ATTACH PDF CERTIFICATES";
         attach.contextOptions = Options(ContextOptions.ContextOption.Back);
-        SceneFields.Set(attach, "attachPDFS", SceneFields.Button(attach, "attachPDFS", "SELECT PDF FILES"));
-        SceneFields.Set(attach, "uploadPDFSText", SceneFields.Label(SceneFields.Set(attach, "uploadPDFS", SceneFields.Button(attach, "uploadPDFS")), "UPLOAD CALIBRATIONS"));
-        SceneFields.Set(attach, "buildPoint", Child<RectTransform>(attach, "files"));
-        SceneFields.Set(attach, "attachedPDFDetail", Prefab<AttachedPDFDetail>("AttachedPDFRow"));
-        SceneFields.Set(attach, "currentlySelectedItem", SceneFields.Missing<AttachedPDFDetail>());
+        Set(attach, "attachPDFS", Button(attach, "attachPDFS", "SELECT PDF FILES"));
+        Set(attach, "uploadPDFSText", Label(Set(attach, "uploadPDFS", Button(attach, "uploadPDFS")), "UPLOAD CALIBRATIONS"));
+        Set(attach, "buildPoint", Child<RectTransform>(attach, "files"));
+        Set(attach, "attachedPDFDetail", Prefab<AttachedPDFDetail>("AttachedPDFRow"));
+        Set(attach, "currentlySelectedItem", None(typeof(AttachedPDFDetail)));
         var picker = Child<DatePickerSettings>(attach, "datePicker");
-        SceneFields.Set(attach, "datepicker", picker);
-        SceneFields.Set(attach, "datePickerObject", picker.gameObject);
-        var explanation = Child<TextMeshProUGUI>(attach, "explanation");
-        explanation.text = "Select PDF certificates; pick a file to set its calibration date.";
-        SceneFields.Set(attach, "explanationObject", explanation.gameObject);
+        Set(attach, "datepicker", picker);
+        Set(attach, "datePickerObject", picker.gameObject);
+        var explanation = Text(attach, "explanation", "Select PDF certificates; pick a file to set its calibration date.");
+        Set(attach, "explanationObject", explanation.gameObject);
 
         // Bulk import: the file manager panel's store-files subpanel.
         var files = Get<CreateFilesPanel>();
@@ -34,30 +33,29 @@ public static partial class Scenes
         files.contextOptions = Options(ContextOptions.ContextOption.Back);
         SceneFields.Toolbar(ContextOptions.ContextOption.BulkFileManager, files);
         var store = SceneFields.Sub<StoreFilesSubpanel>(files, "IMPORT PDFS");
-        var viewer = SceneFields.Set(store, "pdfViewer", Child<PDFViewer>(store, "PDFViewer"));
-        var preview = SceneFields.Set(store, "pdfDetail", Child<PDFPreviewDetail>(store, "Preview Detail"));
-        var storeExplanation = Child<TextMeshProUGUI>(store, "Explanation");
-        storeExplanation.text = "Select or drop PDF certificates named with the instrument tag and date.";
+        var viewer = Set(store, "pdfViewer", Child<PDFViewer>(store, "PDFViewer"));
+        var preview = Set(store, "pdfDetail", Child<PDFPreviewDetail>(store, "Preview Detail"));
+        var storeExplanation = Text(store, "Explanation", "Select or drop PDF certificates named with the instrument tag and date.");
         store.previewWindowObjects = new Dictionary<string, GameObject>
         {
             ["PDFViewer"] = viewer.gameObject, ["Preview Detail"] = preview.gameObject, ["Explanation"] = storeExplanation.gameObject,
         };
-        var viable = SceneFields.Set(preview, "viableForm", Child<RectTransform>(preview, "viableForm").gameObject);
+        var viable = Set(preview, "viableForm", Child<RectTransform>(preview, "viableForm").gameObject);
         foreach (var field in new[] { "tagNumber", "calibrationDate", "clientDetail" })
-            SceneFields.Set(preview, field, Child<TMP_InputField>(viable.transform, field));
-        SceneFields.Set(preview, "previoius", SceneFields.Button(preview, "previoius", "<"));
-        SceneFields.Set(preview, "next", SceneFields.Button(preview, "next", ">"));
+            Set(preview, field, Child<TMP_InputField>(viable.transform, field));
+        Set(preview, "previoius", Button(preview, "previoius", "<"));
+        Set(preview, "next", Button(preview, "next", ">"));
 
         var dialog = Child<StoreFilesAddFileDialog>(store, "addFiles");
         dialog.gameObject.AddComponent<FileDragDropReciever>();
-        SceneFields.Set(dialog, "selectPDFFilesButton", SceneFields.Button(dialog, "selectPDFFilesButton", "SELECT PDF FILES"));
-        SceneFields.Set(dialog, "clearButton", SceneFields.Button(dialog, "clearButton", "CLEAR"));
-        SceneFields.Set(dialog, "uploadFilesButton", SceneFields.Button(dialog, "uploadFilesButton", "UPLOAD"));
-        SceneFields.Set(dialog, "buildPoint", Child<RectTransform>(dialog, "files"));
-        SceneFields.Set(dialog, "pDFDetail", Prefab<IncomingPDFDetail>("IncomingPDFRow"));
+        Set(dialog, "selectPDFFilesButton", Button(dialog, "selectPDFFilesButton", "SELECT PDF FILES"));
+        Set(dialog, "clearButton", Button(dialog, "clearButton", "CLEAR"));
+        Set(dialog, "uploadFilesButton", Button(dialog, "uploadFilesButton", "UPLOAD"));
+        Set(dialog, "buildPoint", Child<RectTransform>(dialog, "files"));
+        Set(dialog, "pDFDetail", Prefab<IncomingPDFDetail>("IncomingPDFRow"));
         var parser = Child<ParserPDF>(dialog, "parser");
-        SceneFields.Set(parser, "instrumentSearch", parser.gameObject.AddComponent<InstrumentSearch>());
-        SceneFields.Set(dialog, "pdfParser", parser);
-        SceneFields.Set(store, "addFiles", dialog);
+        Set(parser, "instrumentSearch", parser.gameObject.AddComponent<InstrumentSearch>());
+        Set(dialog, "pdfParser", parser);
+        Set(store, "addFiles", dialog);
     }
 }

@@ -24,85 +24,84 @@ public static partial class Scenes
 
         // Test gear: the list rows and the create / modify dialog.
         var gearDialog = SceneFields.Dialog<CreateTestAssetDialog>(gear, "create / modify test gear");
-        SceneFields.Set(gear, "testGearElement", Prefab<TestGearElement>("TestGearRow"));
-        SceneFields.Set(gear, "createDialog", gearDialog);
-        SceneFields.Set(gear, "addNewItem", SceneFields.Button(gear, "addNewItem", "ADD TEST GEAR"));
+        Set(gear, "testGearElement", Prefab<TestGearElement>("TestGearRow"));
+        Set(gear, "createDialog", gearDialog);
+        Set(gear, "addNewItem", Button(gear, "addNewItem", "ADD TEST GEAR"));
 
         // Equipment codes: the rows and the dialog, whose calibration-type dropdown lists the modes in
         // enum order (the dialog casts the picked index to CalibrationModesTypes).
         var codeDialog = SceneFields.Dialog<CreateEquipmentDialog>(codes, "create / modify equipment code");
         codeDialog.calibrationType = Child<TMP_Dropdown>(codeDialog, "calibrationType");
         codeDialog.calibrationType.AddOptions(Enum.GetValues(typeof(CalibrationModesTypes)).Cast<Enum>().Select(Util.EnumToReadableName).ToList());
-        SceneFields.Set(codes, "equipmentCodeElement", Prefab<EquipmentCodeElement>("EquipmentCodeRow"));
-        SceneFields.Set(codes, "createDialog", codeDialog);
-        SceneFields.Set(codes, "addNewItem", SceneFields.Button(codes, "addNewItem", "ADD EQUIPMENT CODE"));
+        Set(codes, "equipmentCodeElement", Prefab<EquipmentCodeElement>("EquipmentCodeRow"));
+        Set(codes, "createDialog", codeDialog);
+        Set(codes, "addNewItem", Button(codes, "addNewItem", "ADD EQUIPMENT CODE"));
 
         // Workgroups: group, user and shared-login rows, the workgroup dialog and the user dialog.
         var wgDialog = SceneFields.Dialog<CreateWorkgroupDialog>(groups, "create / modify workgroup");
-        SceneFields.Set(wgDialog, "canvas", wgDialog.gameObject.AddComponent<CanvasGroup>());
-        SceneFields.Set(wgDialog, "users", Prefab<CreateWorkgroupUserItem>("WorkgroupMemberRow"));
+        Set(wgDialog, "canvas", wgDialog.gameObject.AddComponent<CanvasGroup>());
+        Set(wgDialog, "users", Prefab<CreateWorkgroupUserItem>("WorkgroupMemberRow"));
         var shared = Child<RectTransform>(wgDialog, "sharedAccountEmailParent");
-        SceneFields.Set(wgDialog, "sharedAccountEmailParent", shared.gameObject);
-        SceneFields.Set(wgDialog, "workgroupSharedEmail", Child<TMP_InputField>(shared, "workgroupSharedEmail"));
-        var noDelete = Child<TextMeshProUGUI>(wgDialog, "ownerNoDeleteLabel");
-        noDelete.text = "THIS WORKGROUP CAN'T BE DELETED";
-        SceneFields.Set(wgDialog, "ownerNoDeleteLabel", noDelete.gameObject);
-        SceneFields.Set(wgDialog, "workgroupUserBuildPoint", Child<RectTransform>(wgDialog, "members"));
-        SceneFields.Set(wgDialog, "createWorkgroupText", SceneFields.Label(SceneFields.Set(wgDialog, "createWorkgroup", SceneFields.Button(wgDialog, "createWorkgroup")), "CREATE"));
-        SceneFields.Set(wgDialog, "deleteWorkgroupButtonText", SceneFields.Label(SceneFields.Set(wgDialog, "deleteWorkgroup", SceneFields.Button(wgDialog, "deleteWorkgroup")), "DELETE"));
+        Set(wgDialog, "sharedAccountEmailParent", shared.gameObject);
+        Set(wgDialog, "workgroupSharedEmail", Child<TMP_InputField>(shared, "workgroupSharedEmail"));
+        var noDelete = Text(wgDialog, "ownerNoDeleteLabel", "THIS WORKGROUP CAN'T BE DELETED");
+        Set(wgDialog, "ownerNoDeleteLabel", noDelete.gameObject);
+        Set(wgDialog, "workgroupUserBuildPoint", Child<RectTransform>(wgDialog, "members"));
+        Set(wgDialog, "createWorkgroupText", Label(Set(wgDialog, "createWorkgroup", Button(wgDialog, "createWorkgroup")), "CREATE"));
+        Set(wgDialog, "deleteWorkgroupButtonText", Label(Set(wgDialog, "deleteWorkgroup", Button(wgDialog, "deleteWorkgroup")), "DELETE"));
 
-        SceneFields.Set(groups, "group", Prefab<WGGroup>("WorkgroupRow", g =>
+        Set(groups, "group", Prefab<WGGroup>("WorkgroupRow", g =>
         {
             var palette = Child<SelectablePalette>(g, "palette");
             Child<ProceduralImage>(palette, "backing");
-            SceneFields.Set(palette, "targetText", SceneFields.Set(g, "mainText", Child<TextMeshProUGUI>(palette, "mainText")));
-            SceneFields.Set(palette, "targetTextNonHighlight", new Color(0.2f, 0.2f, 0.2f, 1f)); // the resting colours (the editor's Reset)
-            SceneFields.Set(palette, "backNonHighlight", Color.white);
-            SceneFields.Set(g, "palette", palette);
-            g.edit = SceneFields.Button(g, "edit", "EDIT WORKGROUP");
+            Set(palette, "targetText", Set(g, "mainText", Child<TextMeshProUGUI>(palette, "mainText")));
+            Set(palette, "targetTextNonHighlight", new Color(0.2f, 0.2f, 0.2f, 1f)); // the resting colours (the editor's Reset)
+            Set(palette, "backNonHighlight", Color.white);
+            Set(g, "palette", palette);
+            g.edit = Button(g, "edit", "EDIT WORKGROUP");
         }));
-        SceneFields.Set(groups, "user", Prefab<WGUser>("UserRow", u =>
+        Set(groups, "user", Prefab<WGUser>("UserRow", u =>
         {
-            u.edit = SceneFields.Button(u, "edit", "EDIT");
+            u.edit = Button(u, "edit", "EDIT");
             var active = Child<WGUserSetActive>(u, "userSetActive");
-            var available = SceneFields.Set(active, "asAvailable", Child<RectTransform>(active, "asAvailable").gameObject);
-            SceneFields.Set(active, "bindAsActive", SceneFields.Button(available.transform, "bindAsActive", "MAKE SIGNING USER"));
-            SceneFields.Set(active, "asActive", SceneFields.Label(active, "SIGNING USER").gameObject);
-            SceneFields.Set(u, "userSetActive", active);
+            var available = Set(active, "asAvailable", Child<RectTransform>(active, "asAvailable").gameObject);
+            Set(active, "bindAsActive", Button(available.transform, "bindAsActive", "MAKE SIGNING USER"));
+            Set(active, "asActive", Text(active, "label", "SIGNING USER").gameObject);
+            Set(u, "userSetActive", active);
         }));
-        SceneFields.Set(groups, "sharedUser", Prefab<WGSharedUser>("SharedLoginRow"));
-        SceneFields.Set(groups, "currentlyTargetedGroup", SceneFields.Missing<WGGroup>());
-        SceneFields.Set(groups, "addUsers", SceneFields.Button(groups, "addUsers", "ADD USER"));
-        SceneFields.Set(groups, "addWorkGroup", SceneFields.Button(groups, "addWorkGroup", "ADD WORKGROUP"));
-        SceneFields.Set(groups, "workgroupBuildPoint", Child<RectTransform>(groups, "workgroups"));
-        SceneFields.Set(groups, "userBuildPoint", Child<RectTransform>(groups, "users"));
+        Set(groups, "sharedUser", Prefab<WGSharedUser>("SharedLoginRow"));
+        Set(groups, "currentlyTargetedGroup", None(typeof(WGGroup)));
+        Set(groups, "addUsers", Button(groups, "addUsers", "ADD USER"));
+        Set(groups, "addWorkGroup", Button(groups, "addWorkGroup", "ADD WORKGROUP"));
+        Set(groups, "workgroupBuildPoint", Child<RectTransform>(groups, "workgroups"));
+        Set(groups, "userBuildPoint", Child<RectTransform>(groups, "users"));
         var userDialog = UserDialog(groups);
-        SceneFields.Set(groups, "newUserDialog", userDialog);
-        SceneFields.Set(groups, "newWorkGroupDialog", wgDialog);
+        Set(groups, "newUserDialog", userDialog);
+        Set(groups, "newWorkGroupDialog", wgDialog);
 
-        SceneFields.Set(panel, "userProfile", profile);
-        SceneFields.Set(panel, "createTestAsset", gearDialog.gameObject);
-        SceneFields.Set(panel, "createEquipmentDialog", codeDialog.gameObject);
-        SceneFields.Set(panel, "createWorkgroupDialog", wgDialog.gameObject);
-        SceneFields.Set(panel, "createUserDialog", userDialog.gameObject);
+        Set(panel, "userProfile", profile);
+        Set(panel, "createTestAsset", gearDialog.gameObject);
+        Set(panel, "createEquipmentDialog", codeDialog.gameObject);
+        Set(panel, "createWorkgroupDialog", wgDialog.gameObject);
+        Set(panel, "createUserDialog", userDialog.gameObject);
 
         // The signing-user panel: the group's users as selectable rows, and its own new-user dialog.
         var change = Get<ChangeUserPanel>();
         change.ModalTitle = "SIGNING USER";
         change.contextOptions = Options(ContextOptions.ContextOption.Back);
-        SceneFields.Set(change, "userSelectable", Prefab<UIUserSelectable>("SelectableUserRow", u =>
+        Set(change, "userSelectable", Prefab<UIUserSelectable>("SelectableUserRow", u =>
         {
             u.gameObject.AddComponent<Button>(); // the row is clicked to pick the user
-            SceneFields.Set(u, "title", Child<TextMeshProUGUI>(u, "title"));
-            u.modify = SceneFields.Button(u, "modify", "MODIFY");
-            SceneFields.Set(u, "selectedTextColor", Color.white);
-            SceneFields.Set(u, "nonSelectedTextColor", new Color(0.2f, 0.2f, 0.2f, 1f));
-            SceneFields.Set(u, "selectedBackingColor", new Color(0.03f, 0.13f, 0.17f, 1f));
-            SceneFields.Set(u, "nonSelectedBackingColor", Color.white);
+            Set(u, "title", Child<TextMeshProUGUI>(u, "title"));
+            u.modify = Button(u, "modify", "MODIFY");
+            Set(u, "selectedTextColor", Color.white);
+            Set(u, "nonSelectedTextColor", new Color(0.2f, 0.2f, 0.2f, 1f));
+            Set(u, "selectedBackingColor", new Color(0.03f, 0.13f, 0.17f, 1f));
+            Set(u, "nonSelectedBackingColor", Color.white);
         }));
-        var changeDialog = SceneFields.Set(change, "newUserDialog", UserDialog(change));
+        var changeDialog = Set(change, "newUserDialog", UserDialog(change));
         changeDialog.gameObject.SetActive(false); // opened by NEW USER or a row's MODIFY
-        SceneFields.Set(change, "createNewUserButton", SceneFields.Button(change, "createNewUserButton", "NEW USER"));
+        Set(change, "createNewUserButton", Button(change, "createNewUserButton", "NEW USER"));
 
         // The subpanel tabs (the window's subview), which these panels' subpanels need: a tab is a
         // clickable label (a Button too, so the host clicks it by its title).
@@ -111,7 +110,7 @@ public static partial class Scenes
         {
             window.subview = Child<SystemStateSubview>(window, "subview");
             window.subview.gameObject.AddComponent<CanvasGroup>();
-            SceneFields.Set(window.subview, "selectableViewButton", SceneManager.CreatePrefab("SubviewTab", tab =>
+            Set(window.subview, "selectableViewButton", SceneManager.CreatePrefab("SubviewTab", tab =>
             {
                 tab.AddComponent<Button>();
                 new GameObject("title").AddComponent<TextMeshProUGUI>().transform.SetParent(tab.transform, false);
@@ -128,20 +127,20 @@ public static partial class Scenes
     static CreateUserDialog UserDialog(Component parent)
     {
         var d = SceneFields.Dialog<CreateUserDialog>(parent, "create / modify user");
-        SceneFields.Set(d, "canvas", d.gameObject.AddComponent<CanvasGroup>());
+        Set(d, "canvas", d.gameObject.AddComponent<CanvasGroup>());
         d.privledgeLevel = Child<TMP_Dropdown>(d, "privledgeLevel");
         d.privledgeLevel.AddOptions(Enum.GetNames(typeof(UserObject.UserPrivilege)).ToList());
 
         var noSignature = Child<CanvasGroup>(d, "noSignatureOnFile");
-        Child<TextMeshProUGUI>(noSignature, "text").text = "NO SIGNATURE ON FILE";
-        SceneFields.Set(d, "noSignatureOnFile", noSignature);
-        var view = SceneFields.Set(d, "signatureView", Child<CanvasGroup>(d, "signatureView"));
-        var editCanvas = SceneFields.Set(d, "editSignatureCanvas", Child<CanvasGroup>(d, "editSignatureCanvas"));
-        SceneFields.Set(d, "addOrEditSignature", SceneFields.Label(SceneFields.Set(d, "editSignatureButton", SceneFields.Button(editCanvas, "editSignatureButton")), "ADD SIGNATURE"));
-        var editing = SceneFields.Set(d, "editInProgressButtons", Child<CanvasGroup>(d, "editInProgressButtons"));
-        var clear = SceneFields.Set(d, "clearSignatureButton", SceneFields.Button(editing, "clearSignatureButton", "CLEAR"));
-        SceneFields.Set(d, "discardSignatureChangesButton", SceneFields.Button(editing, "discardSignatureChangesButton", "DISCARD"));
-        SceneFields.Set(d, "saveSignatureChangesButton", SceneFields.Button(editing, "saveSignatureChangesButton", "SAVE SIGNATURE"));
+        Text(noSignature, "text", "NO SIGNATURE ON FILE");
+        Set(d, "noSignatureOnFile", noSignature);
+        var view = Set(d, "signatureView", Child<CanvasGroup>(d, "signatureView"));
+        var editCanvas = Set(d, "editSignatureCanvas", Child<CanvasGroup>(d, "editSignatureCanvas"));
+        Set(d, "addOrEditSignature", Label(Set(d, "editSignatureButton", Button(editCanvas, "editSignatureButton")), "ADD SIGNATURE"));
+        var editing = Set(d, "editInProgressButtons", Child<CanvasGroup>(d, "editInProgressButtons"));
+        var clear = Set(d, "clearSignatureButton", Button(editing, "clearSignatureButton", "CLEAR"));
+        Set(d, "discardSignatureChangesButton", Button(editing, "discardSignatureChangesButton", "DISCARD"));
+        Set(d, "saveSignatureChangesButton", Button(editing, "saveSignatureChangesButton", "SAVE SIGNATURE"));
 
         var area = new GameObject("signaturePad").AddComponent<RectTransform>();
         area.sizeDelta = new Vector2(300, 100);
@@ -150,27 +149,16 @@ public static partial class Scenes
         var pad = area.gameObject.AddComponent<SignaturePad>();
         pad.drawingArea = area;
         pad.signatureImage = Child<RawImage>(pad, "signatureImage");
-        SceneFields.Set(pad, "resetSignature", clear);
-        SceneFields.Set(d, "signaturePad", pad);
-        SceneFields.Set(d, "showSignatureAsEditable", Child<ProceduralImage>(view, "showSignatureAsEditable"));
+        Set(pad, "resetSignature", clear);
+        Set(d, "signaturePad", pad);
+        Set(d, "showSignatureAsEditable", Child<ProceduralImage>(view, "showSignatureAsEditable"));
         return d;
     }
 }
 
-/// <summary>Scene-data helpers for the PDF and settings areas (Scenes.Pdfs.cs, Scenes.Settings.cs).</summary>
+/// <summary>Scene-data helpers for the PDF and settings areas (Scenes.Pdfs.cs, Scenes.Settings.cs); Toolbar serves Backend and Tasks too.</summary>
 internal static class SceneFields
 {
-    /// <summary>Sets the (private) serialized field of o, as the inspector would; returns the value.</summary>
-    public static T Set<T>(object o, string field, T value)
-    {
-        var t = o.GetType();
-        System.Reflection.FieldInfo f = null;
-        for (; f == null && t != null; t = t.BaseType)
-            f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-        (f ?? throw new MissingFieldException(o.GetType().Name, field)).SetValue(o, value);
-        return value;
-    }
-
     /// <summary>The toolbar option opens panel, and the search panel (at every level) offers it.</summary>
     public static void Toolbar(ContextOptions.ContextOption option, UIPanel panel)
     {
@@ -193,35 +181,12 @@ internal static class SceneFields
     public static T Dialog<T>(Component parent, string name) where T : Component
     {
         var d = Scenes.Child<T>(parent, name);
-        Set(d, "title", Scenes.Child<TextMeshProUGUI>(d, "title"));
+        Scenes.Set(d, "title", Scenes.Child<TextMeshProUGUI>(d, "title"));
         if (d.GetType().GetField("createButton", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic) != null)
         {
-            Set(d, "createSave", Label(Set(d, "createButton", Button(d, "createButton")), "CREATE"));
-            Set(d, "deleteButtonText", Label(Set(d, "deleteButton", Button(d, "deleteButton")), "DELETE"));
+            Scenes.Set(d, "createSave", Scenes.Label(Scenes.Set(d, "createButton", Scenes.Button(d, "createButton")), "CREATE"));
+            Scenes.Set(d, "deleteButtonText", Scenes.Label(Scenes.Set(d, "deleteButton", Scenes.Button(d, "deleteButton")), "DELETE"));
         }
         return d;
-    }
-
-    public static Button Button(Component parent, string name, string label = null)
-    {
-        var b = Scenes.Child<Button>(parent, name);
-        if (label != null) Label(b, label);
-        return b;
-    }
-
-    public static TMP_Text Label(Component button, string text)
-    {
-        var t = Scenes.Child<TextMeshProUGUI>(button, "label");
-        t.text = text;
-        return t;
-    }
-
-    /// <summary>A reference the scene leaves empty ("None" in the inspector): a destroyed object, which
-    /// reads as null, so the scene loader leaves the field as it is.</summary>
-    public static T Missing<T>() where T : Component
-    {
-        var c = new GameObject("missing").AddComponent<T>();
-        UnityEngine.Object.DestroyImmediate(c.gameObject);
-        return c;
     }
 }

@@ -4,7 +4,6 @@
 // the sticker panel's radios, preview and printer-help steps.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -26,18 +25,15 @@ public static partial class Scenes
 
     static partial void Tasks()
     {
-        var target = Get<ContextTarget>();
-        target.panelByButtons ??= new();
-
         // J39, J43: the inspection tag's task and sticker buttons; the task form saves or discards through the toolbar.
         var tag = Get<SearchPanel>().assetInspectionTag;
-        TaskScene.Set(tag, "addNewTask", TaskScene.Button(tag, "addNewTask", "ADD TASK"));
-        TaskScene.Set(tag, "printSticker", TaskScene.Button(tag, "printSticker", "PRINT STICKER"));
+        Set(tag, "addNewTask", Button(tag, "addNewTask", "ADD TASK"));
+        Set(tag, "printSticker", Button(tag, "printSticker", "PRINT STICKER"));
         var task = Get<TaskCreationPanel>();
         task.ModalTitle = "TASK";
         task.contextOptions = Options(SaveChanges, DiscardChanges);
-        TaskScene.Set(task, "attachPhotograph", TaskScene.Button(task, "attachPhotograph", "ATTACH PHOTO"));
-        TaskScene.Set(task, "photoFrame", Prefab<TaskPhotoFrame>("TaskPhoto"));
+        Set(task, "attachPhotograph", Button(task, "attachPhotograph", "ATTACH PHOTO"));
+        Set(task, "photoFrame", Prefab<TaskPhotoFrame>("TaskPhoto"));
 
         // J40: the board, one group per priority; a row's assignee and status lists sit beside their cells.
         var board = Get<TaskOverviewPanel>();
@@ -49,21 +45,19 @@ public static partial class Scenes
             {
                 var cell = Child<TaskCellDropdown>(r, name + "Cell");
                 cell.dropdown = Child<TMP_Dropdown>(r, name);
-                TaskScene.Set(r, name, cell);
+                Set(r, name, cell);
             }
         });
         board.taskGroupsetsByPriorty = new();
         foreach (TaskOverviewPanel.TaskPriorty p in Enum.GetValues(typeof(TaskOverviewPanel.TaskPriorty)))
         {
             var group = Child<TaskGroupset>(board, p.ToString());
-            TaskScene.Set(group, "header", TaskScene.Text(group, "header", p.ToString().ToUpper()).transform);
-            TaskScene.Set(group, "zeroListComment", TaskScene.Text(group, "zeroListComment", "NO " + p.ToString().ToUpper() + " TASKS").transform);
-            TaskScene.Set(group, "column", row);
+            Set(group, "header", Text(group, "header", p.ToString().ToUpper()).transform);
+            Set(group, "zeroListComment", Text(group, "zeroListComment", "NO " + p.ToString().ToUpper() + " TASKS").transform);
+            Set(group, "column", row);
             board.taskGroupsetsByPriorty[p] = group;
         }
-        target.panelByButtons[ContextOptions.ContextOption.Tasks] = board;
-        var search = Get<SearchPanel>();
-        foreach (var list in new[] { search.contextOptions, search.nestedContext }) list?.AddRange(Options(ContextOptions.ContextOption.Tasks));
+        SceneFields.Toolbar(ContextOptions.ContextOption.Tasks, board);
 
         Projects();
         Stickers();
@@ -78,50 +72,50 @@ public static partial class Scenes
         var edit = projects.edit = Child<BuildProjectEdit>(projects, "edit");
         var action = projects.action = Child<BuildProjectAction>(projects, "action");
 
-        TaskScene.Set(overview, "createNewProject", TaskScene.Button(overview, "createNewProject", "NEW PROJECT"));
+        Set(overview, "createNewProject", Button(overview, "createNewProject", "NEW PROJECT"));
         var client = Prefab<UIProjectClientElement>("ProjectPlant");
         var item = Prefab<UIProjectItem>("ProjectClient", i =>
         {
             var points = Child<RectTransform>(i, "buildPoint");
-            TaskScene.Set(i, "buildPoint", points);
-            TaskScene.Set(i, "title", Child<TextMeshProUGUI>(points, "title"));
-            TaskScene.Set(i, "clientElement", client);
+            Set(i, "buildPoint", points);
+            Set(i, "title", Child<TextMeshProUGUI>(points, "title"));
+            Set(i, "clientElement", client);
         });
-        TaskScene.Set(overview, "view", Prefab<UIProjectView>("ProjectRow", v =>
+        Set(overview, "view", Prefab<UIProjectView>("ProjectRow", v =>
         {
-            TaskScene.Set(v, "item", item);
-            TaskScene.Set(v, "editButton", TaskScene.Button(v, "editButton", "EDIT"));
-            TaskScene.Set(v, "executeButton", TaskScene.Button(v, "executeButton", "RUN"));
+            Set(v, "item", item);
+            Set(v, "editButton", Button(v, "editButton", "EDIT"));
+            Set(v, "executeButton", Button(v, "executeButton", "RUN"));
         }));
 
         // The editor: tags typed on the left, the CSV and sticker tabs on the right.
         var tagInsert = Child<TMP_InputField>(edit, "tagInsert");
-        TaskScene.Set(edit, "tagInsert", tagInsert);
-        TaskScene.Set(edit, "tagInsertRect", tagInsert.GetComponent<RectTransform>() ?? tagInsert.gameObject.AddComponent<RectTransform>());
-        TaskScene.Set(edit, "tagItem", Prefab<ProjectTagItem>("ProjectTag", t => TaskScene.Set(t, "removeButton", TaskScene.Button(t, "removeButton", "REMOVE"))));
+        Set(edit, "tagInsert", tagInsert);
+        Set(edit, "tagInsertRect", tagInsert.GetComponent<RectTransform>() ?? tagInsert.gameObject.AddComponent<RectTransform>());
+        Set(edit, "tagItem", Prefab<ProjectTagItem>("ProjectTag", t => Set(t, "removeButton", Button(t, "removeButton", "REMOVE"))));
         foreach (var (name, label) in new[] { ("clearAll", "CLEAR ALL"), ("deleteProject", "DELETE"), ("saveProject", "SAVE"), ("saveRunProject", "SAVE & RUN") })
-            TaskScene.Set(edit, name, TaskScene.Button(edit, name, label));
+            Set(edit, name, Button(edit, name, label));
         var csv = Child<BuildProjectDefineCSV>(edit, "CSV");
         var printer = Child<BuildProjectDefinePrinter>(edit, "STICKER");
-        TaskScene.Set(edit, "defineCSV", csv);
-        TaskScene.Set(edit, "definePrinter", printer);
+        Set(edit, "defineCSV", csv);
+        Set(edit, "definePrinter", printer);
         // The tabs mark which part is being set; both parts stay live (saving and loading read both).
         var tabs = Child<SubViewInsetTarget>(edit, "tabs");
         tabs.targetGroupsByKey = new();
-        foreach (var (key, page) in new (string, Component)[] { ("CSV", TaskScene.Text(csv, "csvHint", "DRAG THE FIELDS THE CSV HOLDS INTO THE IN-USE ROW")), ("Printer", TaskScene.Text(printer, "stickerHint", "PICK THE STICKER'S SIZE, PARTS AND DATE")) })
+        foreach (var (key, page) in new (string, Component)[] { ("CSV", Text(csv, "csvHint", "DRAG THE FIELDS THE CSV HOLDS INTO THE IN-USE ROW")), ("Printer", Text(printer, "stickerHint", "PICK THE STICKER'S SIZE, PARTS AND DATE")) })
         {
             var tab = Child<SubViewInsetButton>(tabs, key + " tab");
             tab.ID = key;
             Child<ProceduralImage>(tab, "backing");
-            TaskScene.Text(tab, "label", key.ToUpper());
-            TaskScene.Set(tab, "target", tabs);
+            Text(tab, "label", key.ToUpper());
+            Set(tab, "target", tabs);
             tabs.targetGroupsByKey[key] = new SubViewInsetTarget.SubViewInsetGrouping { target = page.gameObject, button = tab };
         }
-        TaskScene.Set(edit, "target", tabs);
+        Set(edit, "target", tabs);
 
         // The CSV tab: every field starts unused in the home grid; dragged into the drop zone it is a column.
         var controller = Child<UICSVDragController>(csv, "columns");
-        TaskScene.Set(csv, "controller", controller);
+        Set(csv, "controller", controller);
         controller.csvCells = new()
         {
             [UICSVCelloutput.ExportTypes.standard] = new List<FileCreationCSVDataValue>(),
@@ -129,39 +123,39 @@ public static partial class Scenes
         };
         foreach (var (field, title) in csvFields)
             controller.csvCells[UICSVCelloutput.ExportTypes.instrumentObject].Add(new FileCreationCSVDataValue(field, typeof(InstrumentObject)) { humanReadable = title });
-        TaskScene.Text(controller, "notInUseTitle", "NOT IN USE:");
+        Text(controller, "notInUseTitle", "NOT IN USE:");
         var home = Child<RectTransform>(controller, "notInUse");
-        TaskScene.Set(controller, "home", home);
-        TaskScene.Set(controller, "gridGroup", home.gameObject.AddComponent<GridLayoutGroup>());
-        TaskScene.Text(controller, "inUseTitle", "IN USE (THE CSV'S COLUMNS, IN ORDER):");
+        Set(controller, "home", home);
+        Set(controller, "gridGroup", home.gameObject.AddComponent<GridLayoutGroup>());
+        Text(controller, "inUseTitle", "IN USE (THE CSV'S COLUMNS, IN ORDER):");
         var zone = Child<UIOutputDropZone>(controller, "inUse");
         zone.gameObject.AddComponent<RectTransform>().sizeDelta = new Vector2(40 * csvFields.Length, 200);
         var placeholder = Child<RectTransform>(zone, "placeholder");
         placeholder.gameObject.SetActive(false);
-        TaskScene.Set(zone, "pseudoObject", placeholder);
-        TaskScene.Set(controller, "dropZone", zone);
-        TaskScene.Set(controller, "dragPoint", Child<RectTransform>(controller, "dragLayer"));
-        TaskScene.Set(controller, "csvItem", Prefab<UIDraggableCSVItem>("CSVField", c =>
+        Set(zone, "pseudoObject", placeholder);
+        Set(controller, "dropZone", zone);
+        Set(controller, "dragPoint", Child<RectTransform>(controller, "dragLayer"));
+        Set(controller, "csvItem", Prefab<UIDraggableCSVItem>("CSVField", c =>
         {
             var self = c.GetComponent<RectTransform>() ?? c.gameObject.AddComponent<RectTransform>();
             self.sizeDelta = new Vector2(200, 40);
             c.self = self;
-            TaskScene.Set(c, "canvasGroup", c.gameObject.AddComponent<CanvasGroup>());
+            Set(c, "canvasGroup", c.gameObject.AddComponent<CanvasGroup>());
             var rotor = c.rotorPoint = Child<RectTransform>(c, "rotorPoint");
-            TaskScene.Set(c, "written", Child<TextMeshProUGUI>(rotor, "written"));
+            Set(c, "written", Child<TextMeshProUGUI>(rotor, "written"));
             foreach (var field in new[] { "dragControl", "home", "dragPoint", "gridGroup", "currentDropZone", "removeButton" }) // given when the cell is made or dropped; no remove button
-                TaskScene.Set(c, field, TaskScene.None(typeof(UIDraggableCSVItem).GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).FieldType));
+                Set(c, field, None(Field(typeof(UIDraggableCSVItem), field).FieldType));
         }));
-        TaskScene.Set(action, "csv", controller);
+        Set(action, "csv", controller);
 
         // The sticker tab: label size, sticker parts and the date (today's, or a fixed one typed in).
-        TaskScene.Set(printer, "labelSize", Radios(printer, "labelSize", "ProjectLabelSize", true, labelSizes));
-        TaskScene.Set(printer, "stickerMakeup", Radios(printer, "stickerMakeup", "ProjectStickerContent", false, stickerParts));
-        TaskScene.Set(printer, "dateType", Radios(printer, "dateType", "DateElement", true, "CURRENT DATE", "FIXED DATE"));
+        Set(printer, "labelSize", Radios(printer, "labelSize", "ProjectLabelSize", true, labelSizes));
+        Set(printer, "stickerMakeup", Radios(printer, "stickerMakeup", "ProjectStickerContent", false, stickerParts));
+        Set(printer, "dateType", Radios(printer, "dateType", "DateElement", true, "CURRENT DATE", "FIXED DATE"));
 
         // The run view.
         foreach (var (name, label) in new[] { ("setDirectory", "CHOOSE FOLDER"), ("showDirectory", "OPEN FOLDER"), ("editButton", "EDIT"), ("executeJob", "RUN") })
-            TaskScene.Set(action, name, TaskScene.Button(action, name, label));
+            Set(action, name, Button(action, name, label));
     }
 
     /// <summary>J43-J44: the sticker panel (size and parts radios, preview, print) and its printer-help steps.</summary>
@@ -170,15 +164,15 @@ public static partial class Scenes
         var utility = Get<PrintingUtility>();
         var job = Child<PrintStickerJob>(utility, "printStickerJob");
         var write = utility.printWrite = Child<PrintStickerWrite>(utility, "printWrite");
-        TaskScene.Set(utility, "printStickerJob", job);
+        Set(utility, "printStickerJob", job);
 
         var panel = Get<PrintStickerPanel>();
         panel.ModalTitle = "PRINT STICKER";
         panel.contextOptions = Options(CloseWindow);
-        panel.popupDetail = new PopupMessage { infomation = new() { new PopupMessageDataCopy { copy = "Pick the label size and what the sticker shows, then PRINT. PRINTER HELP goes through the printer's checks." } } };
-        TaskScene.Set(panel, "printWrite", write);
-        TaskScene.Set(panel, "printButton", TaskScene.Button(panel, "printButton", "PRINT"));
-        TaskScene.Set(panel, "editTemplate", TaskScene.Button(panel, "editTemplate", "OPEN TEMPLATE"));
+        panel.popupDetail = Help("Pick the label size and what the sticker shows, then PRINT. PRINTER HELP goes through the printer's checks.");
+        Set(panel, "printWrite", write);
+        Set(panel, "printButton", Button(panel, "printButton", "PRINT"));
+        Set(panel, "editTemplate", Button(panel, "editTemplate", "OPEN TEMPLATE"));
         Radios(panel, "labelSize", "LabelSize", true, labelSizes);
         var parts = Radios(panel, "stickerContent", "StickerContent", false, stickerParts);
 
@@ -193,36 +187,36 @@ public static partial class Scenes
             ["IANZ LOGO"] = Child<Image>(logos, "ianzLogo").gameObject,
             ["TAG IDENTIFIER & DATE"] = Child<RectTransform>(preview, "tagAndDate").gameObject,
         };
-        foreach (var part in new[] { "QR CODE", "E&I LOGO", "IANZ LOGO" }) TaskScene.Text(preview.observablePropertiesByFamilyMembers[part].transform, "caption", "(" + part + ")");
+        foreach (var part in new[] { "QR CODE", "E&I LOGO", "IANZ LOGO" }) Text(preview.observablePropertiesByFamilyMembers[part].transform, "caption", "(" + part + ")");
         preview.calibrationDate = Child<TextMeshProUGUI>(preview.observablePropertiesByFamilyMembers["TAG IDENTIFIER & DATE"].transform, "calibrationDate");
-        TaskScene.Set(preview, "dateField", Child<TMP_InputField>(panel, "dateField"));
-        TaskScene.Set(panel, "printStickerOutput", preview);
+        Set(preview, "dateField", Child<TMP_InputField>(panel, "dateField"));
+        Set(panel, "printStickerOutput", preview);
         var warning = Child<CanvasGroup>(panel, "launchInAdminModeWarning");
-        TaskScene.Text(warning, "text", "START THE PROGRAM AS ADMINISTRATOR TO PRINT");
-        TaskScene.Set(panel, "launchInAdminModeWarning", warning);
+        Text(warning, "text", "START THE PROGRAM AS ADMINISTRATOR TO PRINT");
+        Set(panel, "launchInAdminModeWarning", warning);
 
         // Printer help: the toggle sits outside the steps it shows and hides; each step's answer opens the next.
         var help = Child<PrinterDiagnostic>(panel, "diagnostic");
-        var toggle = TaskScene.Button(panel, "openDiagonistics", "PRINTER HELP");
+        var toggle = Button(panel, "openDiagonistics", "PRINTER HELP");
         help.openDiagonistics = toggle;
-        TaskScene.Set(help, "openDiagnosticsPane", toggle.gameObject.AddComponent<ProceduralImage>());
-        TaskScene.Set(help, "printerSticker", job);
-        help.downloadBpacEditor = TaskScene.Button(help, "downloadBpacEditor", "DOWNLOAD LABEL EDITOR");
-        help.sendDiagnosticReport = TaskScene.Button(help, "sendDiagnosticReport", "SEND REPORT");
+        Set(help, "openDiagnosticsPane", toggle.gameObject.AddComponent<ProceduralImage>());
+        Set(help, "printerSticker", job);
+        help.downloadBpacEditor = Button(help, "downloadBpacEditor", "DOWNLOAD LABEL EDITOR");
+        help.sendDiagnosticReport = Button(help, "sendDiagnosticReport", "SEND REPORT");
         var steps = Child<RectTransform>(help, "steps");
-        TaskScene.Set(help, "startPoint", steps);
+        Set(help, "startPoint", steps);
         help.panels = new();
         foreach (var (key, question) in new[] { ("Printer connected", "IS THE LABEL PRINTER PLUGGED IN AND SWITCHED ON?"), ("Tape loaded", "IS A LABEL TAPE LOADED?"), ("Test label", "DOES THE PRINTER'S OWN TEST LABEL PRINT?") })
         {
             var step = Child<CanvasGroup>(steps, key);
-            TaskScene.Text(step, "question", question);
-            help.panels.Add(new PrinterDiagnostic.DiagnosticPanel { key = key, canvas = step, openNextButton = new() { TaskScene.Button(step, key + " YES", "YES"), TaskScene.Button(step, key + " NO", "NO") } });
+            Text(step, "question", question);
+            help.panels.Add(new PrinterDiagnostic.DiagnosticPanel { key = key, canvas = step, openNextButton = new() { Button(step, key + " YES", "YES"), Button(step, key + " NO", "NO") } });
         }
         var report = Child<CanvasGroup>(steps, "Report");
-        TaskScene.Text(report, "question", "ANYTHING ELSE?");
-        TaskScene.Set(help, "reportComment", Child<TMP_InputField>(report, "reportComment"));
+        Text(report, "question", "ANYTHING ELSE?");
+        Set(help, "reportComment", Child<TMP_InputField>(report, "reportComment"));
         help.panels.Add(new PrinterDiagnostic.DiagnosticPanel { key = "Report", canvas = report, openNextButton = new() });
-        TaskScene.Set(panel, "diagnostic", help);
+        Set(panel, "diagnostic", help);
     }
 
     /// <summary>A radio family under parent: one radio per value (object named by it), each with its tick.</summary>
@@ -234,48 +228,10 @@ public static partial class Scenes
         foreach (var v in values)
         {
             var radio = Child<PrintStickerRadio>(family, v);
-            radio.content = TaskScene.Text(radio, "content", v);
-            TaskScene.Set(radio, "tickIcon", Child<Image>(radio, "tick"));
-            TaskScene.Set(radio, "backing", Child<ProceduralImage>(radio, "backing").gameObject.AddComponent<FreeModifier>());
+            radio.content = Text(radio, "content", v);
+            Set(radio, "tickIcon", Child<Image>(radio, "tick"));
+            Set(radio, "backing", Child<ProceduralImage>(radio, "backing").gameObject.AddComponent<FreeModifier>());
         }
         return family;
-    }
-
-    static class TaskScene
-    {
-        /// <summary>Sets a serialized field by name (private ones and the base class's too), as the inspector would.</summary>
-        public static void Set(object target, string name, object value)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-                if (t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f)
-                {
-                    f.SetValue(target, value);
-                    return;
-                }
-            throw new MissingFieldException(target.GetType().Name, name);
-        }
-
-        /// <summary>A reference the prefab leaves empty ("None"): a destroyed object, which reads as null, so the
-        /// scene loader leaves the field to the code that sets it.</summary>
-        public static Component None(Type type)
-        {
-            var c = new GameObject("none").AddComponent(type);
-            UnityEngine.Object.DestroyImmediate(c.gameObject);
-            return c;
-        }
-
-        public static TMP_Text Text(Component parent, string name, string text)
-        {
-            var t = Child<TextMeshProUGUI>(parent, name);
-            t.text = text;
-            return t;
-        }
-
-        public static Button Button(Component parent, string name, string label)
-        {
-            var b = Child<Button>(parent, name);
-            Text(b, "label", label);
-            return b;
-        }
     }
 }

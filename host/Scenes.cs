@@ -6,8 +6,10 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 public static partial class Scenes
 {
@@ -80,5 +82,67 @@ public static partial class Scenes
     public static T Child<T>(Component parent, string name = null) where T : Component
     {
         return (T)Child(parent, typeof(T), name ?? typeof(T).Name);
+    }
+
+    /// <summary>A serialized field of t or of a base class, private ones too.</summary>
+    public static FieldInfo Field(Type t, string name)
+    {
+        for (var s = t; s != null; s = s.BaseType)
+            if (s.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f) return f;
+        throw new MissingFieldException(t.Name, name);
+    }
+
+    /// <summary>Sets a serialized field by name, as the scene data would (private ones too); returns the value.</summary>
+    public static T Set<T>(object o, string name, T value)
+    {
+        Field(o.GetType(), name).SetValue(o, value);
+        return value;
+    }
+
+    public static object Get(object o, string name) => Field(o.GetType(), name).GetValue(o);
+
+    /// <summary>The component in o's field; one the scene left empty gets its child (named after the field) now, as the loader would.</summary>
+    public static T Filled<T>(Component o, string name) where T : Component =>
+        Get(o, name) is T value && value != null ? value : Set(o, name, Child<T>(o, name));
+
+    /// <summary>A new text child of parent.</summary>
+    public static TMP_Text Text(Component parent, string name, string text = "")
+    {
+        var t = Child<TextMeshProUGUI>(parent, name);
+        t.text = text;
+        return t;
+    }
+
+    /// <summary>A new button child of parent with its label (a text child "label"), if one is given.</summary>
+    public static Button Button(Component parent, string name, string label = null)
+    {
+        var b = Child<Button>(parent, name);
+        if (label != null) Text(b, "label", label);
+        return b;
+    }
+
+    /// <summary>A new button child of parent drawn on its image (the Image first), with its label.</summary>
+    public static Button ImageButton(Component parent, string name, string label, string labelName = "label")
+    {
+        var b = Child<Image>(parent, name).gameObject.AddComponent<Button>();
+        Text(b, labelName, label);
+        return b;
+    }
+
+    /// <summary>Gives a button the label a person reads on it: its text, or a new text child "label".</summary>
+    public static TMP_Text Label(Component button, string text)
+    {
+        var t = button.GetComponentInChildren<TMP_Text>(true) ?? Child<TextMeshProUGUI>(button, "label");
+        t.text = text;
+        return t;
+    }
+
+    /// <summary>A reference the scene leaves empty ("None"): a destroyed object, which reads as null, so the
+    /// scene loader leaves the field to the code that sets it.</summary>
+    public static Component None(Type type)
+    {
+        var c = new GameObject("none").AddComponent(type);
+        UnityEngine.Object.DestroyImmediate(c.gameObject);
+        return c;
     }
 }

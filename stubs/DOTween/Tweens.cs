@@ -11,7 +11,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Unset, Linear, InBack, OutBack, InOutCubic }
+    public enum Ease { Linear, InBack, OutBack, InOutCubic }
     public enum LoopType { Restart, Yoyo, Incremental }
     public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
 
@@ -76,7 +76,6 @@ namespace DG.Tweening
 
         public bool IsActive() => active;
         public void Pause() => playing = false;
-        public void Play() => playing = true;
 
         /// <summary>Back to the start values, paused.</summary>
         public void Rewind(bool includeDelay = true)

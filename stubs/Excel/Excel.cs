@@ -117,7 +117,6 @@ namespace FlexFramework.Excel
             } while (reader.NextResult());
         }
 
-        public int Count => sheets.Count;
         public WorkSheet this[int index] => sheets[index];
         public IEnumerator<WorkSheet> GetEnumerator() => sheets.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

@@ -10,8 +10,6 @@ namespace Paroxe.PdfRenderer
     {
         int pageCount;
 
-        public PDFDocument(byte[] buffer) { Open(buffer); }
-
         public PDFDocument(string filePath)
         {
             if (File.Exists(filePath)) Open(File.ReadAllBytes(filePath));

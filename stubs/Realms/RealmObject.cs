@@ -33,7 +33,6 @@ namespace Realms
         }
 
         public bool IsManaged => Store != null;
-        public bool IsValid => Store == null || !Removed;
         public Realm Realm => Store?.Realm;
 
         public event PropertyChangedEventHandler PropertyChanged;

@@ -21,12 +21,8 @@ namespace Realms
         public static implicit operator RealmValue(string value) => new RealmValue(value);
         public static implicit operator RealmValue(bool value) => new RealmValue(value);
         public static implicit operator RealmValue(int value) => new RealmValue(value);
-        public static implicit operator RealmValue(long value) => new RealmValue(value);
-        public static implicit operator RealmValue(double value) => new RealmValue(value);
         public static implicit operator RealmValue(DateTimeOffset value) => new RealmValue(value);
         public static implicit operator RealmValue(ObjectId value) => new RealmValue(value);
-        public static implicit operator RealmValue(Guid value) => new RealmValue(value);
-        public static implicit operator RealmValue(RealmObjectBase value) => new RealmValue(value);
 
         public static explicit operator string(RealmValue value) => value._value?.ToString();
         public static explicit operator bool(RealmValue value) => Convert.ToBoolean(value.Required());

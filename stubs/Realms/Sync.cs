@@ -13,8 +13,6 @@ namespace Realms.Sync
     public enum MetadataPersistenceMode
     {
         NotEncrypted,
-        Encrypted,
-        Disabled,
     }
 
     public class AppConfiguration
@@ -65,8 +63,6 @@ namespace Realms.Sync
         }
 
         internal string AppId { get; }
-
-        public static App Create(string appId) => Create(new AppConfiguration(appId));
 
         public static App Create(AppConfiguration config)
         {

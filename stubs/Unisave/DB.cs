@@ -15,47 +15,35 @@ namespace Unisave.Facades
     {
         public static EntityQuery<T> TakeAll<T>() where T : Entity, new() => new EntityQuery<T>();
 
-        public static T Find<T>(string entityId) where T : Entity, new()
-            => TakeAll<T>().Filter(e => e.EntityId == entityId).First();
-
         public static AqlQuery Query(string aql) => new AqlQuery(aql);
     }
 
     public class AqlQuery
     {
         readonly string aql;
-        readonly Dictionary<string, JToken> bindings = new Dictionary<string, JToken>();
 
         public AqlQuery(string aql) { this.aql = aql; }
 
-        public AqlQuery Bind(string name, object value)
-        {
-            bindings[name] = EntityStore.ToToken(value);
-            return this;
-        }
-
-        public List<T> GetAs<T>() => new AqlRunner(aql, bindings).Run().Select(EntityStore.FromDocument<T>).ToList();
+        public List<T> GetAs<T>() => new AqlRunner(aql).Run().Select(EntityStore.FromDocument<T>).ToList();
     }
 
     class AqlRunner
     {
         static readonly Regex TokenRx = new Regex(
-            @"\G\s*(?:(?<str>'(?:[^'\\]|\\.)*'|""(?:[^""\\]|\\.)*"")|(?<num>\d+(?:\.\d+)?(?:[eE][-+]?\d+)?)|(?<bind>@\w+)" +
+            @"\G\s*(?:(?<str>'(?:[^'\\]|\\.)*'|""(?:[^""\\]|\\.)*"")|(?<num>\d+(?:\.\d+)?(?:[eE][-+]?\d+)?)" +
             @"|(?<op>==|!=|<=|>=|&&|\|\||[<>.,()!-])|(?<word>[A-Za-z_][A-Za-z0-9_]*))");
 
         readonly List<(string kind, string text)> tokens = new List<(string, string)>();
-        readonly Dictionary<string, JToken> bindings;
         int pos;
         string variable;
 
-        public AqlRunner(string aql, Dictionary<string, JToken> bindings)
+        public AqlRunner(string aql)
         {
-            this.bindings = bindings;
             int at = 0;
             for (Match m = TokenRx.Match(aql, at); m.Success && m.Length > 0; m = TokenRx.Match(aql, at))
             {
                 at += m.Length;
-                string kind = new[] { "str", "num", "bind", "op", "word" }.First(k => m.Groups[k].Success);
+                string kind = new[] { "str", "num", "op", "word" }.First(k => m.Groups[k].Success);
                 tokens.Add((kind, m.Groups[kind].Value));
             }
             if (aql.Substring(at).Trim().Length > 0) throw new FormatException("AQL: cannot read '" + aql.Substring(at).Trim() + "'");
@@ -187,11 +175,6 @@ namespace Unisave.Facades
             if (kind == "num")
             {
                 var value = new JValue(double.Parse(text, CultureInfo.InvariantCulture));
-                return d => value;
-            }
-            if (kind == "bind")
-            {
-                if (!bindings.TryGetValue(text.Substring(1), out var value)) throw new FormatException("AQL: bind parameter " + text + " not given");
                 return d => value;
             }
             if (kind == "word")

@@ -15,8 +15,8 @@ namespace Unisave.Entities
         public DateTime CreatedAt { get; set; }
         public DateTime UpdatedAt { get; set; }
 
-        /// <summary>Inserts or overwrites; carefully = fail if someone else saved it since it was loaded.</summary>
-        public void Save(bool carefully = false) => EntityStore.Save(this, carefully);
+        /// <summary>Inserts or overwrites (the code only ever passes carefully = false).</summary>
+        public void Save(bool carefully = false) => EntityStore.Save(this);
 
         public void Delete() => EntityStore.Delete(this);
     }

@@ -53,16 +53,9 @@ namespace Unisave
             return JsonConvert.DeserializeObject(json, type, Settings);
         }
 
-        /// <summary>The stored JSON form as a token; dates stay strings, as the database holds them.</summary>
-        internal static JToken ToToken(object value)
-        {
-            using (var reader = new JsonTextReader(new StringReader(JsonConvert.SerializeObject(value, Settings))) { DateParseHandling = DateParseHandling.None })
-                return JToken.ReadFrom(reader);
-        }
-
         internal static T FromDocument<T>(JToken doc) => doc.ToObject<T>(Serializer);
 
-        internal static void Save(Entity entity, bool carefully)
+        internal static void Save(Entity entity)
         {
             lock (Gate)
             {
@@ -72,12 +65,6 @@ namespace Unisave
                 {
                     entity.EntityId = Guid.NewGuid().ToString("N");
                     entity.CreatedAt = DateTime.UtcNow;
-                }
-                else if (carefully)
-                {
-                    JObject stored = ReadDocument(Path.Combine(folder, entity.EntityId + ".json"));
-                    if (stored != null && FromDocument<DateTime>(stored["UpdatedAt"]) != entity.UpdatedAt)
-                        throw new InvalidOperationException("Entity " + entity.EntityId + " was changed by someone else since it was loaded.");
                 }
                 entity.UpdatedAt = DateTime.UtcNow;
                 WriteAtomically(Path.Combine(folder, entity.EntityId + ".json"), JsonConvert.SerializeObject(entity, Formatting.Indented, Settings));

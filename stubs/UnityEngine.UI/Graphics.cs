@@ -14,7 +14,6 @@ namespace UnityEngine.UI
         public virtual Material material { get => material_ ??= new Material(); set => material_ = value; }
         public RectTransform rectTransform => transform as RectTransform;
         public virtual void SetVerticesDirty() { }
-        public virtual void SetAllDirty() { }
     }
 
     public abstract class MaskableGraphic : Graphic
@@ -24,7 +23,7 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
+        public enum Type { Simple }
 
         public Sprite sprite { get; set; }
         public Type type { get; set; }

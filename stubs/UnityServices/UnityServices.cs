@@ -9,7 +9,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Unity.Services.Core
 {
-    public enum ServicesInitializationState { Uninitialized, Initializing, Initialized }
+    public enum ServicesInitializationState { Uninitialized, Initialized }
 
     public static class UnityServices
     {

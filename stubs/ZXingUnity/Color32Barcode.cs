@@ -29,10 +29,8 @@ namespace ZXing
             => new Color32LuminanceSource(newLuminances, width, height);
     }
 
-    /// <summary>ZXing.Net's generic reader, with the Color32 overload the Unity build has.</summary>
+    /// <summary>ZXing.Net's generic reader, under the name the Unity build has.</summary>
     public class BarcodeReader : BarcodeReaderGeneric
     {
-        public Result Decode(Color32[] pixels, int width, int height)
-            => Decode(new Color32LuminanceSource(pixels, width, height));
     }
 }

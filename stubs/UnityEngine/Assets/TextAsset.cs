@@ -14,7 +14,6 @@ namespace UnityEngine
         // A UTF-8 byte order mark is not part of the text.
         public string text => data.Length >= 3 && data[0] == 0xEF && data[1] == 0xBB && data[2] == 0xBF
             ? Encoding.UTF8.GetString(data, 3, data.Length - 3) : Encoding.UTF8.GetString(data);
-        public byte[] bytes => (byte[])data.Clone();
         public override string ToString() => text;
     }
 }

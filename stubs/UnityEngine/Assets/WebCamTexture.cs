@@ -34,9 +34,6 @@ namespace UnityEngine
         public bool videoVerticallyMirrored => false;
         public int videoRotationAngle => 0;
 
-        /// <summary>True while playing with a frame (a still picture is delivered every frame).</summary>
-        public bool didUpdateThisFrame => isPlaying && Refresh() != null;
-
         // Until a frame arrives the size is a 16x16 placeholder, as in Unity.
         public override int width => Refresh()?.width ?? 16;
         public override int height => Refresh()?.height ?? 16;

@@ -11,7 +11,6 @@ namespace UnityEngine
     public class YieldInstruction { }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public sealed class WaitForSeconds : YieldInstruction
     {
@@ -28,36 +27,11 @@ namespace UnityEngine
         public virtual void Reset() { }
     }
 
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        double until = -1;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (until < 0) until = Time.realtimeSinceStartupAsDouble + waitTime;
-                if (Time.realtimeSinceStartupAsDouble + 1e-6 < until) return true;
-                until = -1;
-                return false;
-            }
-        }
-    }
-
     public sealed class WaitUntil : CustomYieldInstruction
     {
         readonly Func<bool> predicate;
         public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
         public override bool keepWaiting => !predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
     }
 
     /// <summary>A running operation; coroutines can yield it and resume when it is done.</summary>
@@ -67,12 +41,6 @@ namespace UnityEngine
         Action<AsyncOperation> onCompleted;
 
         public virtual bool isDone => done;
-
-        public event Action<AsyncOperation> completed
-        {
-            add { if (isDone) value?.Invoke(this); else onCompleted += value; }
-            remove => onCompleted -= value;
-        }
 
         /// <summary>Stand-in only: marks the operation done and raises completed.</summary>
         public void SetDone()
@@ -221,12 +189,6 @@ namespace UnityEngine
 
         internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat) =>
             invokes.Add(new Invocation { owner = owner, method = method, time = Time.timeAsDouble + time, repeat = repeat });
-
-        internal static void CancelInvokes(MonoBehaviour owner, string method) =>
-            invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method) =>
-            invokes.Any(i => i.owner == (object)owner && (method == null || i.method == method));
 
         internal static void Clear() { running.Clear(); invokes.Clear(); }
     }

@@ -22,7 +22,6 @@ namespace UnityEngine
         /// <summary>Raised each frame after Update and the coroutines, before LateUpdate (tweens hook here).</summary>
         public static event Action Updating;
 
-        public static IEnumerable<GameObject> AllObjects => EngineCore.AllObjects();
         public static IEnumerable<GameObject> RootObjects => EngineCore.Roots();
         public static SynchronizationContext Context => context;
 

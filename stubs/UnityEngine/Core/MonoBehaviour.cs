@@ -14,29 +14,12 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) => CoroutineRunner.Start(this, routine);
 
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            var method = FindMethod(methodName);
-            if (method == null) { Debug.LogError($"Coroutine '{methodName}' couldn't be started: no such method on {GetType().Name}."); return null; }
-            object[] args = method.GetParameters().Length == 1 ? new[] { value } : null;
-            return StartCoroutine((IEnumerator)method.Invoke(this, args));
-        }
-
         public void StopCoroutine(Coroutine routine) => CoroutineRunner.Stop(this, c => c == routine);
-        public void StopCoroutine(IEnumerator routine) => CoroutineRunner.Stop(this, c => c.Root == routine);
-        public void StopCoroutine(string methodName) => CoroutineRunner.Stop(this, c => c.MethodName == methodName);
         public void StopAllCoroutines() => CoroutineRunner.Stop(this, c => true);
 
         // ---- Invoke by method name after a delay (scaled time), optionally repeating.
 
         public void Invoke(string methodName, float time) => CoroutineRunner.AddInvoke(this, methodName, time, -1f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => CoroutineRunner.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => CoroutineRunner.CancelInvokes(this, null);
-        public void CancelInvoke(string methodName) => CoroutineRunner.CancelInvokes(this, methodName);
-        public bool IsInvoking() => CoroutineRunner.IsInvoking(this, null);
-        public bool IsInvoking(string methodName) => CoroutineRunner.IsInvoking(this, methodName);
 
         public static void print(object message) => Debug.Log(message);
 

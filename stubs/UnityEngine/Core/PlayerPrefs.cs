@@ -34,16 +34,12 @@ namespace UnityEngine
         internal static void Reload() { lock (gate) store = null; }
 
         public static int GetInt(string key, int defaultValue = 0) { lock (gate) return Data.ints.TryGetValue(key, out var v) ? v : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0f) { lock (gate) return Data.floats.TryGetValue(key, out var v) ? v : defaultValue; }
         public static string GetString(string key, string defaultValue = "") { lock (gate) return Data.strings.TryGetValue(key, out var v) ? v : defaultValue; }
 
         public static void SetInt(string key, int value) => Change(s => { Remove(s, key); s.ints[key] = value; });
-        public static void SetFloat(string key, float value) => Change(s => { Remove(s, key); s.floats[key] = value; });
         public static void SetString(string key, string value) => Change(s => { Remove(s, key); s.strings[key] = value ?? ""; });
 
         public static bool HasKey(string key) { lock (gate) return Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key); }
-        public static void DeleteKey(string key) => Change(s => Remove(s, key));
-        public static void DeleteAll() => Change(s => { s.ints.Clear(); s.floats.Clear(); s.strings.Clear(); });
         public static void Save() => Change(s => { });
 
         static void Remove(Store s, string key) { s.ints.Remove(key); s.floats.Remove(key); s.strings.Remove(key); }

@@ -35,17 +35,6 @@ namespace UnityEngine
             return asset;
         }
 
-        public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).OfType<T>().ToArray();
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
-
-        public static Object[] LoadAll(string path, Type type)
-        {
-            var dir = Path.Combine(Root, path ?? "");
-            if (!Directory.Exists(dir)) return new Object[0];
-            return Directory.GetFiles(dir, "*", SearchOption.AllDirectories).Where(f => !f.EndsWith(".meta")).OrderBy(f => f, StringComparer.Ordinal)
-                .Select(f => Load(Path.ChangeExtension(Path.GetRelativePath(Root, f), null), type)).Where(a => a != null).Distinct().ToArray();
-        }
-
         public static T[] FindObjectsOfTypeAll<T>() where T : Object => FindObjectsOfTypeAll(typeof(T)).Cast<T>().ToArray();
 
         public static Object[] FindObjectsOfTypeAll(Type type) =>

@@ -11,12 +11,10 @@ namespace UnityEngine
         public static float realtimeSinceStartup => (float)real;
         public static float deltaTime { get; private set; } = 1f / 60f;
         public static float unscaledDeltaTime { get; private set; } = 1f / 60f;
-        public static float fixedDeltaTime { get; set; } = 1f / 60f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
 
         internal static double timeAsDouble => scaled;
-        internal static double realtimeSinceStartupAsDouble => real;
 
         internal static void Reset(float step)
         {

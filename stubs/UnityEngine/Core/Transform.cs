@@ -69,11 +69,6 @@ namespace UnityEngine
             return false;
         }
 
-        public void DetachChildren()
-        {
-            foreach (var child in children.ToArray()) child.SetParent(null, true);
-        }
-
         /// <summary>Finds a child by name, or by a path "a/b/c" through the children (inactive ones too).</summary>
         public Transform Find(string n)
         {

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's enums the code names: KeyCode, TextureFormat, RenderMode, FullScreenMode, OperatingSystemFamily (the Unity engine can't be had here).
+// Stand-in for UnityEngine's enums the code names: KeyCode, TextureFormat, RenderMode, OperatingSystemFamily (the Unity engine can't be had here).
 namespace UnityEngine
 {
     // Values follow the ASCII-like numbering Unity uses.
@@ -19,11 +19,9 @@ namespace UnityEngine
         LeftControl = 306,
     }
 
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 
-    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
+    public enum RenderMode { ScreenSpaceOverlay = 0 }
 
-    public enum FullScreenMode { ExclusiveFullScreen = 0, FullScreenWindow = 1, MaximizedWindow = 2, Windowed = 3 }
-
-    public enum OperatingSystemFamily { Other = 0, MacOSX = 1, Windows = 2, Linux = 3 }
+    public enum OperatingSystemFamily { Other = 0, Windows = 2 }
 }

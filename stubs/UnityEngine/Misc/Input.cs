@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine's Input (the Unity engine can't be had here). There is no keyboard or mouse:
-// whoever plays the user (host, tests) sets the input with the stand-in-only members PressKey, HoldKey,
-// SetMousePosition and SetAxis.
+// whoever plays the user (host, tests) sets the input with the stand-in-only members PressKey and
+// SetMousePosition; no axis moves.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -11,14 +11,12 @@ namespace UnityEngine
         // A key pressed between frames is down during the frame that runs next (Time.frameCount
         // moves on at the end of each frame).
         static readonly Dictionary<KeyCode, int> pressedInFrame = new Dictionary<KeyCode, int>();
-        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
-        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         static bool PressedNow(KeyCode key) => pressedInFrame.TryGetValue(key, out int f) && f == Time.frameCount;
 
         public static bool GetKeyDown(KeyCode key) { lock (gate) return PressedNow(key); }
-        public static bool GetKey(KeyCode key) { lock (gate) return held.Contains(key) || PressedNow(key); }
-        public static float GetAxis(string axisName) { lock (gate) return axes.TryGetValue(axisName, out float v) ? v : 0f; }
+        public static bool GetKey(KeyCode key) { lock (gate) return PressedNow(key); }
+        public static float GetAxis(string axisName) => 0f;
         public static Vector3 mousePosition { get; private set; }
 
         // ---- stand-in only: playing the user
@@ -26,13 +24,7 @@ namespace UnityEngine
         /// <summary>A key press: GetKeyDown(key) (and GetKey(key)) is true for the next frame only.</summary>
         public static void PressKey(KeyCode key) { lock (gate) pressedInFrame[key] = Time.frameCount; }
 
-        /// <summary>Holds a key down (GetKey true) until released with down = false.</summary>
-        public static void HoldKey(KeyCode key, bool down) { lock (gate) { if (down) held.Add(key); else held.Remove(key); } }
-
         /// <summary>Moves the pointer, in screen pixels from the bottom-left corner.</summary>
         public static void SetMousePosition(Vector2 screenPosition) => mousePosition = screenPosition;
-
-        /// <summary>Sets an axis such as "Mouse X"; it keeps that value until set again.</summary>
-        public static void SetAxis(string axisName, float value) { lock (gate) axes[axisName] = value; }
     }
 }

@@ -17,9 +17,7 @@ namespace UnityEngine
         }
 
         public string url { get; }
-        public bool isDone => request.isDone;
         public override bool keepWaiting => !request.isDone;
-        public string error => request.isDone ? request.error : null;
         public byte[] bytes => request.isDone ? request.downloadHandler.data ?? new byte[0] : new byte[0];
         public string text => request.isDone ? request.downloadHandler.text ?? "" : "";
 

@@ -10,12 +10,7 @@ namespace UnityEngine.SceneManagement
         internal Scene(int handle) { this.handle = handle; }
 
         public string name => SceneManager.Data(handle)?.name;
-        public bool isLoaded => SceneManager.Data(handle)?.loaded ?? false;
-        public bool IsValid() => SceneManager.Data(handle) != null;
-        public GameObject[] GetRootGameObjects() => EngineCore.RootsOf(handle).ToArray();
 
-        public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
-        public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
         public override bool Equals(object obj) => obj is Scene s && s.handle == handle;
         public override int GetHashCode() => handle;
     }

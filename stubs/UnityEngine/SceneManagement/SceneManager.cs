@@ -7,7 +7,7 @@ using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single = 0, Additive = 1 }
+    public enum LoadSceneMode { Single = 0 }
 
     public static class SceneManager
     {
@@ -32,8 +32,6 @@ namespace UnityEngine.SceneManagement
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
         static SceneManager() { ResetScenes(); }
-
-        public static Scene GetActiveScene() => new Scene(activeHandle);
 
         /// <summary>Stand-in only: registers the code that builds the named scene (kept across EngineLoop.Reset).</summary>
         public static void RegisterScene(string name, Action build)
@@ -62,8 +60,6 @@ namespace UnityEngine.SceneManagement
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
         public static void LoadScene(string sceneName, LoadSceneMode mode) => Queue(sceneName, mode);
-        public static AsyncOperation LoadSceneAsync(string sceneName) => Queue(sceneName, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Queue(sceneName, mode);
 
         static AsyncOperation Queue(string name, LoadSceneMode mode)
         {
@@ -78,7 +74,6 @@ namespace UnityEngine.SceneManagement
         }
 
         internal static SceneData Data(int handle) => scenes.FirstOrDefault(s => s.handle == handle);
-        internal static Scene SceneOf(int handle) => new Scene(handle);
 
         internal static void ResetScenes()
         {
