@@ -37,7 +37,8 @@ public abstract class SceneTest : IDisposable
         Constants.scriptablePersistantDataPath = null; // Constants.Awake reloads the path asset only when null
     }
 
-    /// <summary>Runs frames until the condition holds; real time passes too, for the code's Task.Delay waits.</summary>
+    /// <summary>Runs frames until the condition holds, about 60 a real second as the player runs, so the code's
+    /// real-time waits (Task.Delay) and its frame-time waits keep their proportion on any machine.</summary>
     protected static bool Until(Func<bool> condition, double seconds = 20)
     {
         var end = DateTime.UtcNow.AddSeconds(seconds);
@@ -45,7 +46,7 @@ public abstract class SceneTest : IDisposable
         {
             if (DateTime.UtcNow > end) return false;
             EngineLoop.Frame();
-            Thread.Sleep(1);
+            Thread.Sleep(16);
         }
         return true;
     }
