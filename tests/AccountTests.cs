@@ -32,8 +32,8 @@ public class AccountTests : SceneTest
     {
         StartToSearch();
         Assert.Equal("", Wait(InspecRealm.instance.Register("Cy", "Fox", "cy@example.com", "cyfox1234"))); // logged in, then out
-        Click(ContextOption.LogOut);
-        Click(ContextOption.CreateAccount);
+        Toolbar(ContextOption.LogOut);
+        Toolbar(ContextOption.CreateAccount);
         var create = ContextTarget.GetPanel<CreateAccountPanel>();
         Assert.True(create.Showing);
         var f = create.desktop;
@@ -60,8 +60,8 @@ public class AccountTests : SceneTest
     public void RegisterShowsWhyItRefusesAndRegistersNothing(string firstName, string password, string confirm, string message)
     {
         StartToSearch();
-        Click(ContextOption.LogOut);
-        Click(ContextOption.CreateAccount);
+        Toolbar(ContextOption.LogOut);
+        Toolbar(ContextOption.CreateAccount);
         var f = ContextTarget.GetPanel<CreateAccountPanel>().desktop;
         f.firstName.text = firstName;
         f.lastName.text = "Lee";
@@ -82,7 +82,7 @@ public class AccountTests : SceneTest
     public void SignUpByEmailCopiesTheAddressAndPasswordIntoTheLogInFields()
     {
         StartToSearch();
-        Click(ContextOption.LogOut);
+        Toolbar(ContextOption.LogOut);
         var login = ContextTarget.GetPanel<LoginPanel>();
         var signup = ContextTarget.GetPanel<EmailSignupPanel>();
         login.desktop.baseObject.Find("signUp").GetComponent<Button>().onClick.Invoke();
@@ -109,7 +109,7 @@ public class AccountTests : SceneTest
     {
         StartToSearch();
         Assert.Equal("", Wait(InspecRealm.instance.Register("Ann", "Lee", "ann@example.com", "secret12")));
-        Click(ContextOption.LogOut);
+        Toolbar(ContextOption.LogOut);
         var login = ContextTarget.GetPanel<LoginPanel>();
         login.desktop.resetPassword.onClick.Invoke();
         var reset = ContextTarget.GetPanel<ResetPasswordPanel>();
@@ -179,13 +179,5 @@ public class AccountTests : SceneTest
     {
         Assert.True(Until(() => task.IsCompleted));
         return task.Result;
-    }
-
-    static void Click(ContextOption option)
-    {
-        var item = Constants.instance.contextOptions.ContextsOptionsByBase[option];
-        Assert.True(item.gameObject.activeInHierarchy, option + " is not on the toolbar");
-        item.GetComponent<ContextButton>().button.onClick.Invoke();
-        EngineLoop.RunFrames(5);
     }
 }

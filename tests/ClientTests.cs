@@ -76,13 +76,6 @@ public class ClientTests : SceneTest
         return Setup.GetComponentsInChildren<UICPSiteShard>().First(s => s.siteName.text == name);
     }
 
-    static void Toolbar(ContextOptions.ContextOption option)
-    {
-        var item = Constants.instance.contextOptions.ContextsOptionsByBase[option];
-        Assert.True(item.gameObject.activeInHierarchy, option + " is not on the toolbar");
-        item.GetComponent<ContextButton>().button.onClick.Invoke();
-        EngineLoop.RunFrames(5);
-    }
 
     // Instruments of one client as "site/plant" pairs, seeded as an earlier import would have left them.
     static void Seed(string client, params string[] sitePlants)

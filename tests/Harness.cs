@@ -51,6 +51,15 @@ public abstract class SceneTest : IDisposable
         return true;
     }
 
+    /// <summary>Clicks a toolbar option, which must be showing, and lets the frames after the click run.</summary>
+    protected static void Toolbar(ContextOptions.ContextOption option, int frames = 5)
+    {
+        var item = Constants.instance.contextOptions.ContextsOptionsByBase[option];
+        Assert.True(item.gameObject.activeInHierarchy, option + " is not on the toolbar");
+        item.GetComponent<ContextButton>().button.onClick.Invoke();
+        EngineLoop.RunFrames(frames);
+    }
+
     /// <summary>J1 as far as the search panel: the main scene starts, connects and opens the next page.</summary>
     protected void StartToSearch() => StartToSearchFrom(splash: false);
 

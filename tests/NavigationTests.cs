@@ -35,11 +35,7 @@ public class NavigationTests : SceneTest
     // Runs past the search panel's 0.3 s rebuild debounce, as a person's next click would come.
     static void Frames() => EngineLoop.RunFrames(30);
 
-    static void Option(ContextOptions.ContextOption o)
-    {
-        Constants.instance.contextOptions.ContextsOptionsByBase[o].GetComponent<ContextButton>().button.onClick.Invoke();
-        Frames();
-    }
+    static void Option(ContextOptions.ContextOption o) => Toolbar(o, 30);
 
     static void Click(Component c)
     {

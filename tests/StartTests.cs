@@ -56,7 +56,7 @@ public class StartTests : SceneTest
         StartToSearch();
         var app = Realms.Sync.App.Create(new Realms.Sync.AppConfiguration("uni-prod"));
         app.EmailPasswordAuth.RegisterUserAsync("ann@example.com", "secret1").Wait();
-        Click(ContextOptions.ContextOption.LogOut);
+        Toolbar(ContextOptions.ContextOption.LogOut);
         var login = ContextTarget.GetPanel<LoginPanel>();
         Assert.True(login.Showing);
 
@@ -76,16 +76,10 @@ public class StartTests : SceneTest
     public void GroupLogInAfterLogOutReturnsToTheSearchPanel()
     {
         StartToSearch();
-        Click(ContextOptions.ContextOption.LogOut);
+        Toolbar(ContextOptions.ContextOption.LogOut);
         var login = ContextTarget.GetPanel<LoginPanel>();
         Assert.True(login.Showing && !ContextTarget.GetPanel<SearchPanel>().Showing);
         login.desktop.groupLogin.onClick.Invoke();
         Assert.True(Until(() => ContextTarget.GetPanel<SearchPanel>().Showing));
-    }
-
-    static void Click(ContextOptions.ContextOption option)
-    {
-        Constants.instance.contextOptions.ContextsOptionsByBase[option].GetComponent<ContextButton>().button.onClick.Invoke();
-        EngineLoop.RunFrames(5);
     }
 }
