@@ -33,7 +33,10 @@ public static partial class Scenes
     static void BuildMain()
     {
         foreach (var t in roots) new GameObject(t.Name, t);
+        var controller = Get<PanelController>();
+        controller.canvasGroup = controller.gameObject.AddComponent<CanvasGroup>(); // blocks the panels under it
         var panels = new GameObject(nameof(ContextTarget), typeof(ContextTarget)).transform;
+        panels.SetParent(controller.transform);
         foreach (var t in typeof(UIPanel).Assembly.GetTypes().Where(t => typeof(UIPanel).IsAssignableFrom(t) && !t.IsAbstract).OrderBy(t => t.Name))
         {
             var panel = new GameObject(t.Name, t);

@@ -111,6 +111,7 @@ public class LoginPanel : UIPanel
         if (await RCGate.IsLockedAsync(3000,"status","LOCK"))          // give RC 3 s-ish to load
         {
             Debug.Log("LOCKED");
+            StopCoroutine(statusCoroutine);
             currentPlatform.statusText.text = "SYSTEM LOCKED – PLEASE TRY AGAIN LATER";
             realmSunset.gameObject.SetActive(true);   
             return;                  

@@ -43,8 +43,12 @@ public class StartTests : SceneTest
         {
             SceneManager.LoadScene("main");
             Assert.True(Until(() => Object.FindObjectOfType<LoginPanel>()?.desktop.statusText.text.Contains("SYSTEM LOCKED") == true));
-            EngineLoop.RunFrames(30);
-            Assert.False(ContextTarget.GetPanel<SearchPanel>().Showing);
+            var status = Object.FindObjectOfType<LoginPanel>().desktop.statusText;
+            var person = new HostScreen();
+            person.Run("click groupLogin");
+            person.Run("click loginButton");
+            // The lock holds past the status rotation's 5 s: no click gets through and its text stays.
+            Assert.False(Until(() => ContextTarget.GetPanel<SearchPanel>().Showing || !status.text.Contains("SYSTEM LOCKED"), 6));
             Assert.Null(InspecRealm.instance.CurrentRealm);
         }
         finally { System.Environment.SetEnvironmentVariable("INSPEC_REMOTE_CONFIG", null); }
