@@ -41,7 +41,7 @@ public static partial class Scenes
         Set(connection, "connectionStatus", status);
         var target = Child<TMP_InputField>(connection, "connectionTargetIP");
         Set(connection, "connectionTargetIP", target);
-        Set(connection, "connectButton", Button(connection, "connectButton", "CONNECT"));
+        Set(connection, "connectButton", ImageButton(connection, "connectButton", "CONNECT"));
         var message = Child<TMP_InputField>(connection, "message");
         message.textComponent = Child<TextMeshProUGUI>(message, "text");
         Set(connection, "sendMessageData", message.textComponent);

@@ -21,7 +21,7 @@ public static partial class Scenes
         panel.ModalTitle = "NEW CALIBRATION";
         panel.contextOptions = Options(SaveChanges, DiscardChanges, Attach, ContextOptions.ContextOption.Finalize);
         panel.revisitCalibrationContext = new UIPanel.OverrideContext { overrideTitle = "CALIBRATION", availableOptions = Options(SaveChanges, DiscardChanges, Attach, ContextOptions.ContextOption.Finalize) };
-        Set(panel, "autofillOutputToggle", Child<Toggle>(panel, "autofillOutputAsLeft"));
+        Set(panel, "autofillOutputToggle", Child<Toggle>(panel, "autofillOutputAsLeft")).isOn = true; // as Constants.AutofillOutputAsLeft starts
 
         // The graph: a title row per mode over the rows it builds from its row prefabs.
         var graph = Child<GraphCreation>(panel, "graph");

@@ -29,9 +29,9 @@ public static partial class Scenes
     };
 
     // Draw order under ContextTarget (its UppermostOpenedPanel is the last drawn that shows): the two
-    // pages at the bottom, the forms over them, the overlays the forms open on top.
+    // pages at the bottom, the forms over them (the task form over the board that opens it), the overlays the forms open on top.
     static readonly string[] bottomPanels = { nameof(LoginPanel), nameof(SearchPanel) };
-    static readonly string[] topPanels = { nameof(ScanQRPanel), nameof(AttachPanel), nameof(SignaturePanel), nameof(ViewPDFPanel) };
+    static readonly string[] topPanels = { nameof(TaskCreationPanel), nameof(ScanQRPanel), nameof(AttachPanel), nameof(SignaturePanel), nameof(ViewPDFPanel) };
 
     static partial void Navigation()
     {

@@ -57,5 +57,6 @@ public static partial class Scenes
         Set(parser, "instrumentSearch", parser.gameObject.AddComponent<InstrumentSearch>());
         Set(dialog, "pdfParser", parser);
         Set(store, "addFiles", dialog);
+        Get<ToastPanel>().toastContentByType[ToastPanel.ToastType.PDFAdded] = new ToastContent { content = "PDFs added" };
     }
 }

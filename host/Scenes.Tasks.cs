@@ -94,7 +94,7 @@ public static partial class Scenes
         Set(edit, "tagInsertRect", tagInsert.GetComponent<RectTransform>() ?? tagInsert.gameObject.AddComponent<RectTransform>());
         Set(edit, "tagItem", Prefab<ProjectTagItem>("ProjectTag", t => Set(t, "removeButton", Button(t, "removeButton", "REMOVE"))));
         foreach (var (name, label) in new[] { ("clearAll", "CLEAR ALL"), ("deleteProject", "DELETE"), ("saveProject", "SAVE"), ("saveRunProject", "SAVE & RUN") })
-            Set(edit, name, Button(edit, name, label));
+            Set(edit, name, Button(edit, name, label)).interactable = name == "clearAll"; // no name, no project yet
         var csv = Child<BuildProjectDefineCSV>(edit, "CSV");
         var printer = Child<BuildProjectDefinePrinter>(edit, "STICKER");
         Set(edit, "defineCSV", csv);

@@ -105,6 +105,7 @@ public class BackendTests : SceneTest
         try
         {
             StartToSearch();
+            var log = Area.Log();
             Area.Click("Connection");
             string Shown(string name) => HostScreen.Find<TMP_Text>(name)?.text;
 
@@ -132,6 +133,7 @@ public class BackendTests : SceneTest
             Assert.Equal("DISCONNECT", HostScreen.Find<UnityEngine.UI.Button>("connectButton").GetComponentInChildren<TMP_Text>().text);
             Area.Click("connectButton");
             Assert.True(RealTime(() => Shown("connectStatus") == "DISCONNECTED"));
+            Assert.DoesNotContain(log, l => l.Contains("Exception"));
         }
         finally
         {

@@ -83,6 +83,7 @@ public class CalibrationTests : SceneTest
     public void TransmitterCalibrationIsSavedWithItsRowsErrorsAndPassFail()
     {
         OpenNew("PT-101");
+        Assert.Contains("(x) autofillOutputAsLeft", HostScreen.Render()); // the found readings fill the left ones below
         FillTransmitter("4.0", "8.1", "12.0", "16.3", "20.0");
         var row = Rows<GraphRowTransmitter>()[3];
         Assert.Equal(("75.00", "750.00", "16.00", "768.75", "1.87", "Fail"),

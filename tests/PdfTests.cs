@@ -102,6 +102,7 @@ public class PdfTests : SceneTest
         Assert.Equal("NON-VIABLE PDF", Field<TMP_Text>(preview, "title").text);
         Click(Field<Button>(dialog, "uploadFilesButton"));
         Assert.True(Until(() => Field<TMP_Text>(dialog, "countText").text == "UPLOAD PROCESS COMPLETED"));
+        Assert.Equal("PDFs added", Field<TMP_Text>(ToastPanel.instance, "toast").text);
         Assert.Equal(new DateTime(2024, 10, 12), Realm.Find<InstrumentObject>(pt.ID).performedPDFCalibrations.Single().Date.Date);
         Assert.Equal(new DateTime(2025, 1, 20), Realm.Find<InstrumentObject>(lt.ID).performedPDFCalibrations.Single().Date.Date);
         Assert.Equal(new[] { "LT200_20_01_2025.pdf", "pt101_cert.pdf" }, Directory.GetFiles(Bucket, "*.pdf", SearchOption.AllDirectories).Select(Path.GetFileName).OrderBy(n => n));

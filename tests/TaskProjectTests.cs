@@ -79,6 +79,11 @@ public class TaskProjectTests : SceneTest
         board.taskGroupsetsByPriorty[TaskOverviewPanel.TaskPriorty.urgent].GetComponentInChildren<TaskColumn>().transform.Find("tag").GetComponent<Button>().onClick.Invoke();
         Assert.True(Scenes.Get<TaskCreationPanel>().Showing);
         Assert.Equal("Check PT-101", HostScreen.Find<TMP_InputField>("taskDetail").text);
+        // Changed there and saved, in place; the form closes.
+        Area.Type("taskDetail", "PT-101 checked");
+        Area.Click("SaveChanges");
+        Assert.False(Scenes.Get<TaskCreationPanel>().Showing);
+        Assert.Equal("PT-101 checked", InspecRealm.instance.CurrentRealm.All<TaskObject>().ToList().Single(t => t.attachedTagIdentifier == a.ID).taskDetails);
     }
 
     [Fact]
@@ -245,6 +250,7 @@ static class Area
     public static MongoDB.Bson.ObjectId BuildProject(string name, string tags, string[] columns, string size, string fixedDate)
     {
         var projects = OpenNewProject();
+        Assert.False(HostScreen.Find<Button>("saveProject").interactable); // no name yet
         Type("projectName", name);
         Type("tagInsert", tags);
         EngineLoop.RunFrames(30);
