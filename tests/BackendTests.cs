@@ -49,7 +49,11 @@ public class BackendTests : SceneTest
         entity.manufacturer = "Siemens";
         entity.lastModified = DateTime.UtcNow;
         FacetClient.CallFacet(this, (FacetSync f) => f.SyncInstrumentObjects(entity));
-        FacetClient.CallFacet(this, (FacetSync f) => f.BroadcastUpdate("another device", DateTime.UtcNow));
+        // Its broadcast comes from another program: its own load of the app and the stand-in, none of this one's subscriptions.
+        var other = new System.Runtime.Loader.AssemblyLoadContext("another program", true);
+        other.LoadFromAssemblyPath(typeof(BroadcastHub).Assembly.Location);
+        var facet = other.LoadFromAssemblyPath(typeof(FacetSync).Assembly.Location).GetType(nameof(FacetSync));
+        facet.GetMethod(nameof(FacetSync.BroadcastUpdate)).Invoke(Activator.CreateInstance(facet), new object[] { "another device", DateTime.UtcNow });
         Assert.True(RealTime(() => realm.Find<InstrumentObject>(a.ID).manufacturer == "Siemens"));
     }
 

@@ -1,9 +1,11 @@
 // Stand-in for Unisave's broadcasting (server-to-client messages; the back end can't be had here):
-// messages go in-process, JSON round-tripped, to the clients that attached to a subscription of the channel.
+// a message is a JSON file in the store's broadcasts/<channel> folder, and each running program's clients
+// attached to a subscription of the channel pick up the files new to them on the frame loop.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
-using System.Threading;
+using Newtonsoft.Json.Linq;
 using Unisave.Broadcasting;
 
 namespace Unisave.Broadcasting
@@ -52,16 +54,18 @@ namespace Unisave.Broadcasting
     public class MessageRouter
     {
         readonly Dictionary<Type, Action<BroadcastingMessage>> handlers = new Dictionary<Type, Action<BroadcastingMessage>>();
-        readonly SynchronizationContext context = SynchronizationContext.Current;
         bool warnOnOthers;
 
         internal UnisaveBroadcastingClient Owner { get; }
         internal ChannelSubscription Subscription { get; }
+        /// <summary>The channel's message files this router has had (those sent before it attached count as had).</summary>
+        internal HashSet<string> Seen { get; }
 
         internal MessageRouter(UnisaveBroadcastingClient owner, ChannelSubscription subscription)
         {
             Owner = owner;
             Subscription = subscription;
+            Seen = new HashSet<string>(BroadcastHub.Files(subscription.ChannelName));
         }
 
         public MessageRouter Forward<TMessage>(Action<TMessage> handler) where TMessage : BroadcastingMessage
@@ -72,24 +76,25 @@ namespace Unisave.Broadcasting
 
         public void ElseLogWarning() { warnOnOthers = true; }
 
-        /// <summary>On the thread the router was made on, if that thread had a SynchronizationContext.</summary>
-        internal void Deliver(BroadcastingMessage message)
-        {
-            if (context == null) Route(message);
-            else context.Post(_ => Route(message), null);
-        }
-
-        void Route(BroadcastingMessage message)
+        internal void Route(BroadcastingMessage message)
         {
             if (handlers.TryGetValue(message.GetType(), out var handler)) handler(message);
             else if (warnOnOthers) UnityEngine.Debug.LogWarning("Broadcast " + message.GetType().Name + " on " + Subscription.ChannelName + " has no handler.");
         }
     }
 
-    /// <summary>Stand-in-only: the in-process register of attached subscriptions.</summary>
+    /// <summary>Stand-in-only: the message files in the store, and this process's register of attached subscriptions,
+    /// polled each frame on the main thread.</summary>
     public static class BroadcastHub
     {
         static readonly List<MessageRouter> routers = new List<MessageRouter>();
+
+        static BroadcastHub() { UnityEngine.EngineLoop.Updating += Poll; }
+
+        static string Folder(string channelName) => Path.Combine(EntityStore.Directory, "broadcasts", channelName);
+
+        internal static string[] Files(string channelName)
+            => Directory.Exists(Folder(channelName)) ? Directory.GetFiles(Folder(channelName), "*.json") : new string[0];
 
         internal static void Attach(MessageRouter router)
         {
@@ -98,14 +103,26 @@ namespace Unisave.Broadcasting
 
         internal static void Send(string channelName, BroadcastingMessage message)
         {
+            Directory.CreateDirectory(Folder(channelName));
+            var file = new JObject { ["type"] = message.GetType().AssemblyQualifiedName, ["message"] = JObject.FromObject(message, EntityStore.Serializer) };
+            EntityStore.WriteAtomically(Path.Combine(Folder(channelName), $"{DateTime.UtcNow.Ticks}-{Guid.NewGuid():N}.json"), file.ToString());
+        }
+
+        /// <summary>Each attached router gets the files of its channel it hasn't had, oldest first, each once.</summary>
+        static void Poll()
+        {
             List<MessageRouter> targets;
             lock (routers)
             {
                 routers.RemoveAll(r => r.Owner == null); // components destroyed since
-                targets = routers.Where(r => r.Subscription.ChannelName == channelName).ToList();
+                targets = routers.ToList();
             }
             foreach (var router in targets)
-                router.Deliver((BroadcastingMessage)EntityStore.RoundTrip(message, message.GetType()));
+                foreach (var path in Files(router.Subscription.ChannelName).OrderBy(f => f, StringComparer.Ordinal).Where(router.Seen.Add))
+                {
+                    var file = EntityStore.ReadDocument(path);
+                    router.Route((BroadcastingMessage)file["message"].ToObject(Type.GetType((string)file["type"]), EntityStore.Serializer));
+                }
         }
 
         /// <summary>Forget every subscription (between tests).</summary>
