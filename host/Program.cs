@@ -14,6 +14,7 @@ public static class Program
         Scenes.Register();
         var outbox = Environment.GetEnvironmentVariable("INSPEC_MAIL_OUTBOX");
         if (!string.IsNullOrEmpty(outbox)) Environment.SetEnvironmentVariable("INSPEC_MAIL_HOST", MailEndpoint.Start(outbox).Url);
+        Environment.SetEnvironmentVariable("INSPEC_PING_HOST", Environment.GetEnvironmentVariable("INSPEC_PING_HOST") ?? "127.0.0.1"); // the services are stand-ins here
         EngineLoop.UseRealTime = true;
         var lines = new BlockingCollection<string>();
         new Thread(() => { string l; while ((l = Console.In.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();

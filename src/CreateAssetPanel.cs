@@ -150,8 +150,8 @@ public class CreateAssetPanel : UIPanel
     /// </summary>
     public void CheckID(string enteredTag)
     {
-        // When editing, keeping the instrument's own tag is not a clash with itself, so the check
-        // stops early.
+        // When editing, keeping the instrument's own tag is not a clash with itself.
+        bool ownTag = false;
         if (!createAsset)
         {
             //if client or selection is null, this calling before realm object creation, so early out
@@ -160,8 +160,7 @@ public class CreateAssetPanel : UIPanel
             {
                 // Comparison ignores case, so "PT-01" and "pt-01" count as the same tag here and
                 // in the query below.
-                if (selected.tagIdentifier.Equals(enteredTag, StringComparison.OrdinalIgnoreCase))
-                    return;
+                ownTag = selected.tagIdentifier.Equals(enteredTag, StringComparison.OrdinalIgnoreCase);
             }
         }
 
@@ -172,7 +171,7 @@ public class CreateAssetPanel : UIPanel
 
         // Inactive instruments are skipped, so a tag held only by an inactive record can be
         // reused.
-        bool isTagUsed = InspecRealm.instance.CurrentRealm
+        bool isTagUsed = !ownTag && InspecRealm.instance.CurrentRealm
             .All<InstrumentObject>()
             .Any(instrument => instrument.isActive &&
                        instrument.clientIdentifier.Equals(client, StringComparison.OrdinalIgnoreCase) &&

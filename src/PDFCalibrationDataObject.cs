@@ -73,8 +73,7 @@ public class PDFCalibrationDataObject : RealmObject, ICalibrationDataObject, IEn
     public DateTimeOffset Date => baseObject.date;
 
     /// <summary>
-    /// Free-standing PDF not tied to a calibration; the date folder uses the AWS date format,
-    /// unlike the calibration-bound constructors.
+    /// Free-standing PDF not tied to a calibration; the date folder uses the AWS date format.
     /// </summary>
     public PDFCalibrationDataObject(IncomingPDFData pdf)
     {
@@ -100,7 +99,7 @@ public class PDFCalibrationDataObject : RealmObject, ICalibrationDataObject, IEn
         Debug.Log($"Date was {Util.ToLocalDate(date, false)}");
 
         string name = Util.SanitizeFileName(Path.GetFileName(path));
-        localAndS3Path = i.clientIdentifier + '/' + i.siteIdentifier + '/' + i.plantIdentifier + '/' + i.tagIdentifier + '/' + Util.ToLocalDate(date, false) + '/' + name;
+        localAndS3Path = i.clientIdentifier + '/' + i.siteIdentifier + '/' + i.plantIdentifier + '/' + i.tagIdentifier + '/' + Util.ToAWSFormat(date.Date.ToLocalTime()) + '/' + name;
         PDFValueType = PDFType.Calibration;
     }
 
@@ -128,7 +127,7 @@ public class PDFCalibrationDataObject : RealmObject, ICalibrationDataObject, IEn
         PDFValueType = PDFType.Checksheet;
         string name = Util.SanitizeFileName(Path.GetFileName(path));
 
-        localAndS3Path = i.clientIdentifier + '/' + i.siteIdentifier + '/' + i.plantIdentifier + '/' + i.tagIdentifier + '/' + Util.ToLocalDate(c.Date, false) + '/' + name;
+        localAndS3Path = i.clientIdentifier + '/' + i.siteIdentifier + '/' + i.plantIdentifier + '/' + i.tagIdentifier + '/' + Util.ToAWSFormat(c.Date.Date.ToLocalTime()) + '/' + name;
     }
 
     public void Set(EquipmentView ui)

@@ -92,6 +92,7 @@ public class PrinterDiagnostic : MonoBehaviour
     }
     private void SendReport()
     {
+        string signingUser = Constants.instance.currentSigningUser.fullName;
         // Object creation and Add must both run inside the Realm write transaction.
         InspecRealm.instance.CurrentRealm.Write(() =>
         {
@@ -108,7 +109,7 @@ public class PrinterDiagnostic : MonoBehaviour
             var computerInfo = new List<StringRealmObject> {
                 new StringRealmObject { value = "Computer Name - " + System.Environment.MachineName },
                 new StringRealmObject { value = "Realm Username - " + InspecRealm.instance.CurrentUserEmail },
-                new StringRealmObject { value = "Signing user - " + Constants.instance.currentSigningUser.fullName },
+                new StringRealmObject { value = "Signing user - " + signingUser },
                 new StringRealmObject { value = string.Format("Operating System - {0}",                     Environment.OSVersion) },
                 new StringRealmObject { value = "OS User Name - " + System.Environment.UserName },
                 new StringRealmObject { value = "System Directory - "  + System.Environment.SystemDirectory },

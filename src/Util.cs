@@ -1149,7 +1149,7 @@ public static bool IsInternetAvailable()
         {
             using (System.Net.NetworkInformation.Ping ping = new System.Net.NetworkInformation.Ping())
             {
-                PingReply reply = ping.Send(Environment.GetEnvironmentVariable("INSPEC_PING_HOST") ?? "127.0.0.1");
+                PingReply reply = ping.Send(Environment.GetEnvironmentVariable("INSPEC_PING_HOST") ?? "www.google.com");
                 if (reply.Status == IPStatus.Success)
                 {
                     return true;

@@ -89,6 +89,12 @@ public class AssetTests : SceneTest
         Select("PT-100");
         Click(Tag, "modifyAsset");
         Assert.Equal("3051", Item<FormInput>("model").GetStringValue());
+        var save = Constants.instance.contextOptions.ContextsOptionsByBase[SaveChanges].GetComponent<ContextSave>().button;
+        foreach (var (tag, clash) in new[] { ("LT-200", true), ("PT-100", false) }) // the asset's own tag clears the clash
+        {
+            Type("tagIdentifier", tag);
+            Assert.Equal((clash, !clash), (Item<FormInput>("tagIdentifier").ProblematicEntry, save.interactable));
+        }
         Type("model", "3051S");
         Toolbar(SaveChanges);
         Assert.Equal(4, Stored.Count);

@@ -178,6 +178,7 @@ public class CalibrationTests : SceneTest
         var text = Report(out int images, out string path);
         var day = c.Date.LocalDateTime.ToString("dd-MM-yyyy");
         Assert.Equal(Path.Combine(dataDir, "client", "ACME", "North", "Boiler", "PT-101", day, $"PT_101 _ {day}.pdf"), path);
+        Assert.Equal(Path.GetDirectoryName(path), Path.GetDirectoryName(pdf.localPath)); // the record names the report's folder
         foreach (var value in new[] { "PT-101", "ACME", "Boiler drum pressure", "0-1000 kPa", "BEAMEX MC6", "16.3 1.87 Fail", "8.1 0.63 Pass", "Zero trimmed", "EI Shared" })
             Assert.Contains(value, text);
         Assert.Equal(1, images); // the signature

@@ -17,6 +17,7 @@ public abstract class SceneTest : IDisposable
     protected SceneTest()
     {
         Environment.SetEnvironmentVariable("INSPEC_DATA_DIR", dataDir);
+        Environment.SetEnvironmentVariable("INSPEC_PING_HOST", "127.0.0.1"); // as the host sets it: no network
         EngineLoop.Reset();
         ResetProgramStatics();
         Realms.Realm.ResetStandInStateForTests();

@@ -211,6 +211,21 @@ public class TaskProjectTests : SceneTest
         Assert.Contains(report.computerInfomation, s => s.value == "Computer Name - " + Environment.MachineName);
         Assert.Contains(report.computerInfomation, s => s.value == "Signing user - Alex Smith");
     }
+
+    /// <summary>On a new data folder the report is the first to ask for the signing user, whose group is made then.</summary>
+    [Fact]
+    public void FirstPrinterReportOnANewDataFolderIsSaved()
+    {
+        StartToSearch();
+        var realm = InspecRealm.instance.CurrentRealm;
+        InstrumentObject a = null;
+        realm.Write(() => a = realm.Add(new InstrumentObject { clientIdentifier = "Acme", siteIdentifier = "Hamilton", plantIdentifier = "Boiler House", tagIdentifier = "PT-101" }));
+        Area.Select(a);
+        Area.Click("printSticker");
+        Area.Click("openDiagonistics");
+        Area.Click("sendDiagnosticReport");
+        Assert.Contains(Assert.Single(realm.All<PrintingDiagnosticObject>()).computerInfomation, s => s.value.StartsWith("Signing user - "));
+    }
 }
 
 /// <summary>Shared steps of the task, project, sticker and back-end tests: the start and a person's clicks.</summary>
