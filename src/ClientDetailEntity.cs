@@ -2,5 +2,5 @@ using UnityEngine;
 
 public class ClientDetailEntity : TrackedEntity
 {
-    public int logoVersion;
+    public int logoVersion { get; set; }
 }

@@ -4,6 +4,7 @@ using Newtonsoft.Json;
 
 public class ClientTestGearSetEntity : TrackedEntity
 {
+    [ReplaceEntireList]
     public List<TestGearSetDetailEntity> testGearSetDetails { get; set; } = new List<TestGearSetDetailEntity>();
     
 }

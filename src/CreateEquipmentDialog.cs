@@ -159,5 +159,6 @@ public class CreateEquipmentDialog : MonoBehaviour {
         equipmentCode.text = t.equipmentCode;
         itemDescription.text = t.description;
         calibrationCount.text = t.defaultCalibrationCount.ToString();
+        calibrationType.value = (int)t.CalibrationTypeEnum;
     }
 }

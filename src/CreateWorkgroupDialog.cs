@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using MongoDB.Bson;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -173,9 +174,10 @@ public class CreateWorkgroupDialog : MonoBehaviour
         {
             if (item.filledIn)
             {
-                // Rows become new, unsaved UserObjects.
+                // Rows become new, unsaved UserObjects; a loaded member's row keeps its ID.
                 UserObject newUser = new UserObject
                 {
+                    ID = item.userID ?? ObjectId.GenerateNewId(),
                     firstName = item.firstName.text,
                     lastName = item.lastName.text,
                     email = item.emailAddress.text

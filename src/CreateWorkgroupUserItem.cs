@@ -1,4 +1,5 @@
 using System;
+using MongoDB.Bson;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -13,6 +14,7 @@ public class CreateWorkgroupUserItem : MonoBehaviour
     [SerializeField] public TMP_InputField lastName;
     [SerializeField] public TMP_InputField emailAddress;
     [SerializeField] public Button deleteButton;
+    public ObjectId? userID;
 
     public event Action OnFilled;
     public bool filledIn
@@ -41,6 +43,7 @@ public class CreateWorkgroupUserItem : MonoBehaviour
 
     public void Set(UserObject u)
     {
+        userID = u.ID;
         firstName.text = u.firstName;
         lastName.text = u.lastName;
         emailAddress.text = u.email;

@@ -16,6 +16,7 @@ public class EquipmentCodeDetailEntity : TrackedEntity
 public class EquipmentCodeEntity : TrackedEntity
 {
     public string clientIdentifier { get; set; }
+    [ReplaceEntireList]
     public List<EquipmentCodeDetailEntity> testGearSetDetails { get; set; } = new List<EquipmentCodeDetailEntity>();
     
 }

@@ -256,9 +256,6 @@ public class BackendTests : SceneTest
 
     T[] Stored<T>() where T : Unisave.Entities.Entity, new() => Unisave.Facades.DB.TakeAll<T>().Get().ToArray();
 
-    static void WaitForFirstSync() =>
-        Assert.True(EngineLoop.RunUntil(() => InspecRealm.instance.CurrentRealm.Find<RealmLocalObject>(0).LastSyncTimeInUTC != DateTimeOffset.MinValue, 700));
-
     /// <summary>Runs frames at about the host's rate until the condition holds or 5 s pass: uploads wait a
     /// real second, and the Ledger's windows are in game time, so the two must keep pace.</summary>
     static bool RealTime(Func<bool> condition)

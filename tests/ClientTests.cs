@@ -160,7 +160,10 @@ public class ClientTests : SceneTest
     [Fact]
     public void EditAClientRenamesASiteRemovesAndAddsPlantsAndChangesTheLogo()
     {
+        // The back end holds the client's first logo version, which the start pulls.
+        Unisave.Facets.FacetClient.CallFacet(this, (FacetSync f) => f.SyncClientDetail(new ClientDetailEntity { id = "Acme" }));
         StartToSearch();
+        WaitForFirstSync();
         Seed("Acme", "North/P1", "North/P1", "North/P2", "South/P3");
         OpenClient("Acme");
         Toolbar(ContextOptions.ContextOption.EditContext);
@@ -185,6 +188,10 @@ public class ClientTests : SceneTest
             all.Select(i => $"{i.siteIdentifier}/{i.plantIdentifier} {i.isActive}").OrderBy(s => s, StringComparer.Ordinal));
         Assert.Equal("placeholder", all.Single(i => i.plantIdentifier == "P4").tagIdentifier);
         Assert.False(Panel.Showing);
+        // The new version reaches the back end (what another machine pulls) and stays in the client record.
+        var client = InspecRealm.instance.CurrentRealm.Find<ClientDetailObject>("Acme");
+        Assert.True(Until(() => client.isSynced));
+        Assert.Equal((1, 1), (client.logoVersion, Unisave.Facades.DB.TakeAll<ClientDetailEntity>().Get().Single().logoVersion));
     }
 
     [Fact]

@@ -51,6 +51,10 @@ public abstract class SceneTest : IDisposable
         return true;
     }
 
+    /// <summary>Runs frames until the start's first sync has stamped its time (10 s after it), from when local edits go out.</summary>
+    protected static void WaitForFirstSync() =>
+        Assert.True(EngineLoop.RunUntil(() => InspecRealm.instance.CurrentRealm.Find<RealmLocalObject>(0).LastSyncTimeInUTC != DateTimeOffset.MinValue, 700));
+
     /// <summary>Clicks a toolbar option, which must be showing, and lets the frames after the click run.</summary>
     protected static void Toolbar(ContextOptions.ContextOption option, int frames = 5)
     {

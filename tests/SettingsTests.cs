@@ -47,6 +47,9 @@ public class SettingsTests : SceneTest
     }
     static T[] RowsUnder<T>(object panel) where T : Component =>
         Field<Transform>(panel, "buildPoint").GetComponentsInChildren<T>();
+    /// <summary>The list reaches the back end and, as on a later run, its upload is forgotten, so the next edit goes out.</summary>
+    static void OnTheBackEnd(Func<ITracked> list) { Assert.True(Until(() => list().isSynced)); EngineLoop.RunFrames(1300); }
+    void Restart() { EngineLoop.Reset(); Realms.Realm.ResetStandInStateForTests(); Scenes.Register(); Start(); }
 
     [Fact]
     public void ProfileShowsTenantVersionEnvironmentAndConnectivity()
@@ -61,7 +64,9 @@ public class SettingsTests : SceneTest
     public void TestGearListStartsWithDefaultsThenAddChangeAndRemove()
     {
         Start();
+        WaitForFirstSync();
         var gear = OpenSettings<SettingsPanelClientProfile>();
+        OnTheBackEnd(() => InstrumentUtil.LoadTestGearListObject());
         Assert.Equal(34, RowsUnder<TestGearElement>(gear).Length);
         var dialog = Get<CreateTestAssetDialog>();
         Click(Field<Button>(gear, "addNewItem"));
@@ -80,13 +85,19 @@ public class SettingsTests : SceneTest
         var stored = InstrumentUtil.LoadTestGearListObject().SortedTestGearSetDetails;
         Assert.Equal((34, 34, "S-2"), (stored.Count, RowsUnder<TestGearElement>(gear).Length, stored[0].serial));
         Assert.DoesNotContain(stored, g => g.humanReadable == "AEP Pressure Gauge");
+        Assert.True(Until(() => InstrumentUtil.LoadTestGearListObject().isSynced));
+        Restart();
+        var kept = InstrumentUtil.LoadTestGearListObject().testGearSetDetails;
+        Assert.Equal((34, false), (kept.Count, kept.Any(g => g.humanReadable == "AEP Pressure Gauge")));
     }
 
     [Fact]
     public void EquipmentCodesAddChangeRemoveAndTheLookupsFollow()
     {
         Start();
+        WaitForFirstSync();
         var codes = OpenSettings<SettingsPanelEquipmentCodes>();
+        OnTheBackEnd(() => InstrumentUtil.LoadEquipmentObject());
         Assert.Equal(37, RowsUnder<EquipmentCodeElement>(codes).Length);
         var dialog = Get<CreateEquipmentDialog>();
         Click(Field<Button>(codes, "addNewItem"));
@@ -108,6 +119,13 @@ public class SettingsTests : SceneTest
         Click(RowsUnder<EquipmentCodeElement>(codes).Last().modifyButton);
         Click(Field<Button>(dialog, "deleteButton"));                // the next delete asks again
         Assert.Equal(37, RowsUnder<EquipmentCodeElement>(codes).Length);
+        Click(Field<Button>(dialog, "deleteButton"));                // confirmed: a stored code goes
+        Click(RowsUnder<EquipmentCodeElement>(codes).Single(r => Texts(r)[0] == "PS").modifyButton);
+        Type(dialog.calibrationCount, "4");                          // only the count changes
+        Click(Field<Button>(dialog, "createButton"));
+        Assert.True(Until(() => InstrumentUtil.LoadEquipmentObject().isSynced));
+        Restart();
+        Assert.Equal((36, CalibrationModesTypes.digitalSwitch, ("Pressure Switch", "PS", 4)), (InstrumentUtil.LoadEquipmentObject().items.Count, Mode("PS"), Fuzzy("PS")));
     }
 
     static WGGroup GroupRow(SettingsPanelWorkgroup wg, string id) =>
@@ -139,12 +157,16 @@ public class SettingsTests : SceneTest
         Assert.Equal("North Team #2", group.workgroupName);
         Assert.Equal(new[] { "Ann Lee", "Bob Ray" }, Names(group.users));
         Assert.Equal(new[] { "EI", "NorthTeam2" }, Field<Transform>(wg, "workgroupBuildPoint").GetComponentsInChildren<WGGroup>().Select(g => g.target.identifier));
+        var bob = group.users.Single(u => u.firstName == "Bob");
+        Realm.Write(() => bob.signatureData = new byte[] { 1 });
         Click(GroupRow(wg, "NorthTeam2").edit);
         Assert.Equal(3, MemberRows().Length);
         Click(MemberRows()[0].deleteButton);
         Member(MemberRows().Last(), "Cid", "Fox");
         Click(Field<Button>(dialog, "createWorkgroup"));
         Assert.Equal(new[] { "Bob Ray", "Cid Fox" }, Names(group.users));
+        Assert.Equal(new[] { "Ann Lee" }, Names(group.inactiveUsers));   // Bob stays himself, with his signature
+        Assert.True(group.users.Contains(bob) && bob.signatureData != null);
         Click(GroupRow(wg, "EI").edit);
         Assert.False(Field<Button>(dialog, "deleteWorkgroup").gameObject.activeSelf);
         Assert.True(Field<GameObject>(dialog, "ownerNoDeleteLabel").activeSelf);
@@ -211,10 +233,7 @@ public class SettingsTests : SceneTest
         var wg = OpenSettings<SettingsPanelWorkgroup>();
         Click(UserRow(wg, "Fay").GetComponentInChildren<WGUserSetActive>().bindAsActive);
         Assert.Equal("Fay Ng", Constants.instance.currentSigningUser.fullName);
-        EngineLoop.Reset();                                          // the program restarts
-        Realms.Realm.ResetStandInStateForTests();
-        Scenes.Register();
-        Start();
+        Restart();
         Assert.Equal("Fay Ng", Constants.instance.currentSigningUser.fullName);
         var toolbarUser = Toolbar(ContextOptions.ContextOption.User);
         Click(toolbarUser.button);
