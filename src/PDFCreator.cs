@@ -636,6 +636,8 @@ public class PDFCreator : SerializedMonoBehaviour
     private IEnumerator AffixPDFToInstrumentAndUpload(InstrumentObject i, ICalibrationDataObject c, DateTimeOffset date, string path, JobStatusUpdater updater = null)
     {
         PDFCalibrationDataObject o = new PDFCalibrationDataObject(i, c, date, path);
+        Directory.CreateDirectory(Path.GetDirectoryName(o.localPath));
+        File.Copy(path, o.localPath, true); // the record's local file, as a download would leave it
 
        UploadS3ResponseContainer container = new UploadS3ResponseContainer();
        // Set from internet availability before any upload runs, not from whether the upload
@@ -674,6 +676,8 @@ public class PDFCreator : SerializedMonoBehaviour
 
         // a compromise to get instant access in-app going / still journals
         PDFCalibrationDataObject pdfObject = new PDFCalibrationDataObject(instrument, checkSheet, path);
+        Directory.CreateDirectory(Path.GetDirectoryName(pdfObject.localPath));
+        File.Copy(path, pdfObject.localPath, true);
         
         
         pdfObject.linkingID = checkSheet.linkingID; // OLD

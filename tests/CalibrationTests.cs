@@ -70,10 +70,10 @@ public class CalibrationTests : SceneTest
     void AwaitReport() =>
         Assert.True(Until(() => Instrument("PT-101").performedPDFCalibrations.Count == 1 && Directory.Exists(bucket) && Directory.GetFiles(bucket, "*.pdf", SearchOption.AllDirectories).Length == 1));
 
-    /// <summary>The report's words and how many images it holds: the one PDF under the instrument's client folder.</summary>
+    /// <summary>The report's words and how many images it holds: the one PDF written under the instrument's client folder.</summary>
     string Report(out int images, out string path)
     {
-        path = Directory.GetFiles(Path.Combine(dataDir, "client", "ACME", "North", "Boiler", "PT-101"), "*.pdf", SearchOption.AllDirectories).Single();
+        path = Directory.GetFiles(Path.Combine(dataDir, "client", "ACME", "North", "Boiler", "PT-101"), "* _*.pdf", SearchOption.AllDirectories).Single();
         using var doc = PdfDocument.Open(path);
         images = doc.GetPages().Sum(p => p.GetImages().Count());
         return string.Join(" ", doc.GetPages().SelectMany(p => p.GetWords()).Select(w => w.Text));
@@ -180,6 +180,7 @@ public class CalibrationTests : SceneTest
         var day = c.Date.LocalDateTime.ToString("dd-MM-yyyy");
         Assert.Equal(Path.Combine(dataDir, "client", "ACME", "North", "Boiler", "PT-101", day, $"PT_101 _ {day}.pdf"), path);
         Assert.Equal(Path.GetDirectoryName(path), Path.GetDirectoryName(pdf.localPath)); // the record names the report's folder
+        Assert.Equal(File.ReadAllBytes(path), File.ReadAllBytes(pdf.localPath)); // and its local file is the report
         foreach (var value in new[] { "PT-101", "ACME", "Boiler drum pressure", "0-1000 kPa", "BEAMEX MC6", "16.3 1.87 Fail", "8.1 0.63 Pass", "Zero trimmed", "EI Shared" })
             Assert.Contains(value, text);
         Assert.Equal(1, images); // the signature
@@ -230,14 +231,18 @@ public class CalibrationTests : SceneTest
         Assert.Single(list.GetComponentsInChildren<UIActionMenuCalibration>());
 
         var pdf = Instrument("PT-101").performedPDFCalibrations.Single();
-        Assert.False(pdf.fileExistsLocally); // recorded under another name than the report was written: fetched from the bucket first
-        Do("click pdfButton");
+        var viewer = ContextTarget.GetPanel<ViewPDFPanel>().GetComponentInChildren<Paroxe.PdfRenderer.PDFViewer>(true);
+        Do("click pdfButton"); // just signed: opens from its local file
+        Assert.True(ContextTarget.GetPanel<ViewPDFPanel>().Showing);
+        Assert.Equal((pdf.localPath, 1), (viewer.FilePath, viewer.PageCount));
+        Do("click Back");
+        File.Delete(pdf.localPath); // as on another machine: fetched from the bucket first
+        Do("click CALIBRATIONS", "click pdfButton");
+        Assert.False(ContextTarget.GetPanel<ViewPDFPanel>().Showing);
         Assert.True(Until(() => pdf.fileExistsLocally));
         EngineLoop.RunFrames(30);
         Do("click pdfButton");
         Assert.True(ContextTarget.GetPanel<ViewPDFPanel>().Showing);
-        var viewer = ContextTarget.GetPanel<ViewPDFPanel>().GetComponentInChildren<Paroxe.PdfRenderer.PDFViewer>(true);
-        Assert.Equal((pdf.localPath, 1), (viewer.FilePath, viewer.PageCount));
         Do("click Back");
 
         Scenes.Get<UIActionMenuCalibration>().GetComponentsInChildren<UnityEngine.UI.Button>(true).Single(b => b.name == "deleteButton").onClick.Invoke(); // hidden: no person reaches it

@@ -143,8 +143,9 @@ public class CheckSheetTests : SceneTest
         Assert.True(Until(() => instrument.performedPDFCalibrations.FirstOrDefault()?.UploadedToS3 == true), "no uploaded PDF recorded");
         var pdf = Assert.Single(instrument.performedPDFCalibrations);
         var uploaded = System.IO.Path.Combine(bucket, "inspec", Util.s3FriendlyString(pdf.localAndS3Path));
-        var written = System.IO.Directory.GetFiles(System.IO.Path.Combine(dataDir, "client"), "*.pdf", System.IO.SearchOption.AllDirectories).Single();
+        var written = System.IO.Directory.GetFiles(System.IO.Path.Combine(dataDir, "client"), "* _*.pdf", System.IO.SearchOption.AllDirectories).Single();
         Assert.Equal(System.IO.Path.GetDirectoryName(written), System.IO.Path.GetDirectoryName(pdf.localPath)); // the record names the sheet's folder
+        Assert.Equal(System.IO.File.ReadAllBytes(written), System.IO.File.ReadAllBytes(pdf.localPath)); // and its local file is the sheet
         var sheet = Assert.Single(instrument.performedGenericChecksheets);
         Assert.Equal((sheet.linkingID, PDFCalibrationDataObject.PDFType.Checksheet), (pdf.linkingID, pdf.PDFValueType));
         Assert.NotEmpty(sheet.signeeWitness.signatureData);
