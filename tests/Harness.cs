@@ -26,7 +26,8 @@ public abstract class SceneTest : IDisposable
     }
 
     // One process runs every test: the program's static events still hold the handlers of the previous
-    // test's destroyed objects, and its static position is where that test left it.
+    // test's destroyed objects, its static position is where that test left it, and its edit ledger
+    // remembers that test's records.
     static void ResetProgramStatics()
     {
         foreach (var f in typeof(SystemState).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
@@ -36,6 +37,9 @@ public abstract class SceneTest : IDisposable
         SystemStateDerived.currentPosition = SystemState.Position.Open;
         SystemState.selectedAssetID = MongoDB.Bson.ObjectId.Empty;
         Constants.scriptablePersistantDataPath = null; // Constants.Awake reloads the path asset only when null
+        var ledger = typeof(SystemState).Assembly.GetType("Ledger"); // which records were edited when, by the engine's clock that starts again
+        ((System.Collections.IDictionary)ledger.GetField("_map", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+        ledger.GetField("_nextSweep", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0f);
     }
 
     /// <summary>Runs frames until the condition holds, about 60 a real second as the player runs, so the code's
