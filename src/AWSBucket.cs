@@ -249,7 +249,7 @@ public IEnumerator DownloadFileFromS3(string s3Path, string localPath, Action<bo
 
 
     /// <summary>
-    /// If the logo is not found, no download starts and onDoneCallback is never called.
+    /// If the logo is not found, no download starts and onDoneCallback reports failure.
     /// </summary>
     private IEnumerator OnDownloadLogo(string s3Path, string localPath, Action<float> onProgressCallback, Action<bool, Exception, string> onDoneCallback)
     {
@@ -284,6 +284,10 @@ public IEnumerator DownloadFileFromS3(string s3Path, string localPath, Action<bo
                     Debug.LogError("Error initiating download from S3: " + e.Message);
                 }
                 
+            }
+            else
+            {
+                onDoneCallback?.Invoke(false, new Exception("Logo not found: " + s3Path), null);
             }
         }));
     }
