@@ -49,14 +49,14 @@ public class AttachedFileObject : RealmObject, ITracked, IEntityMapper<AttachedF
 
 
     /// <summary>
-    /// Not persisted; reads and writes go through lastModifiedOffset in UTC. Assigning a local
-    /// DateTime is stored at zero offset without conversion.
+    /// Not persisted; reads and writes go through lastModifiedOffset in UTC. A local DateTime is
+    /// converted to UTC first.
     /// </summary>
     [Ignored]
     public DateTime lastModified
     {
         get => lastModifiedOffset.UtcDateTime;
-        set => lastModifiedOffset = new DateTimeOffset(value, TimeSpan.Zero);
+        set => lastModifiedOffset = new DateTimeOffset(value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : value, TimeSpan.Zero);
     }
 
 
@@ -149,8 +149,9 @@ public class AttachedFileObject : RealmObject, ITracked, IEntityMapper<AttachedF
             {
                 // Rotation is truncated to int, so only whole multiples of 90 rotate; other angles
                 // fall to the unrotated copy.
-                texture = RotateTextureBy90(texture, (int)this.rotation);
-                textureHolder.texture = texture;
+                Texture2D rotated = RotateTextureBy90(texture, (int)this.rotation);
+                UnityEngine.Object.Destroy(texture);
+                textureHolder.texture = rotated;
             }
             else
             {
