@@ -167,9 +167,9 @@ public class BaseCalibrationDataObject : RealmObject, IHasAttachedFiles, ITracke
         this.testGearData = subData.testGearData;
         this.inspectionData = subData.inspectionData;
 
-        // int.Parse throws on empty or non-numeric text, leaving any fields set above already
-        // changed.
-        this.nextCalibrationDue = int.Parse(ui.nextCalibration.text);
+        // Empty or non-numeric text keeps the previous value.
+        if (int.TryParse(ui.nextCalibration.text, out var nextDue))
+            this.nextCalibrationDue = nextDue;
 
         // Unity's object truth test skips a missing or destroyed field, so maxError keeps its
         // previous value.
