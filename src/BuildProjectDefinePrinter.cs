@@ -18,6 +18,11 @@ public class BuildProjectDefinePrinter : ProjectDefinition
         date.text = System.DateTime.Now.ToShortDateString();
     }
 
+    void OnDestroy()
+    {
+        PrintStickerRadio.RadioClickEvent -= OnRadioClicked;
+    }
+
     void OnRadioClicked(PrintStickerRadio e)
     {
         if(e.familyID == dateType.familyID)
