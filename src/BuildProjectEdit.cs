@@ -320,7 +320,9 @@ public class BuildProjectEdit : BuildProjectMenu
         // Split input text by both commas and newlines into a list of tag identifiers
         List<string> tagIdentifiers = inputText
             .Split(new[] { ',', '\n' }, StringSplitOptions.RemoveEmptyEntries)
-            .Select(tag => tag.Trim()) // Trim whitespace around each tag
+            .Select(tag => tag.Replace("<color=red>", "").Replace("</color>", "")
+                .Replace(" (duplicate)", "").Replace(" (inactive instrument)", "").Replace(" (no match)", "")
+                .Trim()) // Drop red markup and reason text, then trim whitespace around each tag
             .ToList();
 
         if (tagIdentifiers.Count == 0)
