@@ -21,6 +21,12 @@ public class BuildProjectSubpanel : SubPanel
 		actionProject += ActionProject;
 	}
 
+	private void OnDestroy()
+	{
+		editProject -= EditProject;
+		actionProject -= ActionProject;
+	}
+
 	public override void OnOpen()
 	{
 		base.OnOpen();
