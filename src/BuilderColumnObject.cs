@@ -79,13 +79,13 @@ public class BuilderColumnObject : RealmObject, ITracked, IEntityMapper<BuilderC
     [MapTo("isSynced")] public bool isSynced { get; set; }
     [MapTo("lastModifiedOffset")] public DateTimeOffset lastModifiedOffset { get; set; }
     /// <summary>
-    /// Not stored. Reading gives UTC; writing treats the value's clock time as UTC whatever its
-    /// Kind, so a local 09:00 is stored as 09:00 UTC.
+    /// Not stored. Reading gives UTC; writing converts a local time to UTC and treats any other
+    /// Kind's clock time as UTC.
     /// </summary>
     [Ignored] public DateTime lastModified
     {
         get => lastModifiedOffset.UtcDateTime;
-        set => lastModifiedOffset = new DateTimeOffset(value, TimeSpan.Zero);
+        set => lastModifiedOffset = new DateTimeOffset(value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : value, TimeSpan.Zero);
     }
     #endregion
 
