@@ -32,9 +32,13 @@ public class CalibrationInputSet : MonoBehaviour
 
     private void OnEnable()
     {
-        // Subscribes on every enable with no matching unsubscribe, so each re-enable adds another
-        // handler.
+        // Subscribes on every enable; OnDisable removes the handler again.
         onRowUpdate += UpdateColumn;
+    }
+
+    private void OnDisable()
+    {
+        onRowUpdate -= UpdateColumn;
     }
 
     void UpdateColumn(bool add, int index)
