@@ -33,14 +33,15 @@ public class CalibrationPointControllerRemoveField : MonoBehaviour
 
     private void OnEnable()
     {
-        deleteCancel.onClick.AddListener(()=>{CancelDelete();});
-        deleteQuery.onClick.AddListener(()=> {QueryDelete(); });
+        deleteCancel.onClick.AddListener(CancelDelete);
+        deleteQuery.onClick.AddListener(QueryDelete);
         CalibrationInputSet.onRowUpdate += QueryDeleteAvailability;
     }
 
     private void OnDisable()
     {
-        
+        deleteCancel.onClick.RemoveListener(CancelDelete);
+        deleteQuery.onClick.RemoveListener(QueryDelete);
         CalibrationInputSet.onRowUpdate -= QueryDeleteAvailability;
     }
 
