@@ -90,10 +90,10 @@ public class CalibrationPointShard : MonoBehaviour
         {
             float f = 0;
             if (shardType == ShardType.inputField)
-                float.TryParse(Regex.Replace(inputField.text, @"[^.0-9]", ""), out f);
+                float.TryParse(Regex.Replace(inputField.text, @"[^-.0-9]", ""), out f);
 
             else
-                float.TryParse(Regex.Replace(label.text, @"[^.0-9]", ""), out f);
+                float.TryParse(Regex.Replace(label.text, @"[^-.0-9]", ""), out f);
 
             return f;
         }
@@ -230,7 +230,7 @@ public class CalibrationPointShard : MonoBehaviour
         // A pass/fail stamp falls through without returning; no branch after it runs, so the
         // effect is the same.
         if (inputTablePresetValues.type == InputTablePresetValues.Type.passFailStamp) Define(ShardType.passFail);
-        else if (inputTablePresetValues.type == InputTablePresetValues.Type.toggleButton) { Define(ShardType.toggle); return; }
+        else if (inputTablePresetValues.type == InputTablePresetValues.Type.toggleButton) { Define(ShardType.toggle); if (bool.TryParse(inputTablePresetValues.value, out bool on)) toggle.isOn = on; return; }
         else if (inputTablePresetValues.type == InputTablePresetValues.Type.passFailLabel) { Define(ShardType.labelField); return; }
         else
         {
