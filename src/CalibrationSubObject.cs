@@ -37,9 +37,9 @@ public class CalibrationSubObject : RealmObject, ITracked, IEntityMapper<Calibra
     [Ignored]
     public DateTime lastModified {
         get => lastModifiedOffset.UtcDateTime;
-        // A DateTime is stored as an offset of zero, so its ticks are kept as UTC whatever its
-        // Kind.
-        set => lastModifiedOffset = new DateTimeOffset(value, TimeSpan.Zero);
+        // A DateTime is stored as an offset of zero. A local time is converted to UTC first;
+        // otherwise its ticks are kept as UTC.
+        set => lastModifiedOffset = new DateTimeOffset(value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : value, TimeSpan.Zero);
     }
 
     [MapTo("testGearData")]
