@@ -246,6 +246,7 @@ public abstract class CheckSheetBuildable
         {
             if (itemsToRetain.Contains(child) == false)
             {
+                child.gameObject.SetActive(false);
                 GameObject.Destroy(child.gameObject);
             }
         }
