@@ -140,13 +140,16 @@ public class ChecksheetConductee : MonoBehaviour
 
         if (checkSheet is CheckSheetWindowPair pair)
         {
-            // Witness and third-party dates and signatures are not restored here, so unless they
-            // are entered again, saving writes the parsed date of the on-screen text and a null
-            // signature.
+            // Witness and third-party details, dates and signatures are restored so that saving
+            // again keeps the stored values.
             witness.text = pair.signeeWitness.user;
             witnessCompany.text = pair.signeeWitness.company;
+            witnessDate.text = Util.ToLocalDate(pair.signeeWitness.dateTime, false);
+            witnessSignature.OnSign(pair.signeeWitness.signatureData);
             thirdParty.text = pair.signeeThirdPartyInspector.user;
             thirdPartyCompany.text = pair.signeeThirdPartyInspector.company;
+            thirdPartyDate.text = Util.ToLocalDate(pair.signeeThirdPartyInspector.dateTime, false);
+            thirdPartySignature.OnSign(pair.signeeThirdPartyInspector.signatureData);
         }
     }
     
