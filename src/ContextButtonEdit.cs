@@ -11,6 +11,10 @@ public class ContextButtonEdit : ContextButton
         SystemState.UpdatePosition += UpdatePosition;
         text.text = $"EDIT CLIENT";
     }
+
+    private void OnDestroy() {
+        SystemState.UpdatePosition -= UpdatePosition;
+    }
     /// <summary>
     /// Labels the edit button with the level above the current position, e.g. Plant shows "EDIT
     /// SITE" and Asset shows "EDIT PLANT".
