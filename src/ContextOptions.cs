@@ -21,9 +21,11 @@ public class ContextOptions : SerializedMonoBehaviour
     /// </summary>
     public Dictionary<ContextOption, ContextBase> ContextsOptionsByBase = new Dictionary<ContextOption, ContextBase>();
 
+    private List<KeyValuePair<ContextButton, UnityEngine.Events.UnityAction>> addedListeners = new List<KeyValuePair<ContextButton, UnityEngine.Events.UnityAction>>();
+
     /// <summary>
-    /// A listener is added on every enable and none are removed in OnDisable, so repeated enable
-    /// cycles add repeated ContextSelect calls per click.
+    /// A listener is added on every enable and removed again in OnDisable, so each click makes one
+    /// ContextSelect call.
     /// </summary>
     private void OnEnable()
     {
@@ -32,10 +34,12 @@ public class ContextOptions : SerializedMonoBehaviour
             if (item.Value is ContextButton)
             {
                 ContextButton buttonItem = (ContextButton)item.Value;
-                buttonItem.button.onClick.AddListener(() =>
+                UnityEngine.Events.UnityAction action = () =>
                 {
                     contextTarget.ContextSelect(item.Key);
-                });
+                };
+                buttonItem.button.onClick.AddListener(action);
+                addedListeners.Add(new KeyValuePair<ContextButton, UnityEngine.Events.UnityAction>(buttonItem, action));
             }
         }
     }
@@ -43,6 +47,11 @@ public class ContextOptions : SerializedMonoBehaviour
  
     private void OnDisable()
     {
+        foreach (KeyValuePair<ContextButton, UnityEngine.Events.UnityAction> pair in addedListeners)
+        {
+            pair.Key.button.onClick.RemoveListener(pair.Value);
+        }
+        addedListeners.Clear();
     }
 
 
