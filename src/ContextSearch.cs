@@ -161,7 +161,7 @@ public SearchResults SearchForMatchingElements(string inputString, SystemState.P
             string wildcardPattern = $"*{EscapeRealmQueryString(inputString.ToLowerInvariant())}*";
 
             // Input goes into the query as a quoted literal, so matches depend on
-            // EscapeRealmQueryString; a single quote is not escaped there.
+            // EscapeRealmQueryString, which also escapes single quotes.
             var matchingEquipmentObjects = scopedInstruments
                 .Filter($"tagIdentifier LIKE[c] '{advancedSearchPattern}' OR tagIdentifier LIKE[c] '{wildcardPattern}'")
                 .ToList<InstrumentObject>();
@@ -246,11 +246,8 @@ public SearchResults SearchForMatchingElements(string inputString, SystemState.P
     /// </summary>
     private string BuildAdvancedSearchPattern(string inputString)
     {
-        // Escape the input string to handle any special characters
-        string escapedInputString = EscapeRealmQueryString(inputString.ToLowerInvariant());
-
-        // Split the string and join with wildcards
-        string wildcardPattern = string.Join("*", escapedInputString.ToCharArray()) + "*";
+        // Escape each character to handle any special characters, then join with wildcards
+        string wildcardPattern = string.Join("*", inputString.ToLowerInvariant().Select(c => EscapeRealmQueryString(c.ToString()))) + "*";
 
         return wildcardPattern;
     }
@@ -278,6 +275,7 @@ public SearchResults SearchForMatchingElements(string inputString, SystemState.P
                     .Replace(".", "\\.")
                     .Replace("+", "\\+")
                     .Replace("-", "\\-")
-                    .Replace("|", "\\|");
+                    .Replace("|", "\\|")
+                    .Replace("'", "\\'");
     }
 }
