@@ -233,10 +233,11 @@ public class ContextTarget : SerializedMonoBehaviour
             SystemState.UpdatePosition(SystemState.Position.Open, true);
         } else {
             panel.SendAction( option);
-            // When the action closed the panel, the panel beneath is reopened; this assumes
-            // another panel is still showing, since a null here would throw.
+            // When the action closed the panel, the panel beneath is reopened, if another panel
+            // is still showing.
             if( !panel.Showing ) {
-                UppermostOpenedPanel.OnOpen();
+                if( UppermostOpenedPanel )
+                    UppermostOpenedPanel.OnOpen();
             }
         }
     }
