@@ -179,6 +179,8 @@ public class ControlValveView : EquipmentView
           instrumentAdjusted.isOn        = false;
           valveStokedFromControl.isOn    = false;
           valveTravelNonLinear.isOn      = false;
+          scada.isOn = false;
+          loop.isOn = false;
           timing.isOn = false;
           Util.EnableCanvasGroup( timingCanvas, false);
           valveStrokeClose.text = valveStrokeOpen.text = "";
