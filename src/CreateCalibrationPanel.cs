@@ -37,8 +37,8 @@ public class CreateCalibrationPanel : UIPanel, ISignable
     Toggle autofillOutputToggle;
 
     /// <summary>
-    /// Conductor chosen in the view for the current mode; may be null, which Finalize does not
-    /// check.
+    /// Conductor chosen in the view for the current mode; may be null, which Finalize treats as
+    /// having no stored signature.
     /// </summary>
     public UserObject conductee => Util.Get(equipmentViewsByMode[currentCalibrationMode].calibrationConductor);
 
@@ -204,7 +204,7 @@ public class CreateCalibrationPanel : UIPanel, ISignable
         {
             // A stored signature is used right away; otherwise the signature panel calls OnSign
             // later through ISignable.
-            if(conductee.HasSignature)
+            if(conductee != null && conductee.HasSignature)
             {
                 OnSign(conductee.signatureData);
             }
