@@ -324,7 +324,8 @@ public class CreateCheckSheetPanel : UIPanel, ISignable
                             
                             // Keeps the stored sheet's linkingID rather than the one generated on
                             // open.
-                            ll.linkingID = currentCommonObject.linkingID;
+                            checkSheetLoop.linkingID =
+                                ll.linkingID = currentCommonObject.linkingID;
 
                             UpdateExistingSheetProperties(ll, checkSheetLoop);
                             sheetWindows = ll;
@@ -352,6 +353,7 @@ public class CreateCheckSheetPanel : UIPanel, ISignable
             // Attached files are handled inside the same transaction, so the sheet and its files
             // are committed together.
             if (possibleAttachedBase != null) {
+                currentCommonObject = possibleAttachedBase;
                 AttachPanel attachPanel =
                     ContextTarget.GetPanel<AttachPanel>();
 
@@ -375,6 +377,9 @@ public class CreateCheckSheetPanel : UIPanel, ISignable
         T updatedItem)
         where T : class
     {
+        var commonStored = existingItem as ICheckSheetCommonObject;
+        var storedLinkingIdentifier = commonStored != null && commonStored.baseData != null
+            ? commonStored.baseData.linkingIdentifier : default;
         PropertyInfo[] properties = typeof(T).GetProperties(
             BindingFlags.Public | BindingFlags.Instance);
         foreach (PropertyInfo prop in properties.Where(
@@ -447,13 +452,13 @@ public class CreateCheckSheetPanel : UIPanel, ISignable
                 }
             }
         }
-        // Runs last, so the linking fields always end as updatedItem's, whatever the property loop
-        // wrote.
+        // Runs last, so linkingID always ends as updatedItem's and the stored linkingIdentifier is
+        // kept, whatever the property loop wrote.
         var commonExisting = (existingItem as ICheckSheetCommonObject);
         if (commonExisting != null) {
             var commonUpdated = (updatedItem as ICheckSheetCommonObject);
             if (commonUpdated != null) {
-                commonExisting.baseData.linkingIdentifier = commonUpdated.baseData.linkingIdentifier;
+                commonExisting.baseData.linkingIdentifier = storedLinkingIdentifier;
                 commonExisting.linkingID = commonUpdated.linkingID;
                 Debug.Log("LINKING IDENTIFIER COPIED OVER" + commonExisting.linkingID + " " + commonUpdated.linkingID);
             }
