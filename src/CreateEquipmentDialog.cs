@@ -153,6 +153,8 @@ public class CreateEquipmentDialog : MonoBehaviour {
         gameObject.SetActive(true);
         deleteButton.gameObject.SetActive(true);
         cancelDeleteButton.gameObject.SetActive(false);
+        deleteFirstClick = false;
+        deleteButtonText.text = "DELETE";
         title.text = "Modify Equipment Code";
         createSave.text = "SAVE";
 
