@@ -151,6 +151,8 @@ public class CreateTestAssetDialog : MonoBehaviour
     {
         creating = false;
         Debug.Log(t.humanReadable +" " + index);
+        deleteFirstClick = false;
+        deleteButtonText.text = "DELETE";
         currentIndex = index;
         this.gameObject.SetActive(true);
         deleteButton.gameObject.SetActive(true);
@@ -166,6 +168,8 @@ public class CreateTestAssetDialog : MonoBehaviour
     public void Set(TestGearSetDetail t, int index)
     {
         creating = false;
+        deleteFirstClick = false;
+        deleteButtonText.text = "DELETE";
         currentIndex = index;
         this.gameObject.SetActive(true);
         deleteButton.gameObject.SetActive(true);
