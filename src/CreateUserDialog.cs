@@ -309,6 +309,8 @@ public class CreateUserDialog : MonoBehaviour
         this.gameObject.SetActive(true);
         deleteButton.gameObject.SetActive(true);
         cancelDeleteButton.gameObject.SetActive(false);
+        deleteFirstClick = false;
+        deleteButtonText.text = "DELETE";
 
         SetSignatureView(t.HasSignature);
 
