@@ -78,6 +78,8 @@ public class CreateWorkgroupDialog : MonoBehaviour
 
     public void OpenDialog(bool b)
     {
+        deleteFirstClick = false;
+        deleteWorkgroupButtonText.text = "DELETE";
         cancelDeleteButton.gameObject.SetActive(false);
         ownerNoDeleteLabel.SetActive(false);
         ShowCreateButtons(true);
