@@ -110,9 +110,9 @@ public class EquipmentCodeDetailObject : RealmObject, ITracked, IEntityMapper<Eq
             // Always returns the UTC instant, whatever offset was stored.
             return lastModifiedOffset.UtcDateTime;
         }
-        // The incoming value is given a zero offset as is, so a local-time DateTime keeps its
-        // clock reading and is read back as UTC.
-        set { lastModifiedOffset = new DateTimeOffset(value, System.TimeSpan.Zero); }
+        // The incoming value is given a zero offset; a local-time DateTime is first converted
+        // to UTC, other kinds keep their clock reading and are read back as UTC.
+        set { lastModifiedOffset = new DateTimeOffset(value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : value, System.TimeSpan.Zero); }
     }
     private DateTimeOffset _lastModifiedOffset;
 
