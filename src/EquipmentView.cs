@@ -27,9 +27,7 @@ public class EquipmentView : MonoBehaviour
 	{
 		// Points regenerate only when editing ends. The range and error fields react on every
 		// keystroke.
-		calibrationPoints.onEndEdit.AddListener(delegate(string e){
-			PointsUpdated();
-		});
+		calibrationPoints.onEndEdit.AddListener(OnPointsEndEdit);
 		// Reset to today on every enable, in the current culture's short date format.
 		date.text = DateTime.Now.ToShortDateString();
 
@@ -62,6 +60,7 @@ public class EquipmentView : MonoBehaviour
 	/// </summary>
 	public virtual void OnDisable()
 	{
+		calibrationPoints.onEndEdit.RemoveListener(OnPointsEndEdit);
 		if(maxPermissableError){maxPermissableError.onValueChanged.RemoveAllListeners();}
 		if(inputRangeMin){inputRangeMin.onValueChanged.RemoveAllListeners();}
 		if(inputRangeMax){inputRangeMax.onValueChanged.RemoveAllListeners();}
@@ -72,6 +71,12 @@ public class EquipmentView : MonoBehaviour
 
 	public virtual void OnClose()
 	{
+	}
+
+
+	private void OnPointsEndEdit(string e)
+	{
+		PointsUpdated();
 	}
 
 
