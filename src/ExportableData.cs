@@ -11,7 +11,7 @@ public abstract class ExportableData<T> : IExportableData where T : class
 
         if (fieldInfo != null)
         {
-            return fieldInfo.GetValue(this).ToString();
+            return fieldInfo.GetValue(this)?.ToString();
         }
         else
         {
