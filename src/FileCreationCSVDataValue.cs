@@ -37,7 +37,7 @@ public class FileCreationCSVDataValue  {
     /// </summary>
     public virtual string GetValue(ICalibrationDataObject e, InstrumentObject i) {
         if (this.fieldValue.Equals("initials")) {
-            return e.baseObject.calibrationConductedBy.fullName;
+            return e != null ? e.baseObject.calibrationConductedBy.fullName : "-";
         } else if (this.fieldValue.Equals("nextCalibrationDue")) {
             if (e != null) {
                 return e.baseObject.nextCalibrationDue.ToString() + " Months";
@@ -46,7 +46,7 @@ public class FileCreationCSVDataValue  {
             }
         }
         else if (this.fieldValue.Equals("calibratoinPoints")) {
-            return e.baseObject.calibratoinPoints.ToString();
+            return e != null ? e.baseObject.calibratoinPoints.ToString() : "-";
         }  
         else if (this.fieldValue.Equals("instrumentType")) {
             return InstrumentUtil.GetInstrumentFullDescription(i.equipmentCode);
