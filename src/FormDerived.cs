@@ -81,6 +81,11 @@ public class FormDerived : FormItem
 
 
         // default if no value matches
+        if (dropdownField.options.Count == 0)
+        {
+            return;
+        }
+
         var defaultText = dropdownField.options[0].text;
         currentOption = currentFilteredOptions[0];
         input.text = defaultText;
