@@ -198,7 +198,7 @@ public class GraphCreation : SerializedMonoBehaviour
 
             if (Constants.currentCalibrationMode == CalibrationModesTypes.controlValve)
             {
-                var item = builtRows.Count < i
+                var item = builtRows.Count > i
                     ? (GraphRowControlValve) builtRows[i]
                     : Instantiate(controlValveRow, builtPoint);
 
@@ -213,7 +213,7 @@ public class GraphCreation : SerializedMonoBehaviour
             }
             else if (Constants.currentCalibrationMode == CalibrationModesTypes.digitalSwitch)
             {
-                var item = builtRows.Count < i
+                var item = builtRows.Count > i
                     ? (GraphRowDigitalSwitch) builtRows[i]
                     : Instantiate(digitalSwitchRow, builtPoint);
 
@@ -225,7 +225,7 @@ public class GraphCreation : SerializedMonoBehaviour
             }
             else if (Constants.currentCalibrationMode == CalibrationModesTypes.transmitter)
             {
-                var item = builtRows.Count < i
+                var item = builtRows.Count > i
                     ? (GraphRowTransmitter) builtRows[i]
                     : Instantiate(transmitterRow, builtPoint);
 
@@ -311,7 +311,7 @@ public class GraphCreation : SerializedMonoBehaviour
         {
             if (Constants.currentCalibrationMode == CalibrationModesTypes.digitalSwitch)
             {
-                var item = builtRows.Count < i
+                var item = builtRows.Count > i
                     ? (GraphRowDigitalSwitch) builtRows[i]
                     : Instantiate(digitalSwitchRow, builtPoint);
 
