@@ -215,7 +215,9 @@ public class GraphRowTransmitter : GraphRow
             float.TryParse(inputBar.value.text, out inputValue);
 
             inputPercentage.value.text = XCalibration.CalibrationPercentage(inputValue, Constants.readWrite.inputSignal).ToString("N2");
-            idealMa.value.text = XCalibration.CalibrationValue(inputPercentage.parsed, Constants.readWrite.outputSignal).ToString(N2);
+            idealMa.value.text = Constants.uiStateByKey[Constants.UIUpdateOptions.SightGauge] ?
+                XCalibration.CalibrationValue(inputPercentage.parsed, Constants.readWrite.inputSignal).ToString(N2) :
+                XCalibration.CalibrationValue(inputPercentage.parsed, Constants.readWrite.outputSignal).ToString(N2);
         }
     }
 }
