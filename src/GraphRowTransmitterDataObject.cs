@@ -78,6 +78,7 @@ public class GraphRowTransmitterDataObject  : RealmObject,ITracked,IEntityMapper
         {
             Debug.LogError($"GraphRowTransmitterEntity has an invalid ID: “{e.id ?? "<null>"}”. " +
                            "Mapping aborted so we don’t silently create a phantom row.");
+            return;
         }
         ID = oid;
         inputPercentage = e.inputPercentage;
