@@ -17,6 +17,11 @@ public class GraphSubtitleControlValve : MonoBehaviour
         UIUpdate();
     }
 
+    private void OnDestroy()
+    {
+        Constants.controlUIUpdate -= UIUpdate;
+    }
+
     private void UIUpdate()
     {
         // Loop columns follow ControlValveLoop and SCADA columns follow SCADA. uiStateByKey must
