@@ -12,6 +12,11 @@ public class GraphSubtitleDigitalSwitch : MonoBehaviour
         UIUpdate();
     }
 
+    private void OnDestroy()
+    {
+        Constants.controlUIUpdate -= UIUpdate;
+    }
+
     private void UIUpdate()
     {
         // HMI columns are shown while LoopCheck is on.
