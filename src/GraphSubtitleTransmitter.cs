@@ -15,19 +15,22 @@ public class GraphSubtitleTransmitter : MonoBehaviour
         UIUpdate();
     }
 
+    private void OnDestroy()
+    {
+        Constants.controlUIUpdate -= UIUpdate;
+    }
+
     private void UIUpdate()
     {
-        // Columns are hidden while their option is on: LoopCheck hides HMI and SightGauge hides
-        // units.
-        foundHMI.gameObject.SetActive(!Constants.uiStateByKey[Constants.UIUpdateOptions.LoopCheck]);
-        leftHMI.gameObject.SetActive(!Constants.uiStateByKey[Constants.UIUpdateOptions.LoopCheck]);
+        // As in the rows, SightGauge hides the HMI and units columns.
+        foundHMI.gameObject.SetActive(!Constants.uiStateByKey[Constants.UIUpdateOptions.SightGauge]);
+        leftHMI.gameObject.SetActive(!Constants.uiStateByKey[Constants.UIUpdateOptions.SightGauge]);
 
         foundUnits.gameObject.SetActive(!Constants.uiStateByKey[Constants.UIUpdateOptions.SightGauge]);
         leftUnits.gameObject.SetActive(!Constants.uiStateByKey[Constants.UIUpdateOptions.SightGauge]);
 
-        // With LoopCheck off, this sets the HMI columns inactive again, so after UIUpdate they are
-        // inactive in both states.
-        if (Constants.uiStateByKey[Constants.UIUpdateOptions.LoopCheck] == false)
+        // Outside sight gauge mode the HMI columns follow LoopCheck.
+        if (Constants.uiStateByKey[Constants.UIUpdateOptions.SightGauge] == false)
         {
             foundHMI.gameObject.SetActive(Constants.uiStateByKey[Constants.UIUpdateOptions.LoopCheck]);
             leftHMI.gameObject.SetActive(Constants.uiStateByKey[Constants.UIUpdateOptions.LoopCheck]);
