@@ -27,6 +27,11 @@ public class GraphTitleElement : MonoBehaviour
         UIUpdate();
     }
 
+    void OnDestroy()
+    {
+        Constants.controlUIUpdate -= UIUpdate;
+    }
+
     void UIUpdate()
     {
         if (graphTitle == GraphTitleType.transmitter)
