@@ -13,8 +13,8 @@ using System.Text.RegularExpressions;
 
 /// <summary>
 /// Admin-only bulk operations on the instrument database. Each method either reads the realm and
-/// logs, or changes it inside one or more CurrentRealm.Write transactions. CSV rows are split on
-/// plain commas, so a quoted field that contains a comma shifts every later column for that row.
+/// logs, or changes it inside one or more CurrentRealm.Write transactions. CSV data rows are split on
+/// commas outside quotes, so a quoted field may contain a comma.
 /// </summary>
 public class InspecRealmTransaction : InspecRealmBase
 {
@@ -152,7 +152,7 @@ public class InspecRealmTransaction : InspecRealmBase
         {
             foreach (var line in lines.Skip(1))
             { 
-                var values = line.Split(',');
+                var values = SplitCsvLine(line);
                 // The check only requires at least as many cells as headers. A trailing blank line
                 // splits into a single cell and is skipped here with an error.
                 if (values.Length < headers.Length)
@@ -479,7 +479,7 @@ public class InspecRealmTransaction : InspecRealmBase
         // rows committed, and no change log gets written.
         foreach (var line in lines.Skip(1))
         {
-            var values = line.Split(',');
+            var values = SplitCsvLine(line);
             string tagIdentifier;
             int tagIdentifierIndex = Array.IndexOf(headers, "SOLLETRO Tagname");
             // The tag column index does not depend on the row, but it is looked up again for each
@@ -603,8 +603,8 @@ public class InspecRealmTransaction : InspecRealmBase
                 CurrentRealm.Write(() =>
                 {
                     // No ID is set in this initializer. Whether one is assigned is left to
-                    // InstrumentObject. Here analogConnection is true only for "true", while the
-                    // update path also accepts "1".
+                    // InstrumentObject. Here analogConnection is true only for "true" or "yes",
+                    // while the update path also accepts "1".
                     var instrument = new InstrumentObject
                     {
                         clientIdentifier = clientIdentifier,
@@ -616,7 +616,7 @@ public class InspecRealmTransaction : InspecRealmBase
                         location = GetValueFromCSV(headers, values, "Area"),
                         tagDescription = GetValueFromCSV(headers, values, "Tag Description"),
                         genericDescription = GetValueFromCSV(headers, values, "Generic Description"),
-                        analogConnection = GetValueFromCSV(headers, values, "Analogue Electrical Connection").ToLower() == "true",
+                        analogConnection = GetValueFromCSV(headers, values, "Analogue Electrical Connection").ToLower() is "true" or "yes",
                         calibrationDueEveryXMonthes = int.TryParse(GetValueFromCSV(headers, values, "Maintenance Cycle (Months)"), out int cal) ? cal : 0,
                         plcFailState = GetValueFromCSV(headers, values, "PLC Fail State"),
                         size = GetValueFromCSV(headers, values, "Size"),
@@ -682,7 +682,7 @@ public class InspecRealmTransaction : InspecRealmBase
         {
             foreach (var line in lines.Skip(1))
             {
-                var values = line.Split(',');
+                var values = SplitCsvLine(line);
 
                 // Ensure there are enough values in each line.
                 if (values.Length < expectedHeaders.Length)
@@ -748,6 +748,26 @@ public class InspecRealmTransaction : InspecRealmBase
         return string.Empty;
     }
 
+    private static string[] SplitCsvLine(string line)
+    {
+        var cells = new List<string>();
+        var cell = new StringBuilder();
+        bool inQuotes = false;
+        for (int i = 0; i < line.Length; i++)
+        {
+            char c = line[i];
+            if (c == '"')
+            {
+                if (inQuotes && i + 1 < line.Length && line[i + 1] == '"') { cell.Append('"'); i++; }
+                else inQuotes = !inQuotes;
+            }
+            else if (c == ',' && !inQuotes) { cells.Add(cell.ToString()); cell.Clear(); }
+            else cell.Append(c);
+        }
+        cells.Add(cell.ToString());
+        return cells.ToArray();
+    }
+
 
 
 
@@ -780,7 +800,7 @@ public void TELDADORImport(TextAsset csvTextAsset, string clientIdentifier = "TE
             {
                 foreach (var line in lines.Skip(1))
                 {
-                    var values = line.Split(',');
+                    var values = SplitCsvLine(line);
 
                     // Ensure there are enough values in each line.
                     if (values.Length < expectedHeaders.Length)
@@ -810,7 +830,7 @@ public void TELDADORImport(TextAsset csvTextAsset, string clientIdentifier = "TE
                         tagDescription = GetValueFromCSV(headers, values, "Tag Description"),
                         genericDescription = GetValueFromCSV(headers, values, "Generic Description"),
                         plcFailState = GetValueFromCSV(headers, values, "PLC Fail State"),
-                        analogConnection = GetValueFromCSV(headers, values, "Analogue Electrical Connection").ToLower() == "true",
+                        analogConnection = GetValueFromCSV(headers, values, "Analogue Electrical Connection").ToLower() is "true" or "yes",
 
 
                         size = GetValueFromCSV(headers, values, "Size"),
@@ -887,9 +907,9 @@ public void TELDADORImport(TextAsset csvTextAsset, string clientIdentifier = "TE
         bool currentValue = (bool)instrument.GetType().GetProperty(fieldName).GetValue(instrument, null);
         if (!string.IsNullOrEmpty(newValue))
         {
-            // Only "true", in any case, or "1" means true. Any other non-empty text, such as
-            // "Yes", sets the flag to false.
-            bool parsedNewValue = (newValue.ToLower() == "true" || newValue == "1");
+            // Only "true" or "yes", in any case, or "1" means true. Any other non-empty text, such as
+            // "No", sets the flag to false.
+            bool parsedNewValue = (newValue.ToLower() == "true" || newValue.ToLower() == "yes" || newValue == "1");
             if (currentValue != parsedNewValue)
             {
                 instrument.GetType().GetProperty(fieldName).SetValue(instrument, parsedNewValue);
