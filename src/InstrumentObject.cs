@@ -53,17 +53,16 @@ public class InstrumentObject : RealmObject, IExportableData, ITracked, IEntityM
     public DateTimeOffset lastModifiedOffset { get; set; }
 
     /// <summary>
-    /// Not persisted; reads and writes go through lastModifiedOffset. The setter treats the
-    /// incoming DateTime as UTC whatever its Kind, so a local time is stored shifted, e.g. 09:00
-    /// local becomes 09:00+00:00.
+    /// Not persisted; reads and writes go through lastModifiedOffset. The setter converts a
+    /// local-kind DateTime to UTC and treats any other Kind as UTC.
     /// </summary>
     [Ignored]
     public DateTime lastModified
     {
         get => lastModifiedOffset.UtcDateTime;
         // new DateTimeOffset with a zero offset throws if value has DateTimeKind.Local and the
-        // machine is not on UTC.
-        set => lastModifiedOffset = new DateTimeOffset(value, TimeSpan.Zero);
+        // machine is not on UTC, so a local value is converted to UTC first.
+        set => lastModifiedOffset = new DateTimeOffset(value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : value, TimeSpan.Zero);
     }
 
  //"clientIdentifier"
