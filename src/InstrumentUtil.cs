@@ -422,7 +422,7 @@ public static class InstrumentUtil
         {
             i++;
             options.Add(user.fullName);
-            if (user.fullName.Equals(taskAssignee.fullName))
+            if (taskAssignee != null && user.fullName.Equals(taskAssignee.fullName))
             {
                 value = i;
             }
