@@ -63,6 +63,8 @@ public class Internet : MonoBehaviour
     {
         // Polling restarts whenever the component is re-enabled, and OnDisable stops it, so no
         // changes are reported while disabled.
+        if (instance != this)
+            return;
         StartCoroutine(CheckRoutine());
     }
 
