@@ -340,6 +340,7 @@ public class JobController : MonoBehaviour
             // Scans every object of the type. An exact ID match returns at once; otherwise the
             // first object sharing the job's linking ID is returned, which can be a different
             // record of the same linked set.
+            IDataObject linked = null;
             foreach (var obj in results)
             {
                 PropertyInfo idProperty = obj.GetType().GetProperty("ID");
@@ -352,11 +353,15 @@ public class JobController : MonoBehaviour
                 if (idLink != null && job.linkingID!=null)
                 {
                     var thing = idLink.GetValue(obj);
-                    if (thing != null &&  thing.Equals(job.linkingID))
+                    if (thing != null &&  thing.Equals(job.linkingID) && linked == null)
                     {
-                        return obj as IDataObject;
+                        linked = obj as IDataObject;
                     }
                 }
+            }
+            if (linked != null)
+            {
+                return linked;
             }
         }
         Debug.Log("No linking id found");
