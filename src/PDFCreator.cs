@@ -91,9 +91,8 @@ public class PDFCreator : SerializedMonoBehaviour
     {
         if (r is CheckSheetWindowPair p)
         {
-            // This dereferences baseData.calibrationConductedBy, so a pair with no conductor
-            // throws here, before the lookup.
-            Debug.Log(p.sheetType + " " + p.baseData.calibrationConductedBy.fullName);
+            // A pair may have no conductor set, so the log tolerates a missing conductor.
+            Debug.Log(p.sheetType + " " + p.baseData?.calibrationConductedBy?.fullName);
             return genericPermutationsByRealmObject[p.sheetType];
         }
 
@@ -202,9 +201,13 @@ public class PDFCreator : SerializedMonoBehaviour
 
     private void HandleDownloadCompletion(bool success, Exception exception, string path, PDFCalibrationDataObject o, List<TMP_Dropdown> formatSelectors = null)
     {
-        // Re-enters ExportPDF with the error text. On success it passes "", so the file is copied
-        // if fileExistsLocally is now true. If not, the download starts again.
-        ExportPDF(o, path, success ? "" : "Unable to download pdf", formatSelectors);
+        // Re-enters ExportPDF with the error text when the download failed or left no local file,
+        // so the export stops instead of downloading again; on success the local file is copied.
+        string result = ExportPDF(o, path, success && o.fileExistsLocally ? "" : "Unable to download pdf", formatSelectors);
+        if (!string.IsNullOrEmpty(result))
+        {
+            Debug.LogError("Export failed: " + result);
+        }
     }
 
     // Creates a PDF from the passed in check sheet
