@@ -189,9 +189,9 @@ public static class PDFCreatorUtilities
 
     private static XImage TryGetClientImage(ClientDisplayResource.ClientDisplayInfomation clientInfo, bool usePDFLogo = false)
     {
-        // A logo is returned only when companyLogo is set; otherwise the client name is printed as
+        // A logo is returned only when the requested logo is set; otherwise the client name is printed as
         // text.
-        if (clientInfo != null && clientInfo.companyLogo != null)
+        if (clientInfo != null && (usePDFLogo ? clientInfo.companyLogoPDFReady : clientInfo.companyLogo) != null)
         {
             return XImage.FromStream(new System.IO.MemoryStream(Util.SpriteToTexture2D(usePDFLogo ? clientInfo.companyLogoPDFReady : clientInfo.companyLogo).EncodeToPNG()));
         }
@@ -370,7 +370,7 @@ public static class PDFCreatorUtilities
     }
 
     /// <summary>
-    /// Measures the text at content width with unlimited height to find how tall the box has to be.
+    /// Measures the text at the padded inner width with unlimited height to find how tall the box has to be.
     /// </summary>
     public static void CreateNotesField(this PDFCreator pdf, string content)
     {
@@ -381,7 +381,8 @@ public static class PDFCreatorUtilities
         int lastFittingCharLocation;
         double objectContentHeight;
 
-        tf.PrepareDrawString(content, FontPArialRegular, r, out lastFittingCharLocation, out objectContentHeight);
+        double padding = 5;
+        tf.PrepareDrawString(content, FontPArialRegular, new XRect(r.X, r.Y, r.Width - padding * 2, r.Height), out lastFittingCharLocation, out objectContentHeight);
 
         Debug.Log("last fitting char was " + lastFittingCharLocation);
 
@@ -394,8 +395,6 @@ public static class PDFCreatorUtilities
 
 
         r.Height = objectContentHeight + margin * 0.5f;
-
-        double padding = 5;
         XRect inner = new XRect(margin + padding, pdf.yPoint + padding, pdf.page.Width - margin * 2 - padding * 2, objectContentHeight);
 
         DrawOutlinedRectange(WhiteBrush, r);
@@ -420,7 +419,8 @@ public static class PDFCreatorUtilities
         int lastFittingCharLocation;
         double objectContentHeight;
 
-        tf.PrepareDrawString(content, FontPArialRegular, r, out lastFittingCharLocation, out objectContentHeight);
+        double padding = 5;
+        tf.PrepareDrawString(content, FontPArialRegular, new XRect(r.X, r.Y, r.Width - padding * 2, r.Height), out lastFittingCharLocation, out objectContentHeight);
         if (objectContentHeight <= 0)
         {
             objectContentHeight = margin;
@@ -431,7 +431,6 @@ public static class PDFCreatorUtilities
         // the box.
         r.Height = objectContentHeight + margin * 1;
 
-        double padding = 5;
         XRect inner = new XRect(margin + padding, pdf.yPoint + padding, pdf.page.Width - margin * 2 - padding * 2, objectContentHeight);
 
         DrawOutlinedRectange(WhiteBrush, r);
@@ -451,8 +450,7 @@ public static class PDFCreatorUtilities
 
         double width = pdf.page.Width - margin * 2;
 
-        // Only single-set rows are drawn, and yPoint is never advanced, so consecutive titles
-        // overwrite each other.
+        // Only single-set rows are drawn, each advancing yPoint by one row height.
         foreach (CheckSheetTableRow obj in rowValues)
         {
             Debug.Log(">" + (obj.GetType()));
@@ -463,6 +461,7 @@ public static class PDFCreatorUtilities
                 DrawOutlinedRectange(GreyBrush, r);
                 pdf.gfx.DrawString(cs.title, bold, BlueBrush, r, XStringFormats.Center);
                 Debug.Log("inpsection schedule" + cs.title);
+                pdf.yPoint += (float)rowHeight;
             }
         }
 
@@ -783,8 +782,10 @@ public static class PDFCreatorUtilities
                 // Splits each cell into a grey label part and a white value part using
                 // distrubtion, clamped to 0..1; e.g. w = 200 and 0.4 gives a 80pt label and a
                 // 120pt value.
-                double a = Lerp(0, w, t[j].distrubtion);
-                double b = Lerp(0, w, 1 - t[j].distrubtion);
+                if (i + j >= t.Count)
+                    continue;
+                double a = Lerp(0, w, t[i + j].distrubtion);
+                double b = Lerp(0, w, 1 - t[i + j].distrubtion);
 
                 XRect r1 = new XRect(margin + w * j, pdf.yPoint, a, columnHeight);
                 XRect r2 = new XRect(r1.Right, pdf.yPoint, b, columnHeight);
@@ -1107,7 +1108,7 @@ public static class PDFCreatorUtilities
             double padding = 5;
 
             // multiply the distribution values so they can be autofit to the field
-            float uniqueValue = distribution[1] * t.insertValues[0][1][0].weight / t.SubsetWeight(1, 0);
+            float uniqueValue = distribution[1] * t.insertValues[0][1][0].weight / t.SubsetWeight(0, 1);
             XRect autofitRect = new XRect(margin, pdf.yPoint, uniqueValue, double.MaxValue);
 
             ExTextFormatter etf = new ExTextFormatter(pdf.gfx);
@@ -1521,6 +1522,8 @@ public static class PDFCreatorUtilities
 
             }
         }
+
+        pdf.yPoint += (float)columnHeight;
 
         for (int i = 0; i < t.insertValues.Count; i++)
         {
