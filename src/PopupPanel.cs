@@ -98,7 +98,7 @@ public class PopupPanel : MonoBehaviour
                 breakCaseReplay.gameObject.SetActive(true);
                 if (boolActionOutcome != null)
                 {
-                    breakCaseReplay.onClick.AddListener(() => { boolActionOutcome.Item2.Invoke(); });
+                    breakCaseReplay.onClick.AddListener(() => { boolActionOutcome.Item2?.Invoke(); });
                 }
                 // Retry runs the offered action, then restarts the whole sequence from the start.
                 breakCaseReplay.onClick.AddListener(() => { Set(panel); });
