@@ -21,9 +21,11 @@ public class PrintStickerWrite : MonoBehaviour
         string printJobPath = Constants.stickerPrintJobsLocation;
         System.IO.Directory.CreateDirectory(printJobPath);
 
-        // The name comes from the current file count: with 3 files present, the next one is "JOB_
-        // 3.txt".
+        // The name comes from the current file count, moved up past any name already taken: with 3
+        // files present, the next one is "JOB_ 3.txt" unless that file already exists.
         int fileCount = System.IO.Directory.GetFiles(printJobPath).Length;
+        while (System.IO.File.Exists(printJobPath + "/JOB_ " + fileCount + ".txt"))
+            fileCount++;
         using (var printStream = new System.IO.StreamWriter(printJobPath + "/JOB_ " + fileCount + ".txt", false))
         { 
             // Eight lines in a fixed order. Bools are written as "True"/"False", and null strings
