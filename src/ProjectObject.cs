@@ -55,8 +55,8 @@ public class ProjectObject: RealmObject, ITracked, IEntityMapper<ProjectEntity>
     public void MapFromEntity(ProjectEntity remote)
     {
         // New definitions are written outside the transaction only when none is open, so this runs
-        // either way; the item mapping further down calls realm.Add directly and so needs an open
-        // write transaction.
+        // either way; the definition and item mapping further down opens its own write when none
+        // is open.
         var realm = InspecRealm.instance.CurrentRealm;
 
         // When the remote id does not parse, the object keeps its current or newly generated ID
@@ -97,7 +97,7 @@ public class ProjectObject: RealmObject, ITracked, IEntityMapper<ProjectEntity>
                 // second object with the same primary key would fail.
                 var existing = realm.Find<ProjectDefinitionObject>(id2);
                 if (existing != null)
-                    existing.MapFromEntity(definition);
+                    RealmLocalRemoteConnection.WriteOrAct(() => existing.MapFromEntity(definition));
                 else
                 {
                     existing = new ProjectDefinitionObject(definition);
@@ -226,16 +226,16 @@ public class ProjectDefinitionObject : RealmObject, ITracked, IEntityMapper<Proj
                     continue;
                 }
 
-                // Reusing a stored item keeps its primary key unique. realm.Add below needs an
-                // active write transaction.
+                // Reusing a stored item keeps its primary key unique. A write is opened below
+                // when no write transaction is active.
                 var existingItem = realm.Find<ProjectDefinitionItem>(itemId);
                 if (existingItem == null)
                 {
                     existingItem = new ProjectDefinitionItem(itemEntity);
-                    realm.Add(existingItem, false);
+                    RealmLocalRemoteConnection.WriteOrAct(() => realm.Add(existingItem, false));
                 }
                 else
-                    existingItem.MapFromEntity(itemEntity);
+                    RealmLocalRemoteConnection.WriteOrAct(() => existingItem.MapFromEntity(itemEntity));
 
                 items.Add(existingItem);
             }
