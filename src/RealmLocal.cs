@@ -383,15 +383,15 @@ where TLocal : RealmObject, ITracked, IEntityMapper<TRemote>, new()
 
 
 
-                // The record is created when it is missing and overwritten in place otherwise, so
-                // applying the same server data twice leaves one local record.
+                // The record is created when it is missing and overwritten in place when it holds
+                // no unsent local edit, so applying the same server data twice leaves one local record.
                 if (local == null)
                 {
                     local = new TLocal();
                     local.MapFromEntity(remoteEntity);
                     _localRealm.Add(local);
                 }
-                else
+                else if (local.isSynced)
                 {
                     local.MapFromEntity(remoteEntity);
                 }
@@ -476,14 +476,14 @@ where TLocal : RealmObject, ITracked, IEntityMapper<TRemote>, new()
                 if (_localRealm.IsInTransaction)
                 {
                     updateAction.Invoke(changes.InsertedIndices);
-                    updateAction.Invoke(changes.ModifiedIndices);
+                    updateAction.Invoke(changes.NewModifiedIndices);
                 }
                 else
                 {
                     _localRealm.Write(() =>
                     {
                         updateAction.Invoke(changes.InsertedIndices);
-                        updateAction.Invoke(changes.ModifiedIndices);
+                        updateAction.Invoke(changes.NewModifiedIndices);
                     });
                 }
                 if (localModified)
@@ -579,14 +579,14 @@ where TLocal : RealmObject, ITracked, IEntityMapper<TRemote>, new()
                 if (_localRealm.IsInTransaction)
                 {
                     updateAction.Invoke(changes.InsertedIndices);
-                    updateAction.Invoke(changes.ModifiedIndices);
+                    updateAction.Invoke(changes.NewModifiedIndices);
                 }
                 else
                 {
                     _localRealm.Write(() =>
                     {
                         updateAction.Invoke(changes.InsertedIndices);
-                        updateAction.Invoke(changes.ModifiedIndices);
+                        updateAction.Invoke(changes.NewModifiedIndices);
                     });
                 }
             }
