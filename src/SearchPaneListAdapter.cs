@@ -32,7 +32,7 @@ public class SearchPaneListAdapter : OSA<BaseParamsWithPrefab, UIAssetSelectorVi
     {
         for (int i = 0; i < this.Data.Count; i++)
         {
-            if (this.Data[i].instrumentObject.tagIdentifier.Equals(tagIdentifier))
+            if (this.Data[i].instrumentObject != null && this.Data[i].instrumentObject.tagIdentifier.Equals(tagIdentifier))
             {
                 this.ScrollTo(i, 0f, 0f);
                 var holder = this.GetItemViewsHolderIfVisible(i);
