@@ -20,13 +20,18 @@ public class SettingsPanelWorkgroup : SubPanel
     [SerializeField] private CreateWorkgroupDialog newWorkGroupDialog;
 
     /// <summary>
-    /// Subscribes to the static GroupClick event and never unsubscribes.
+    /// Subscribes to the static GroupClick event; OnDestroy unsubscribes.
     /// </summary>
     public void Start()
     {
         WGGroup.GroupClick += GroupClick;
         addUsers.onClick.AddListener(ShowUserDialog);
         addWorkGroup.onClick.AddListener(ShowWorkgroupDialog);
+    }
+
+    private void OnDestroy()
+    {
+        WGGroup.GroupClick -= GroupClick;
     }
 
     public override void OnOpen()
@@ -43,7 +48,7 @@ public class SettingsPanelWorkgroup : SubPanel
 
         // The bool cast is Unity's check that the object still exists, so a destroyed group is
         // skipped here.
-        if ((bool) currentlyTargetedGroup && currentlyTargetedGroup.target.sharedAccount != null)
+        if ((bool) currentlyTargetedGroup && currentlyTargetedGroup.target.sharedAccount != null && userBuildPoint.GetComponentInChildren<WGSharedUser>(true) == null)
         {
             WGSharedUser shared = Instantiate(this.sharedUser, userBuildPoint);
             shared.Set(currentlyTargetedGroup.target.sharedAccount);
