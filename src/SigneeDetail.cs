@@ -76,7 +76,7 @@ public class SigneeDetail : RealmObject, ITracked, IEntityMapper<SigneeDetailEnt
             lastModified = lastModified,
             user = user,
             company = company,
-            dateTime = dateTime.DateTime,
+            dateTime = dateTime.UtcDateTime,
             signatureData = signatureData
         };
     #endregion
