@@ -69,8 +69,6 @@ public class StoreFilesAddFileDialog : MonoBehaviour
         uploadFilesButton.onClick.AddListener(()=> { UploadFiles(); });
 
         // These are static events, so each handler stays attached until it is removed.
-        UnityDragAndDropHook.OnDroppedFiles += OnFiles;
-        IncomingPDFDetail.OnPDFQuery += OnPDFQuery;
         IncomingPDFDetail.OnPDFDelete += OnPDFDelete;
 
         NextIndex += Next;
@@ -89,6 +87,8 @@ public class StoreFilesAddFileDialog : MonoBehaviour
 
     private void OnEnable()
     {
+        UnityDragAndDropHook.OnDroppedFiles += OnFiles;
+        IncomingPDFDetail.OnPDFQuery += OnPDFQuery;
         OnViewUpdated();
     }
 
@@ -171,10 +171,17 @@ public class StoreFilesAddFileDialog : MonoBehaviour
         IncomingPDFDetail.OnPDFQuery -= OnPDFQuery;
     }
 
+    void OnDestroy()
+    {
+        IncomingPDFDetail.OnPDFDelete -= OnPDFDelete;
+        NextIndex -= Next;
+    }
+
     void ClearAllItems()
     {
         Util.DestroyChildren(buildPoint);
         dataSetsAdded.Clear();
+        currentlySelectedIndex = -1;
         OnViewUpdated();
         selectPDFFilesButton.gameObject.SetActive(true);
     }
@@ -241,6 +248,8 @@ public class StoreFilesAddFileDialog : MonoBehaviour
 
         if (currentlySelectedIndex == i && HoldingFiles)
             currentlySelectedIndex = -1;
+        else if (i < currentlySelectedIndex)
+            --currentlySelectedIndex;
 
         OnViewUpdated();
     }
