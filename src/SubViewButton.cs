@@ -36,6 +36,8 @@ public class SubViewButton : MonoBehaviour, IPointerClickHandler
     void OnEnable()
     {
         Initalize();
+        OnButtonClicked -= ButtonEvent;
+        OnButtonClicked += ButtonEvent;
     }
 
     /// <summary>
