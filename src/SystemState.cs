@@ -51,7 +51,6 @@ public class SystemState : SystemStateDerived
     private void Start()
     {
         OnInstrumentSelect += InstrumentSelect;
-        UpdatePosition += SetPosition;
         OnDomainUpdated += DomainSet;
         // A fresh dictionary with every Position key present, so the indexer reads below never
         // throw on a missing key.
@@ -117,11 +116,22 @@ public class SystemState : SystemStateDerived
         BuildText();
     }
 
+    private void OnEnable()
+    {
+        UpdatePosition += SetPosition;
+    }
+
     private void OnDisable()
     {
         // Only UpdatePosition is detached here; the handlers added in Start for OnInstrumentSelect
-        // and OnDomainUpdated stay subscribed.
+        // and OnDomainUpdated stay subscribed until OnDestroy.
         UpdatePosition -= SetPosition;
+    }
+
+    private void OnDestroy()
+    {
+        OnInstrumentSelect -= InstrumentSelect;
+        OnDomainUpdated -= DomainSet;
     }
 
     public void SetValueAtPositionGotoPosition(Position p, string s, Position gotoPosition)
