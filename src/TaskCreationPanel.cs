@@ -72,6 +72,9 @@ public class TaskCreationPanel : UIPanel
 
         _currentTask = t;
 
+        title.text = i.siteIdentifier + " " + i.plantIdentifier + " " + i.tagIdentifier;
+        taskDetail.text = string.Empty;
+
         //only change after everything is set for current Task.
         Util.Set(assignee, InspecRealm.instance.GetUsersBelongingToUserGroup().SetToStringList(), "");
         Util.Set(taskStatus, t.taskPriorty);
