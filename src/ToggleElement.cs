@@ -54,16 +54,15 @@ public class ToggleElement : MonoBehaviour
     {
         // Shows the current state at once, without animation.
         Set(enabled);
-        toggleButton.onClick.AddListener(() =>
-        {
-            ToggleState();
-        });
+        toggleButton.onClick.RemoveListener(ToggleState);
+        toggleButton.onClick.AddListener(ToggleState);
     }
   
     public void ToggleState()
     {
         enabled = !enabled;
         UpdateState(enabled);
+        StateChange(enabled);
     }
 
     /// <summary>
