@@ -38,24 +38,34 @@ public class UIActionMenuPreviousCalibrations : MonoBehaviour
         Constants.InstrumentCalibrationsUpdated += CallbackLogic;
 
         SystemState.OnDomainUpdated += OnDomainUpdated;
-        // Jumps with no instrument leave the current list as it is.
-        SystemState.JumpToInstrumentObject += instrument =>
-        {
-            if (instrument != null)
-            {
-                UpdateExistingData(instrument);
-            }
-        };
+        SystemState.JumpToInstrumentObject += OnJumpToInstrumentObject;
+    }
 
-        // Reads the realm's current selection instead of selectedInstrument, so these refreshes
-        // follow whatever is selected now.
-        void CallbackLogic()
+    private void OnDestroy()
+    {
+        Constants.onUIRefresh -= CallbackLogic;
+        Constants.InstrumentCalibrationsUpdated -= CallbackLogic;
+        SystemState.OnDomainUpdated -= OnDomainUpdated;
+        SystemState.JumpToInstrumentObject -= OnJumpToInstrumentObject;
+    }
+
+    // Jumps with no instrument leave the current list as it is.
+    private void OnJumpToInstrumentObject(InstrumentObject instrument)
+    {
+        if (instrument != null)
         {
-            var instrumentSelected = InspecRealm.instance.GetSelectedInstrument();
-            if (instrumentSelected != null)
-            {
-                UpdateExistingData(instrumentSelected);
-            }
+            UpdateExistingData(instrument);
+        }
+    }
+
+    // Reads the realm's current selection instead of selectedInstrument, so these refreshes
+    // follow whatever is selected now.
+    private void CallbackLogic()
+    {
+        var instrumentSelected = InspecRealm.instance.GetSelectedInstrument();
+        if (instrumentSelected != null)
+        {
+            UpdateExistingData(instrumentSelected);
         }
     }
 
@@ -73,7 +83,11 @@ public class UIActionMenuPreviousCalibrations : MonoBehaviour
     {
         if (position == SystemState.Position.Asset || position == SystemState.Position.AssetInspect)
         {
-            UpdateExistingData(InspecRealm.instance.GetSelectedInstrument());
+            var instrumentSelected = InspecRealm.instance.GetSelectedInstrument();
+            if (instrumentSelected != null)
+            {
+                UpdateExistingData(instrumentSelected);
+            }
         }
     }
 
@@ -379,7 +393,7 @@ public class UIActionMenuPreviousCalibrations : MonoBehaviour
                     {
                         Debug.Log($"Attempting to match by calibrationID: {job.calibrationID}");
                     }
-                    var cali = uiCalibrationsByObjectID.Values.FirstOrDefault(cali => cali.checkSheetCommonObject?.linkingID == job.linkingID);
+                    var cali = uiCalibrationsByObjectID.Values.FirstOrDefault(cali => !string.IsNullOrEmpty(job.linkingID) && cali.checkSheetCommonObject?.linkingID == job.linkingID);
                     // This uses Unity's object truth test, which also treats a destroyed row as
                     // missing.
                     if (cali)
