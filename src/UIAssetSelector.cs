@@ -55,7 +55,9 @@ public class UIAssetSelector : MonoBehaviour, IPointerClickHandler
             selectedTween.Kill();
         }
         if (i == null) {
-            selectedTween =  selectedIcon.transform.DOScaleX(0,0.2f);
+            if (this != null && selectedIcon != null) {
+                selectedTween =  selectedIcon.transform.DOScaleX(0,0.2f);
+            }
             SystemState.OnInstrumentObjectSelected -= OnInstrumentObjectClicked;
             clicked = false;
             return;
