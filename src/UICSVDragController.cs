@@ -118,11 +118,16 @@ public class UICSVDragController : SerializedMonoBehaviour
     }
 
     /// <summary>
-    /// Destroys home's children and spawns one cell per enabled field; cellsInOperation is never
-    /// cleared, so repeated calls add more entries.
+    /// Destroys home's children and the current cells, then spawns one cell per enabled field;
+    /// cellsInOperation is rebuilt on each call.
     /// </summary>
     public void CreateSet()
     {
+        foreach (var cell in cellsInOperation)
+        {
+            if (cell != null) cell.transform.SetParent(home);
+        }
+        cellsInOperation.Clear();
         Util.DestroyChildren(home, false);
         
         //  Check enabled state of our items
