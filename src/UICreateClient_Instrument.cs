@@ -48,6 +48,7 @@ public class UICreateClient_Instrument : UICreateClient_Page
 		if (coord != null)
 		{
 			currentTargetText.text = ($"<b>{coord.Item2}</b>\n{coord.Item1}");
+			attachDocumentButton.interactable = nextTarget.interactable = true;
 			Util.EnableCanvasGroup(noDocAttachedToPlant, true);
 		}
 		else
