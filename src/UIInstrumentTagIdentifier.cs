@@ -20,9 +20,14 @@ public class UIInstrumentTagIdentifier : MonoBehaviour
 
     private void Start()
     {
-        // Subscribed in Start and never removed, so the static event keeps a reference to this
+        // Subscribed in Start and removed in OnDestroy, so the static event does not keep a reference to this
         // object.
         SystemState.OnInstrumentObjectSelected += OnInstrumentObject;
+    }
+
+    private void OnDestroy()
+    {
+        SystemState.OnInstrumentObjectSelected -= OnInstrumentObject;
     }
 
     // Show the details of the selected instrument
