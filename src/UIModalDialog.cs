@@ -74,11 +74,10 @@ public class UIModalDialog : MonoBehaviour
 
     private void OnConfirmClicked()
     {
+        // The dialog closes before the action runs, so an action that calls Show again stays visible.
+        CloseDialog();
         // If an action is available for confirmation, invoke it.
         onConfirmAction?.Invoke();
-        // The action runs before closing, so an action that calls Show again is hidden straight
-        // after.
-        CloseDialog();
     }
 
     private void OnCancelClicked()
