@@ -25,8 +25,8 @@ public class UserEntity : TrackedEntity
     /// <summary>
     /// Getter only, so callers change the list's contents and never swap the list itself.
     /// </summary>
-    public IList<StringUnisaveObject> userGroupIDs { get; }
-    public IList<StringUnisaveObject> LastUsedTestGears { get; }
+    public IList<StringUnisaveObject> userGroupIDs { get; } = new List<StringUnisaveObject>();
+    public IList<StringUnisaveObject> LastUsedTestGears { get; } = new List<StringUnisaveObject>();
 
     #endregion
 
