@@ -178,6 +178,7 @@ public class UserObject : RealmObject, IEntityMapper<UserEntity>, ITracked
         orginator = remoteEntity.orginator;
         isSynced = remoteEntity.isSynced;
         signatureData = remoteEntity.signatureData;
+        Privilege = remoteEntity.Privilege;
 
 
         if (!string.IsNullOrEmpty(remoteEntity.useGroupID))
@@ -257,17 +258,12 @@ public class UserObject : RealmObject, IEntityMapper<UserEntity>, ITracked
     /// <param name="equipmentList">The list of equipment items.</param>
     private void UpdateList(IList<StringRealmObject> equipmentList)
     {
-        // Null or empty input leaves the list untouched, including the pad.
+        // Null or empty input leaves the list untouched.
         if ((equipmentList == null) || (equipmentList.Count == 0))
         {
             Debug.LogError("NO changes");
             return;
         }
-
-        // The pad goes in at the front before any equipment, so after the loop it sits behind
-        // every inserted item and counts toward the cap of five.
-        var pad = new StringRealmObject { value = "FFF" };
-        LastUsedTestGears.Insert(0, pad);
 
         // Insert the last used equipment first.
         foreach (var equipment in equipmentList)
