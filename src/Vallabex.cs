@@ -52,9 +52,6 @@ public class FacetSync: Facet {
         Debug.Log(Env.GetString("ARANGO_DATABASE"));
         Debug.Log(Env.GetString("UNISAVE_DATABASE"));
 
-        Env.Set("ENV_TYPE", "testing");
-        Env.Set("UNISAVE_DATABASE", "OawAawse");
-
         Debug.Log("post --- ");
         Debug.Log(Env.GetString("ENV_TYPE"));
         Debug.Log("instrument object count  " + DB.TakeAll<InstrumentEntity>().Get().Count.ToString());
