@@ -19,14 +19,13 @@ public class BaseCalibrationDataObject : RealmObject, IHasAttachedFiles, ITracke
 
     /// <summary>
     /// Stored as an offset with zero shift, so the getter always returns UTC. The setter pins the
-    /// value to offset zero; a DateTime whose Kind is Local and whose zone is not UTC makes the
-    /// DateTimeOffset constructor throw.
+    /// value to offset zero, converting a DateTime whose Kind is Local to UTC first.
     /// </summary>
     [Ignored]
     public DateTime lastModified
     {
         get { return lastModifiedOffset.UtcDateTime; }
-        set { lastModifiedOffset = new DateTimeOffset(value, TimeSpan.Zero); }
+        set { lastModifiedOffset = new DateTimeOffset(value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : value, TimeSpan.Zero); }
     }
 
     [PrimaryKey]

@@ -122,7 +122,7 @@ public class CalibrationInspectionDataObject : RealmObject, IExportableData, ITr
         }
         set
         {
-            lastModifiedOffset = new DateTimeOffset(value, TimeSpan.Zero);
+            lastModifiedOffset = new DateTimeOffset(value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : value, TimeSpan.Zero);
         }
     }
 

@@ -33,11 +33,11 @@ public class ChecksheetBaseData : RealmObject, ITracked, IEntityMapper<Checkshee
     [DoNotNotify]
     public DateTimeOffset lastModifiedOffset { get; set; }
     /// <summary>
-    /// Not persisted; reads as UTC and stores any assigned DateTime with a zero offset, so its Kind
-    /// is not converted first. A local 09:00 is kept as 09:00 +00:00.
+    /// Not persisted; reads as UTC and stores any assigned DateTime with a zero offset, converting
+    /// a local time to UTC first.
     /// </summary>
     [Ignored]
-    public DateTime lastModified { get => lastModifiedOffset.UtcDateTime; set => lastModifiedOffset = new DateTimeOffset(value, TimeSpan.Zero); }
+    public DateTime lastModified { get => lastModifiedOffset.UtcDateTime; set => lastModifiedOffset = new DateTimeOffset(value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : value, TimeSpan.Zero); }
 
     [MapTo("calibrationBy")]
     [DoNotNotify]

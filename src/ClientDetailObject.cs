@@ -25,9 +25,9 @@ public class ClientDetailObject : RealmObject,ITracked, IEntityMapper<ClientDeta
     public DateTime lastModified
     {
         get { return lastModifiedOffset.UtcDateTime; }
-        // The incoming DateTime is taken as UTC with zero offset, so a Local-kind value throws
-        // here instead of being converted.
-        set { lastModifiedOffset = new DateTimeOffset(value, TimeSpan.Zero); }
+        // The incoming DateTime is taken as UTC with zero offset; a Local-kind value is converted
+        // first.
+        set { lastModifiedOffset = new DateTimeOffset(value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : value, TimeSpan.Zero); }
     }
     [PrimaryKey][MapTo("_id")][DoNotNotify] [Preserve, WovenProperty] public string ID { get; set; }
     /// <summary>

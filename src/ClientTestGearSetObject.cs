@@ -57,8 +57,8 @@ public class ClientTestGearSetObject : RealmObject, ITracked, IEntityMapper<Clie
     public DateTime lastModified
     {
         get { return lastModifiedOffset.UtcDateTime; }
-        // The value is taken as UTC; a Local-kind DateTime throws here.
-        set { lastModifiedOffset = new DateTimeOffset(value, TimeSpan.Zero); }
+        // The value is taken as UTC; a Local-kind DateTime is converted first.
+        set { lastModifiedOffset = new DateTimeOffset(value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : value, TimeSpan.Zero); }
     }
 
     /// <summary>

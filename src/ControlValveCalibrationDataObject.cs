@@ -33,10 +33,9 @@ public class ControlValveCalibrationDataObject : RealmObject, ICalibrationDataOb
     public DateTime lastModified
     {
         get { return lastModifiedOffset.UtcDateTime; }
-        // The value is taken as UTC with a zero offset. A DateTime of Kind Local on a machine
-        // whose offset is not zero makes this constructor throw, so callers should pass UTC times.
+        // The value is taken as UTC with a zero offset, a DateTime of Kind Local converted first.
         // For example, 10:00 Utc is stored as 10:00 +00:00.
-        set { lastModifiedOffset = new DateTimeOffset(value, TimeSpan.Zero); }
+        set { lastModifiedOffset = new DateTimeOffset(value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : value, TimeSpan.Zero); }
     }
 
     public string GetHumanReadableCalibrationType

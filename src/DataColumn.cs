@@ -26,7 +26,7 @@ public class DataColumn : RealmObject, ITracked, IEntityMapper<DataColumnEntity>
     public DateTimeOffset lastModifiedOffset { get; set; }
 
     [Ignored]
-    public DateTime lastModified { get => lastModifiedOffset.UtcDateTime; set => lastModifiedOffset = new DateTimeOffset(value, TimeSpan.Zero); }
+    public DateTime lastModified { get => lastModifiedOffset.UtcDateTime; set => lastModifiedOffset = new DateTimeOffset(value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : value, TimeSpan.Zero); }
 
     [MapTo("row1"), DoNotNotify]
     public string row1 { get; set; }

@@ -87,9 +87,8 @@ public class EquipmentCodeObjects : RealmObject, ITracked, IEntityMapper<Equipme
 	{
 		// Not stored; it is derived from lastModifiedOffset.
 		get => lastModifiedOffset.UtcDateTime;
-		// The value is read as UTC. A DateTime of Local kind throws here unless the machine's
-		// offset is zero.
-		set => lastModifiedOffset = new DateTimeOffset(value, TimeSpan.Zero);
+		// The value is read as UTC. A DateTime of Local kind is converted first.
+		set => lastModifiedOffset = new DateTimeOffset(value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : value, TimeSpan.Zero);
 	}
 	
 	public IList<EquipmentCodeDetailObject> sortedByEquipmentCode

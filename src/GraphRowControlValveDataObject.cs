@@ -34,7 +34,7 @@ public class GraphRowControlValveDataObject : RealmObject ,ITracked,IEntityMappe
     /// The time of when this object was last modified in utc time 
     /// </summary>
     [Ignored]
-    public DateTime lastModified { get => lastModifiedOffset.UtcDateTime; set => lastModifiedOffset = new DateTimeOffset(value, TimeSpan.Zero); }
+    public DateTime lastModified { get => lastModifiedOffset.UtcDateTime; set => lastModifiedOffset = new DateTimeOffset(value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : value, TimeSpan.Zero); }
     /// <summary>
     /// The unique Realm ID / database primary key
     /// </summary>

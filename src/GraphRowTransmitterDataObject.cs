@@ -28,9 +28,9 @@ public class GraphRowTransmitterDataObject  : RealmObject,ITracked,IEntityMapper
 
     /// <summary>
     /// Realm stores only the offset form. The setter treats the input as UTC; a DateTime with Local
-    /// kind throws unless the machine's offset is zero.
+    /// kind is converted first.
     /// </summary>
-    [Ignored] public DateTime lastModified { get => lastModifiedOffset.UtcDateTime; set => lastModifiedOffset = new DateTimeOffset(value, TimeSpan.Zero); }
+    [Ignored] public DateTime lastModified { get => lastModifiedOffset.UtcDateTime; set => lastModifiedOffset = new DateTimeOffset(value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : value, TimeSpan.Zero); }
 
     [MapTo("inputPercentage"),DoNotNotify] public float inputPercentage {get;set;} 
     [MapTo("inputBar"),DoNotNotify] public float inputBar    {get;set;}  

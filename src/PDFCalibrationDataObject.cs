@@ -21,10 +21,10 @@ public class PDFCalibrationDataObject : RealmObject, ICalibrationDataObject, IEn
     [MapTo("isSynced")] [DoNotNotify] public bool isSynced { get; set; }
     [MapTo("lastModifiedOffset")] [DoNotNotify] public DateTimeOffset lastModifiedOffset { get; set; }
     /// <summary>
-    /// Stored as an offset pinned to UTC; setting a DateTime treats its ticks as UTC, so a
-    /// local-kind value is reinterpreted rather than converted.
+    /// Stored as an offset pinned to UTC; setting a DateTime treats its ticks as UTC, and a
+    /// local-kind value is converted first.
     /// </summary>
-    [Ignored] public DateTime lastModified { get => lastModifiedOffset.UtcDateTime; set => lastModifiedOffset = new DateTimeOffset(value, TimeSpan.Zero); }
+    [Ignored] public DateTime lastModified { get => lastModifiedOffset.UtcDateTime; set => lastModifiedOffset = new DateTimeOffset(value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : value, TimeSpan.Zero); }
     [MapTo("setLink")] [DoNotNotify] public string linkingID { get; set; }
     /// <summary>
     /// Realm persists the enum as its int, so reordering or inserting PDFType members changes the

@@ -22,9 +22,8 @@ public class ProjectObject: RealmObject, ITracked, IEntityMapper<ProjectEntity>
     public DateTime lastModified
     {
         get => lastModifiedOffset.UtcDateTime;
-        // Callers should pass UTC or Unspecified times. A Local DateTime with a non-zero local
-        // offset makes the DateTimeOffset constructor throw.
-        set => lastModifiedOffset = new DateTimeOffset(value, TimeSpan.Zero);
+        // A Local DateTime is converted to UTC; UTC or Unspecified times are kept as UTC.
+        set => lastModifiedOffset = new DateTimeOffset(value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : value, TimeSpan.Zero);
     }
 
     [PrimaryKey]
@@ -174,8 +173,8 @@ public class ProjectDefinitionObject : RealmObject, ITracked, IEntityMapper<Proj
     public DateTime lastModified
     {
         get => lastModifiedOffset.UtcDateTime;
-        // Same rule as the project: a Local DateTime with a non-zero offset throws.
-        set => lastModifiedOffset = new DateTimeOffset(value, TimeSpan.Zero);
+        // Same rule as the project: a Local DateTime is converted to UTC.
+        set => lastModifiedOffset = new DateTimeOffset(value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : value, TimeSpan.Zero);
     }
 
     [PrimaryKey]
@@ -272,8 +271,8 @@ public class ProjectDefinitionItem : RealmObject, ITracked, IEntityMapper<Projec
     public DateTime lastModified
     {
         get => lastModifiedOffset.UtcDateTime;
-        // Pass UTC or Unspecified values. Local values with a non-zero offset throw.
-        set => lastModifiedOffset = new DateTimeOffset(value, TimeSpan.Zero);
+        // UTC or Unspecified values are kept; Local values are converted to UTC.
+        set => lastModifiedOffset = new DateTimeOffset(value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : value, TimeSpan.Zero);
     }
 
     [PrimaryKey]

@@ -26,7 +26,7 @@ public class SigneeDetail : RealmObject, ITracked, IEntityMapper<SigneeDetailEnt
     public DateTimeOffset lastModifiedOffset { get; set; }
 
     [Ignored]
-    public DateTime lastModified { get => lastModifiedOffset.UtcDateTime; set => lastModifiedOffset = new DateTimeOffset(value, TimeSpan.Zero); }
+    public DateTime lastModified { get => lastModifiedOffset.UtcDateTime; set => lastModifiedOffset = new DateTimeOffset(value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : value, TimeSpan.Zero); }
 
     [MapTo("user"), DoNotNotify]
     public string user { get; set; }

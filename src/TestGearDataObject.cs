@@ -122,7 +122,7 @@ public class TestGearDataObject : RealmObject, IExportableData, ITracked, IEntit
         }
         set
         {
-            lastModifiedOffset = new DateTimeOffset(value, TimeSpan.Zero);
+            lastModifiedOffset = new DateTimeOffset(value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : value, TimeSpan.Zero);
         }
     }
 

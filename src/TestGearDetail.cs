@@ -89,9 +89,8 @@ public class TestGearDetail : RealmObject, ITracked, IEntityMapper<TestGearDetai
     {
         // Read back as UTC: an offset of +02:00 at 12:00 yields 10:00 UTC.
         get => lastModifiedOffset.UtcDateTime;
-        // The value is always given a zero offset; a non-UTC DateTime makes this constructor
-        // throw.
-        set => lastModifiedOffset = new DateTimeOffset(value, TimeSpan.Zero);
+        // The value is always given a zero offset; a Local DateTime is converted to UTC first.
+        set => lastModifiedOffset = new DateTimeOffset(value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : value, TimeSpan.Zero);
     }
 
     public TestGearDetail()

@@ -55,9 +55,8 @@ public class TestGearSetDetail : RealmObject, ITracked, IEntityMapper<TestGearSe
     public DateTime lastModified
     {
         get { return this.lastModifiedOffset.UtcDateTime; }
-        // The offset is fixed at zero, so a Local-kind value throws here unless the device offset
-        // is also zero; pass UTC or Unspecified times.
-        set { this.lastModifiedOffset = new DateTimeOffset(value, new TimeSpan(0L));}
+        // The offset is fixed at zero, so a Local-kind value is converted to UTC first.
+        set { this.lastModifiedOffset = new DateTimeOffset(value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : value, new TimeSpan(0L));}
     }
     
     public TestGearSetDetail(string humanReadable, string serial, string calibrationExpiry)

@@ -28,9 +28,9 @@ public class TransmitterCalibrationDataObject:
     public DateTime lastModified
     {
         get => lastModifiedOffset.UtcDateTime;
-        // Any stored value is read as UTC with a zero offset. For a DateTime whose Kind is Local,
-        // DateTimeOffset throws unless the machine's own offset is zero.
-        set => lastModifiedOffset = new DateTimeOffset(value, TimeSpan.Zero);
+        // Any stored value is read as UTC with a zero offset. A DateTime whose Kind is Local is
+        // converted to UTC first.
+        set => lastModifiedOffset = new DateTimeOffset(value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : value, TimeSpan.Zero);
     }
 
     [MapTo("setLink")]

@@ -30,7 +30,7 @@ public class UserGroup : RealmObject, ITracked, IEntityMapper<UserGroupEntity>
         get { return lastModifiedOffset.UtcDateTime; }
         // Realm stores DateTimeOffset, not DateTime, so this wrapper converts. Reading back always
         // gives UTC.
-        set { lastModifiedOffset = new DateTimeOffset(value, TimeSpan.Zero); }
+        set { lastModifiedOffset = new DateTimeOffset(value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : value, TimeSpan.Zero); }
     }
     
     

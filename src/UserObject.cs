@@ -82,9 +82,8 @@ public class UserObject : RealmObject, IEntityMapper<UserEntity>, ITracked
     public DateTime lastModified
     {
         get => lastModifiedOffset.UtcDateTime;
-        // The value is stored with a zero offset, so a local-kind DateTime keeps its clock reading
-        // but is treated as UTC.
-        set => lastModifiedOffset = new DateTimeOffset(value, TimeSpan.Zero);
+        // The value is stored with a zero offset; a local-kind DateTime is converted to UTC first.
+        set => lastModifiedOffset = new DateTimeOffset(value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : value, TimeSpan.Zero);
     }
 
     [MapTo("email")]

@@ -24,9 +24,8 @@ using UnityEngine;
         public DateTime lastModified {
             // Realm stores only the offset form, so this view always reads it back as UTC.
             get { return lastModifiedOffset.UtcDateTime; }
-            // The value is taken as UTC. A DateTime whose Kind is Local throws here, because its
-            // offset does not match zero.
-            set { lastModifiedOffset = new DateTimeOffset(value, TimeSpan.Zero); }
+            // The value is taken as UTC. A DateTime whose Kind is Local is converted first.
+            set { lastModifiedOffset = new DateTimeOffset(value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : value, TimeSpan.Zero); }
         }
 
         [MapTo("setLink")]
@@ -216,7 +215,7 @@ using UnityEngine;
         [Ignored]
         public DateTime lastModified {
             get { return lastModifiedOffset.UtcDateTime; }
-            set { lastModifiedOffset = new DateTimeOffset(value, TimeSpan.Zero); }
+            set { lastModifiedOffset = new DateTimeOffset(value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : value, TimeSpan.Zero); }
         }
 
         //UUID
