@@ -14,10 +14,15 @@ public class AdminCreateUserSubpanel : AdminUserSubpanel
 
     void OnEnable()
     {
-        // Listeners are added on every enable, so repeated enabling stacks duplicate handlers on
-        // the same buttons.
+        // Listeners are added on every enable and removed in OnDisable, so they never stack.
         createAccount.onClick.AddListener(()=> { CreateAccount(); });
         cancelCreation.onClick.AddListener(() => { Show(false); });
+    }
+
+    void OnDisable()
+    {
+        createAccount.onClick.RemoveAllListeners();
+        cancelCreation.onClick.RemoveAllListeners();
     }
 
     public override void Show(bool show)

@@ -18,8 +18,13 @@ public class AdminModifyUserSubpanel : AdminUserSubpanel
 
     void OnEnable()
     {
-        // Added on each enable, so one click can run the handler several times after re-enabling.
+        // Added on each enable and removed in OnDisable, so one click runs the handler once.
         deleteAccount.onClick.AddListener(() => { DeleteAccount(); });
+    }
+
+    void OnDisable()
+    {
+        deleteAccount.onClick.RemoveAllListeners();
     }
     private void DeleteAccount()
     {

@@ -16,9 +16,14 @@ public class AdminPanel : UIPanel
 
     void OnEnable()
     {
-        // Runs on every enable, so the add listener accumulates across enable cycles.
+        // Runs on every enable; OnDisable removes the add listener again.
         addUserButton.onClick.AddListener(()=> { CreateUser(); });
 
+    }
+
+    void OnDisable()
+    {
+        addUserButton.onClick.RemoveAllListeners();
     }
 
     private void CreateUser()

@@ -13,10 +13,15 @@ public class AdminUserSubpanel : MonoBehaviour
 
     void OnEnable()
     {
-        // Subscribed on each enable with no matching unsubscribe shown, so handlers repeat after
-        // re-enabling.
+        // Subscribed on each enable and unsubscribed in OnDisable, so handlers never repeat.
         adminAccess.StateChange += OnAdminChange;
         fullSiteAccess.StateChange += OnFullSiteChange;
+    }
+
+    void OnDisable()
+    {
+        adminAccess.StateChange -= OnAdminChange;
+        fullSiteAccess.StateChange -= OnFullSiteChange;
     }
 
     /// <summary>

@@ -35,12 +35,20 @@ public class CalibrationModal : SerializedMonoBehaviour
     {
         foreach (var kvp in modalDataByIndex)
         {
-            // Listeners are added on each enable and never removed, so repeated enables make one
-            // click run ClickEvent several times.
+            // Listeners are added on each enable and removed in OnDisable, so one click runs
+            // ClickEvent once.
             kvp.Value.button.onClick.AddListener(() => ClickEvent(kvp.Key));
         }
         // Opens on the inspection tab every time the panel is enabled.
         ClickEvent(ModalIndex.inspection);
+    }
+
+    private void OnDisable()
+    {
+        foreach (var kvp in modalDataByIndex)
+        {
+            kvp.Value.button.onClick.RemoveAllListeners();
+        }
     }
 
     private void ClickEvent(ModalIndex key)

@@ -57,8 +57,6 @@ public class ControlValveView : EquipmentView
               LoopOn( e); } );
           scada.onValueChanged.AddListener( (e) => {
               Scada( e); } );   
-          // The timing listener is not removed in OnDisable, so each time the view is enabled
-          // again one more Timing handler is added.
           timing.onValueChanged.AddListener( (e) => {
               Timing( e); } );   
      }
@@ -90,6 +88,7 @@ public class ControlValveView : EquipmentView
           outputUnitValue.dropdown.onValueChanged.RemoveAllListeners();
           scada.onValueChanged.RemoveAllListeners();
           loop.onValueChanged.RemoveAllListeners();
+          timing.onValueChanged.RemoveAllListeners();
 
       }
      

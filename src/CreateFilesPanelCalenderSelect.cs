@@ -27,6 +27,10 @@ public class CreateFilesPanelCalenderSelect : MonoBehaviour
         // enable.
         nextButton.interactable = dateSelected;
     }
+    private void OnDisable()
+    {
+        date.Content.OnSelectionChanged.RemoveListener(DateSelected);
+    }
     private void DateSelected()
     {
         nextButton.interactable = dateSelected;

@@ -30,6 +30,7 @@ public class MA_PageConnection : MA_Page
 
     public void OnDisable() {
         connectButton.onClick.RemoveAllListeners();
+        sendMessage.onClick.RemoveAllListeners();
     }
 
     /// <summary>

@@ -26,8 +26,13 @@ public class UIActionMenu : MonoBehaviour
         Util.EnableCanvasGroup(self, false);
         Util.EnableCanvasGroup(instrumentCalibration, false);
         Util.EnableCanvasGroup(instrumentModify, false);
-        // This handler is added each time the menu is enabled and is not removed here.
+        // This handler is added each time the menu is enabled and removed in OnDisable.
         PlantPanel.ViewDeselected += CloseInstrumentMenu;
+    }
+
+    void OnDisable()
+    {
+        PlantPanel.ViewDeselected -= CloseInstrumentMenu;
     }
 
     /// <summary>
