@@ -32,10 +32,14 @@ public class ChangeUserPanel : UIPanel
         // header is refreshed afterward.
         newUserDialog.onNewUserCreated += BuildOutUsers;
         newUserDialog.onNewUserCreated += UpdateSigningUser;
-        // The subscription is static; it is never removed here, so the handler stays registered
-        // after the panel is gone.
+        // The subscription is static, so OnDestroy removes it.
         UIUserSelectable.onUserObjectSelected += OnUserSelected;
         createNewUserButton.onClick.AddListener(() => CreateNewUser());
+    }
+
+    private void OnDestroy()
+    {
+        UIUserSelectable.onUserObjectSelected -= OnUserSelected;
     }
 
     public override void OnOpen()

@@ -44,6 +44,11 @@ public class ContextSearchOpen : SerializedMonoBehaviour
         Constants.refreshAssetList += ResetAssetList;
     }
 
+    private void OnDestroy()
+    {
+        Constants.refreshAssetList -= ResetAssetList;
+    }
+
 
 
     private void OnValidate()

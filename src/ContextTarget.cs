@@ -49,6 +49,11 @@ public class ContextTarget : SerializedMonoBehaviour
         SystemState.UpdatePosition += OnSelectSearchOption;
     }
 
+    void OnDestroy()
+    {
+        SystemState.UpdatePosition -= OnSelectSearchOption;
+    }
+
     /// <summary>
     /// Runs in the editor only, so panels and panelsByType are rebuilt when the object is edited
     /// and then serialized; panels added at runtime are not registered.

@@ -12,6 +12,10 @@ public class ContextUserButton : ContextButton
         UIUserSelectable.onUserObjectSelected += OnUserUpdated;
     }
 
+    private void OnDestroy() {
+        UIUserSelectable.onUserObjectSelected -= OnUserUpdated;
+    }
+
     /// <summary>
     /// Throws if the selected user or its initials are null.
     /// </summary>

@@ -41,6 +41,11 @@ public class JobController : MonoBehaviour
         }
         InitializeCalibrationTypes();
     }
+
+    private void OnDestroy()
+    {
+        Constants.onLogin -= SubscribeToJobChanges;
+    }
     
     /// <summary>
     /// Collects every concrete type in all loaded assemblies that implements each interface, so

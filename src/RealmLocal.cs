@@ -711,5 +711,6 @@ where TLocal : RealmObject, ITracked, IEntityMapper<TRemote>, new()
         _notificationTokens.Clear();
 
         InspecRealm.OnLocalRealmCreated -= HandleLocalRealmCreated;
+        Internet.OnInternetAvailabilityChanged -= OnInternetChanged;
     }
 }

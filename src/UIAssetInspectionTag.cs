@@ -95,6 +95,13 @@ public class UIAssetInspectionTag : MonoBehaviour
         SystemState.OnInstrumentObjectSelected += OnInstrumentSelected;
     }
 
+    void OnDestroy()
+    {
+        SystemState.OnDomainUpdated -= OnDomainChange;
+        SystemState.OnInstrumentSelect -= OnInstrumentSelect;
+        SystemState.OnInstrumentObjectSelected -= OnInstrumentSelected;
+    }
+
     /// <summary>
     /// The delete button is shown only while an asset identifier is bound, and both this and
     /// OnDomainChange keep it in step.
