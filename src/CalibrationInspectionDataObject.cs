@@ -388,9 +388,8 @@ public class CalibrationInspectionDataObject : RealmObject, IExportableData, ITr
         FieldInfo fieldInfo = this.GetType().GetField(fieldName, BindingFlags.Instance | BindingFlags.Public);
         if (fieldInfo != null)
         {
-            // Unlike the property branch, a null field value here would throw when ToString is
-            // called.
-            return fieldInfo.GetValue(this).ToString();
+            // A null field value gives null, as an unknown name does.
+            return fieldInfo.GetValue(this)?.ToString();
         }
 
         Debug.LogError("Wsa not able to find field value for " + fieldName);
