@@ -353,7 +353,9 @@ public class CreateCheckSheetPanel : UIPanel, ISignable
             // Attached files are handled inside the same transaction, so the sheet and its files
             // are committed together.
             if (possibleAttachedBase != null) {
+                // A later save updates this sheet, and its report carries the sheet's linking ID.
                 currentCommonObject = possibleAttachedBase;
+                checkSheetLinkingID = possibleAttachedBase.linkingID;
                 AttachPanel attachPanel =
                     ContextTarget.GetPanel<AttachPanel>();
 
