@@ -137,6 +137,7 @@ public class CheckSheetTests : SceneTest
         Do("click witnessSign");
         Sign();
         Assert.Equal("REDO SIGN", signees.witnessSignature.targetText.text);
+        Do("click Finalize", "click DiscardChanges");   // saved, then signing put off: Finalize again saves the same sheet
         Do("click Finalize");
         Sign();
 
@@ -153,6 +154,10 @@ public class CheckSheetTests : SceneTest
         var text = string.Join(" ", doc.GetPages().SelectMany(p => p.GetWords()).Select(w => w.Text));
         foreach (var expected in new[] { "JUNCTION BOX", "Tank farm", "Lid replaced", "Wendy Witness", "Witness Co", "Ivan Inspector", "Inspect Ltd" })
             Assert.Contains(expected, text);
+
+        Reopen(sheet);
+        Do("click SaveChanges");   // saved again without signing again: the witness's signature stays
+        Assert.NotEmpty(Assert.Single(instrument.performedGenericChecksheets).signeeWitness.signatureData);
     }
 
     /// <summary>Draws a stroke on the signature pad, then signs with the toolbar's Finalize.</summary>
@@ -196,7 +201,7 @@ public class CheckSheetTests : SceneTest
         Field("Location").text = "Bay 1";
         Do("click SaveChanges");
         var first = Assert.Single(instrument.performedCheckSheets);
-        var (id, rows) = (first.ID, Results(first).Length);
+        var (id, rows, links) = (first.ID, Results(first).Length, (first.linkingID, first.baseData.linkingIdentifier));
 
         Reopen(first);
         Assert.Equal("Bay 1", Field("Location").text);
@@ -206,6 +211,7 @@ public class CheckSheetTests : SceneTest
 
         var saved = Assert.Single(instrument.performedCheckSheets);
         Assert.Equal((id, "Bay 2", rows, "Pass"), (saved.ID, saved.baseData.location, Results(saved).Length, Results(saved)[0]));
+        Assert.Equal(links, (saved.linkingID, saved.baseData.linkingIdentifier));   // its attachments and report stay linked
         var realm = InspecRealm.instance.CurrentRealm;
         Assert.Equal(1, saved switch { CheckSheetHazardousArea => realm.All<CheckSheetHazardousArea>().Count(), CheckSheetLoop => realm.All<CheckSheetLoop>().Count(), _ => realm.All<CheckSheetWindowPair>().Count() });
     }
