@@ -57,6 +57,32 @@ public class BackendTests : SceneTest
         Assert.True(RealTime(() => realm.Find<InstrumentObject>(a.ID).manufacturer == "Siemens"));
     }
 
+    /// <summary>An edit the program had no time to send stays this device's when the next start pulls a newer
+    /// copy of the record from another device, and goes out after the pull.</summary>
+    [Fact]
+    public void AnUnsentLocalEditOutlivesTheNextStartsPull()
+    {
+        StartToSearch();
+        var (a, _) = Area.TwoInstruments();
+        WaitForFirstSync();
+        var realm = InspecRealm.instance.CurrentRealm;
+        realm.Write(() => a.manufacturer = "Yokogawa");
+        Assert.True(RealTime(() => Stored<InstrumentEntity>().Any(e => e.manufacturer == "Yokogawa")));
+        EngineLoop.RunFrames(1300);   // its upload is forgotten, as on a later run, so the next edit goes out
+        var entity = Stored<InstrumentEntity>().Single(e => e.id == a.ID.ToString());
+        entity.manufacturer = "Siemens";
+        entity.lastModified = DateTime.UtcNow;
+        FacetClient.CallFacet(this, (FacetSync f) => f.SyncInstrumentObjects(entity));
+        realm.Write(() => a.serialNumber = "SN-9");
+        EngineLoop.RunFrames(2);
+        Assert.False(a.isSynced);
+
+        Restart();
+        Assert.True(RealTime(() => Stored<InstrumentEntity>().Single(e => e.id == a.ID.ToString()).serialNumber == "SN-9"));
+        var local = InspecRealm.instance.CurrentRealm.Find<InstrumentObject>(a.ID);
+        Assert.Equal(("Yokogawa", "SN-9"), (local.manufacturer, local.serialNumber));
+    }
+
     [Fact]
     public void MigrationSendsEveryLocalRecordAndEachComesBackTheSame()
     {
@@ -154,16 +180,17 @@ public class BackendTests : SceneTest
         var realm = InspecRealm.instance.CurrentRealm;
         var tools = InspecRealm.instance.transactions;
         string nl = Environment.NewLine;
-        tools.ImportZALVIZO(new TextAsset("Tagname,Description,Manufacturer,Serial Number" + nl + "PT-301,Steam pressure,Rosemount,S1" + nl + "TT-302,Steam temperature,Endress,S2" + nl + "short line"));
+        tools.ImportZALVIZO(new TextAsset("Tagname,Description,Manufacturer,Serial Number" + nl + "PT-301,Steam pressure,Rosemount,S1" + nl + "TT-302,Steam temperature,Endress,S2" + nl + "short line"
+            + nl + "TT-303,\"Steam temperature, drum\",Endress,S3"));
         var imported = realm.All<InstrumentObject>().Where(i => i.clientIdentifier == "ZALVIZO").ToList().OrderBy(i => i.tagIdentifier).ToList();
-        Assert.Equal(new[] { "PT-301 PT Steam pressure Rosemount S1 Tokoroa Drier", "TT-302 TT Steam temperature Endress S2 Tokoroa Drier" },
+        Assert.Equal(new[] { "PT-301 PT Steam pressure Rosemount S1 Tokoroa Drier", "TT-302 TT Steam temperature Endress S2 Tokoroa Drier", "TT-303 TT Steam temperature, drum Endress S3 Tokoroa Drier" },
             imported.Select(i => $"{i.tagIdentifier} {i.equipmentCode} {i.tagDescription} {i.manufacturer} {i.serialNumber} {i.siteIdentifier} {i.plantIdentifier}"));
 
         // The TELDADOR register: a row without an asset number is skipped; the range is read into its parts.
         string Row(params string[] cells) => string.Join(",", cells.Concat(Enumerable.Repeat("", 44 - cells.Length)));
-        tools.TELDADORImport(new TextAsset(Row("Asset Number", "TELDADOR Tagname", "Range", "Maintenance Cycle (Months)") + nl + Row("A-7", "LT-500", "0-10 bar", "6") + nl + Row("", "LT-501", "", "")));
+        tools.TELDADORImport(new TextAsset(Row("Asset Number", "TELDADOR Tagname", "Range", "Maintenance Cycle (Months)", "Analogue Electrical Connection") + nl + Row("A-7", "LT-500", "0-10 bar", "6", "Yes") + nl + Row("", "LT-501", "", "")));
         var level = realm.All<InstrumentObject>().Single(i => i.clientIdentifier == "TELDADOR");
-        Assert.Equal("LT-500 A-7 0 10 bar 6", $"{level.tagIdentifier} {level.assetNumber} {level.rangeX} {level.rangeY} {level.rangeValue} {level.calibrationDueEveryXMonthes}");
+        Assert.Equal("LT-500 A-7 0 10 bar 6 True", $"{level.tagIdentifier} {level.assetNumber} {level.rangeX} {level.rangeY} {level.rangeValue} {level.calibrationDueEveryXMonthes} {level.analogConnection}");
 
         // A reimport upserts by _id: the existing instrument is replaced, a new one added.
         tools.InstrumentObjectReimport(new TextAsset(new JArray(
@@ -171,7 +198,7 @@ public class BackendTests : SceneTest
                 ["performedPDFCalibrations"] = new JArray(new JObject { ["UploadedToS3"] = true }) },
             new JObject { ["_id"] = new JObject { ["$oid"] = MongoDB.Bson.ObjectId.GenerateNewId().ToString() }, ["clientIdentifier"] = "Acme", ["tagIdentifier"] = "FT-400" }).ToString()));
         Assert.Equal(("ABB", 1), (realm.Find<InstrumentObject>(a.ID).manufacturer, realm.Find<InstrumentObject>(a.ID).performedPDFCalibrations.Count));
-        Assert.Equal(6, realm.All<InstrumentObject>().Count());
+        Assert.Equal(7, realm.All<InstrumentObject>().Count());
         tools.ClearAllInstrumentCalibrations();
         Assert.Empty(realm.Find<InstrumentObject>(a.ID).performedPDFCalibrations);
 
@@ -275,6 +302,12 @@ public class BackendTests : SceneTest
     void SecondRun(string name)
     {
         Environment.SetEnvironmentVariable("INSPEC_DATA_DIR", Path.Combine(dataDir, name));
+        Restart();
+    }
+
+    /// <summary>The program started again on the same data folder and back end.</summary>
+    void Restart()
+    {
         EngineLoop.Reset();
         Realm.ResetStandInStateForTests();
         BroadcastHub.Reset();

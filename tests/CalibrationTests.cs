@@ -110,13 +110,15 @@ public class CalibrationTests : SceneTest
         var found = new[] { "0.2", "50.4", "100", "52" };
         for (int i = 0; i < rows.Length; i++) rows[i].foundPercentage.value.text = found[i];
         Assert.Equal(("50.00", "12.00", "2.00", "Fail"), (rows[3].idealPercentage.value.text, rows[3].inputValue.value.text, rows[3].foundError.value.text, rows[3].foundPass.value.text));
-        Do("click SaveChanges");
+        Do("toggle loop", "click SaveChanges");
 
         var c = Assert.Single(Instrument("CV-201").performedControlValveCalibrations);
         Assert.Equal(new[] { 0f, 50f, 100f, 50f }, c.values.Select(v => v.inputPercentage));
         Assert.Equal(new[] { 0.2f, 50.4f, 100f, 52f }, c.values.Select(v => v.leftPercentage));
         Assert.Equal(new[] { true, true, true, false }, c.values.Select(v => v.foundPass));
-        Assert.Equal((true, true, 12.5f, 14f, true), (c.upAndDown, c.timing, c.valveStrokeTimingOpen, c.valveStrokeTimingClose, c.failCalibration));
+        Assert.Equal((true, true, 12.5f, 14f, true, true), (c.upAndDown, c.timing, c.valveStrokeTimingOpen, c.valveStrokeTimingClose, c.failCalibration, c.cvLoop));
+        Do("click addNewCalibration");   // the next calibration starts without this one's loop readings
+        Assert.False(HostScreen.Find<UnityEngine.UI.Toggle>("loop").isOn);
     }
 
     [Fact]
@@ -148,9 +150,10 @@ public class CalibrationTests : SceneTest
         Assert.Equal(("1000", "Zero trimmed"), (HostScreen.Find<TMP_InputField>("inputRangeMax").text, HostScreen.Find<TMP_InputField>("notes").text));
         Assert.Equal(new[] { "4", "12.1", "20" }, Rows<GraphRowTransmitter>().Select(r => r.foundMa.value.text));
         Rows<GraphRowTransmitter>()[1].foundMa.value.text = "12.0";
-        Do("click SaveChanges");
+        Do("type nextCalibration", "type date 1\\6\\2025", "click SaveChanges");   // a cleared due interval keeps its months; a date typed with backslashes
         var c = Assert.Single(Instrument("PT-101").performedTransmitterCalibrations);
         Assert.Equal(new[] { 4f, 12f, 20f }, c.values.Select(v => v.foundMa));
+        Assert.Equal((12, new DateTime(2025, 6, 1)), (c.baseObject.nextCalibrationDue, c.baseObject.date.Date));
 
         Do("click rawDataButton");
         Rows<GraphRowTransmitter>()[1].foundMa.value.text = "13";

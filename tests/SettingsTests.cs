@@ -120,7 +120,12 @@ public class SettingsTests : SceneTest
         Click(Field<Button>(dialog, "deleteButton"));                // the next delete asks again
         Assert.Equal(37, RowsUnder<EquipmentCodeElement>(codes).Length);
         Click(Field<Button>(dialog, "deleteButton"));                // confirmed: a stored code goes
+        Click(RowsUnder<EquipmentCodeElement>(codes).Last().modifyButton);
+        Click(Field<Button>(dialog, "deleteButton"));                // armed, then the dialog is cancelled
+        Click(Field<Button>(dialog, "cancelButton"));
         Click(RowsUnder<EquipmentCodeElement>(codes).Single(r => Texts(r)[0] == "PS").modifyButton);
+        Click(Field<Button>(dialog, "deleteButton"));                // another code asks again
+        Assert.Contains(InstrumentUtil.LoadEquipmentObject().items, i => i.equipmentCode == "PS");
         Type(dialog.calibrationCount, "4");                          // only the count changes
         Click(Field<Button>(dialog, "createButton"));
         Assert.True(Until(() => InstrumentUtil.LoadEquipmentObject().isSynced));
@@ -217,8 +222,12 @@ public class SettingsTests : SceneTest
         Type(dialog.emailAddress, "eli@example.test");
         Click(create);
         Assert.Null(ei.users.Single(u => u.firstName == "Eli").signatureData);   // Dana's stays hers
+        Click(UserRow(wg, "Dana").edit);
+        Click(Field<Button>(dialog, "deleteButton"));               // armed, then the dialog is cancelled
+        Click(Field<Button>(dialog, "cancelButton"));
         Click(UserRow(wg, "Eli").edit);
-        Click(Field<Button>(dialog, "deleteButton"));
+        Click(Field<Button>(dialog, "deleteButton"));               // another user asks again
+        Assert.Contains(ei.users, u => u.firstName == "Eli");
         Click(Field<Button>(dialog, "deleteButton"));
         Assert.Equal((false, true), (ei.users.Any(u => u.firstName == "Eli"), ei.inactiveUsers.Any(u => u.firstName == "Eli")));
         Assert.Equal(2, Field<Transform>(wg, "userBuildPoint").GetComponentsInChildren<WGUser>().Length);

@@ -19,7 +19,7 @@ public class TaskProjectTests : SceneTest
     public void TaskOnAnInstrumentIsSavedThenUpdatedInPlace()
     {
         StartToSearch();
-        var (a, _) = Area.TwoInstruments();
+        var (a, b) = Area.TwoInstruments();
         Area.Select(a);
         Area.Click("addNewTask");
         Assert.True(Scenes.Get<TaskCreationPanel>().Showing);
@@ -39,6 +39,11 @@ public class TaskProjectTests : SceneTest
         Area.Click("SaveChanges");
         task = Assert.Single(realm.All<TaskObject>());
         Assert.Equal(("Seal replaced", TaskOverviewPanel.TaskPriorty.archived), (task.taskDetails, task.taskPriorty));
+
+        Area.Select(b);   // a new task after that one starts blank
+        Area.Click("addNewTask");
+        Area.Click("SaveChanges");
+        Assert.Equal("", realm.All<TaskObject>().ToList().Single(t => t.attachedTagIdentifier == b.ID).taskDetails);
     }
 
     [Fact]
