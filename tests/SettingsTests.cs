@@ -154,6 +154,7 @@ public class SettingsTests : SceneTest
     {
         Start();
         var wg = OpenSettings<SettingsPanelWorkgroup>();
+        Assert.Single(Field<Transform>(wg, "userBuildPoint").GetComponentsInChildren<WGSharedUser>());   // the shared login shows once
         var dialog = Get<CreateWorkgroupDialog>();
         NewWorkgroup(wg, "", "Ann Lee");                              // no name: nothing is made
         Assert.Single(Realm.All<UserGroup>());
