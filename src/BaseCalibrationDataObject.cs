@@ -19,14 +19,13 @@ public class BaseCalibrationDataObject : RealmObject, IHasAttachedFiles, ITracke
 
     /// <summary>
     /// Stored as an offset with zero shift, so the getter always returns UTC. The setter pins the
-    /// value to offset zero; a DateTime whose Kind is Local and whose zone is not UTC makes the
-    /// DateTimeOffset constructor throw.
+    /// value to offset zero, converting a DateTime whose Kind is Local to UTC first.
     /// </summary>
     [Ignored]
     public DateTime lastModified
     {
         get { return lastModifiedOffset.UtcDateTime; }
-        set { lastModifiedOffset = new DateTimeOffset(value, TimeSpan.Zero); }
+        set { lastModifiedOffset = new DateTimeOffset(value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : value, TimeSpan.Zero); }
     }
 
     [PrimaryKey]
@@ -167,9 +166,9 @@ public class BaseCalibrationDataObject : RealmObject, IHasAttachedFiles, ITracke
         this.testGearData = subData.testGearData;
         this.inspectionData = subData.inspectionData;
 
-        // int.Parse throws on empty or non-numeric text, leaving any fields set above already
-        // changed.
-        this.nextCalibrationDue = int.Parse(ui.nextCalibration.text);
+        // Empty or non-numeric text keeps the previous value.
+        if (int.TryParse(ui.nextCalibration.text, out var nextDue))
+            this.nextCalibrationDue = nextDue;
 
         // Unity's object truth test skips a missing or destroyed field, so maxError keeps its
         // previous value.

@@ -49,6 +49,11 @@ public class ContextTarget : SerializedMonoBehaviour
         SystemState.UpdatePosition += OnSelectSearchOption;
     }
 
+    void OnDestroy()
+    {
+        SystemState.UpdatePosition -= OnSelectSearchOption;
+    }
+
     /// <summary>
     /// Runs in the editor only, so panels and panelsByType are rebuilt when the object is edited
     /// and then serialized; panels added at runtime are not registered.
@@ -233,10 +238,11 @@ public class ContextTarget : SerializedMonoBehaviour
             SystemState.UpdatePosition(SystemState.Position.Open, true);
         } else {
             panel.SendAction( option);
-            // When the action closed the panel, the panel beneath is reopened; this assumes
-            // another panel is still showing, since a null here would throw.
+            // When the action closed the panel, the panel beneath is reopened, if another panel
+            // is still showing.
             if( !panel.Showing ) {
-                UppermostOpenedPanel.OnOpen();
+                if( UppermostOpenedPanel )
+                    UppermostOpenedPanel.OnOpen();
             }
         }
     }
