@@ -2256,10 +2256,8 @@ public class InspecRealm  : MonoBehaviour
 	{
 		if (_realm == null) { return null; }
 
-		var asd = SystemState.selectedAssetID;
 
-
-		// Something has been selected - probably searched.  Issue app33
+		// Something has been selected - probably searched.
 		if (SystemState.selectedAssetID != ObjectId.Empty)
 		{
 			var searchItem = _realm.Find<InstrumentObject>(SystemState.selectedAssetID);

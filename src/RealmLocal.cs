@@ -453,7 +453,6 @@ where TLocal : RealmObject, ITracked, IEntityMapper<TRemote>, new()
                             {
                                 line += $"  (ID={tr.id})";
                             }
-                            var nnnow = DateTime.UtcNow;
                             line += $"  (hash={trItem.GetHashCode()}" + $" {trItem.lastModified}" + $" SYNC Status;// {trItem.isSynced}" + $" {trItem.orginator}";
 
 
