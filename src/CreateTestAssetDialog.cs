@@ -63,10 +63,10 @@ public class CreateTestAssetDialog : MonoBehaviour
             {
                 // currentIndex indexes the sorted view, so it must be the index the list was drawn
                 // with; an unsorted index would edit the wrong entry.
-                var ttt = testGearListObject.SortedTestGearSetDetails[currentIndex];
-                ttt.calibrationExpiry = calibrationExpiry.text;
-                ttt.serial = serialNumber.text;
-                ttt.humanReadable = assetValue.text;
+                var gearSet = testGearListObject.SortedTestGearSetDetails[currentIndex];
+                gearSet.calibrationExpiry = calibrationExpiry.text;
+                gearSet.serial = serialNumber.text;
+                gearSet.humanReadable = assetValue.text;
                 trans.Commit();
             }
         }
@@ -97,13 +97,13 @@ public class CreateTestAssetDialog : MonoBehaviour
 
         // The entry is resolved by ID against the underlying list, because the index only holds
         // for the sorted view.
-        var dehh = InstrumentUtil.LoadTestGearListObject(null);
+        var testGearList = InstrumentUtil.LoadTestGearListObject(null);
 
         //get the object
-        ObjectId currentObjectId = dehh.SortedTestGearSetDetails[currentIndex].ID;
+        ObjectId currentObjectId = testGearList.SortedTestGearSetDetails[currentIndex].ID;
 
         //get reference to instance
-        TestGearSetDetail toDelete = dehh.testGearSetDetails.FirstOrDefault(item => item.ID == currentObjectId);
+        TestGearSetDetail toDelete = testGearList.testGearSetDetails.FirstOrDefault(item => item.ID == currentObjectId);
 
         //make sure it exists in current realm
         if (toDelete != null)
@@ -111,7 +111,7 @@ public class CreateTestAssetDialog : MonoBehaviour
             //delete the thing
             InspecRealm.instance.CurrentRealm.Write(() =>
             {
-                dehh.testGearSetDetails.Remove(toDelete);
+                testGearList.testGearSetDetails.Remove(toDelete);
             });
         }
 
