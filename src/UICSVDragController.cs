@@ -123,10 +123,7 @@ public class UICSVDragController : SerializedMonoBehaviour
     /// </summary>
     public void CreateSet()
     {
-        foreach (var cell in cellsInOperation)
-        {
-            if (cell != null) cell.transform.SetParent(home);
-        }
+        MakeFresh();
         cellsInOperation.Clear();
         Util.DestroyChildren(home, false);
         
