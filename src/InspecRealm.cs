@@ -1763,26 +1763,26 @@ public class InspecRealm  : MonoBehaviour
 		Realms.Realm rualm;
 
 
-		if (EnvironmentUnisave) CreateUnisaveConnection(); // the Unisave environment keeps its users in its local realm
+		if (EnvironmentUnisave) { CreateUnisaveConnection(); rualm = _realm; } // the Unisave environment keeps its users in its local realm
 		else
 		{
 		var user = await _realmApp.LogInAsync(Credentials.Anonymous(true));
 
 		var config = new FlexibleSyncConfiguration(user);
+		// The anonymous session's realm stays apart from _realm, so the next login opens the user's own.
 		rualm = await Realm.GetInstanceAsync(config);
-		_realm = rualm;
 
-		_realm.Subscriptions.Update(() =>
+		rualm.Subscriptions.Update(() =>
 		{
-			IQueryable<UserObject> itemsInBucket = _realm.All<UserObject>();
-			_realm.Subscriptions.Add(itemsInBucket);
+			IQueryable<UserObject> itemsInBucket = rualm.All<UserObject>();
+			rualm.Subscriptions.Add(itemsInBucket);
 		});
 
-		await _realm.Subscriptions.WaitForSynchronizationAsync();
-		await _realm.SyncSession.WaitForDownloadAsync();
+		await rualm.Subscriptions.WaitForSynchronizationAsync();
+		await rualm.SyncSession.WaitForDownloadAsync();
 		}
 
-		var userObject = _realm.All<UserObject>().FirstOrDefault(u => u.email == email);
+		var userObject = rualm.All<UserObject>().FirstOrDefault(u => u.email == email);
 
 
 		if (userObject != null)
@@ -1794,18 +1794,19 @@ public class InspecRealm  : MonoBehaviour
 
 				DateTime resetTokenExpiration = DateTime.UtcNow.AddHours(24); // Expires after 24 hours
 
-				_realm.Write(() =>
+				rualm.Write(() =>
 				{
 					userObject.ResetToken = resetToken;
 					userObject.ResetTokenExpiration = resetTokenExpiration;
 				});
 
+				// The token goes to the address alone; the requester gets only the outcome.
 				SendGridEmailController.instance.OnAccountReset(email, resetToken);
 
 				tempResult = new
 				{
 					success = true,
-					resettoken = resetToken
+					resettoken = string.Empty
 				};
 			}
 			catch (System.Exception ex)
@@ -1819,6 +1820,7 @@ public class InspecRealm  : MonoBehaviour
 			Debug.Log("Email address not found");
 		}
 		var result = tempResult;
+		if (rualm != _realm) { await rualm.SyncSession.WaitForUploadAsync(); rualm.Dispose(); }
 
 		// Return a tuple with the results
 		return new System.Tuple<bool, string>(result.success, result.resettoken);

@@ -14,7 +14,8 @@ public class ResetPasswordPanel : UIPanel
         desktop.Match(desktop, mobile);
     }
     
-    bool tokenMatches => (expectedToken.Length >0) && (currentPlatform.tokenInput.text.Equals(expectedToken));
+    // The token is checked by the reset function with the new password, never here.
+    bool tokenMatches => currentPlatform.tokenInput.text.Length > 0;
     [System.Serializable]
     public class ResetPasswordElements : PlatformFunctionShare
     {
@@ -25,7 +26,6 @@ public class ResetPasswordPanel : UIPanel
         [SerializeField] public TMP_Text onResetSend, pleaseCheckToken, emailAddressConfirm, createNewPasswordLabel;
         [SerializeField] public TMP_InputField mainLogin, mainPassword;
     }
-    string expectedToken = "";
     public override void Start()
     {
         base.Start();
@@ -68,7 +68,6 @@ public class ResetPasswordPanel : UIPanel
         Util.EnableCanvasGroup(currentPlatform.continueWithTokenCanvas,true);
         currentPlatform.resetPasswordButton.interactable = false;
         var test = await InspecRealm.instance.SetResetTokenAsync(currentPlatform.emailAddress.text);
-        expectedToken = test.Item2;
         Debug.Log(test.Item1.ToString());
     }
     void PassToken()
@@ -97,7 +96,7 @@ public class ResetPasswordPanel : UIPanel
             return;
         }
        var result = await 
-       InspecRealm.instance.ResetPassword(expectedToken,currentPlatform.emailAddress.text, currentPlatform.newPaswordSet.text);
+       InspecRealm.instance.ResetPassword(currentPlatform.tokenInput.text,currentPlatform.emailAddress.text, currentPlatform.newPaswordSet.text);
        Debug.Log("Outcome of reset password--  "+currentPlatform.emailAddress.text+" "+result.ToString());
        if(result)
        {
@@ -111,6 +110,10 @@ public class ResetPasswordPanel : UIPanel
        {
         currentPlatform.createNewPasswordLabel.text = 
         "SOMETHING HAS GONE WRONG, THIS ERROR HAS BEEN REPORTED.";
+        // The token is first checked here, so a refused one goes back to its entry to be checked.
+        Util.EnableCanvasGroup(currentPlatform.panelSendToken,true);
+        Util.EnableCanvasGroup(currentPlatform.panelResetPassword,false);
+        currentPlatform.pleaseCheckToken.alpha = 1;
        }
     }
     void OnTokenUpdated(string s)

@@ -125,10 +125,13 @@ public class AccountTests : SceneTest
         Assert.Equal(token, User("ann@example.com").ResetToken);
         Assert.InRange(User("ann@example.com").ResetTokenExpiration.Value, DateTimeOffset.UtcNow.AddHours(23.9), DateTimeOffset.UtcNow.AddHours(24));
 
+        // A wrong token is refused with the new password, by the reset function, and goes back to its entry.
         f.tokenInput.text = token == "AAAAAA" ? "BBBBBB" : "AAAAAA";
         f.continueWithToken.OnPointerClick(null);
-        Assert.Equal(1, f.pleaseCheckToken.alpha);
-        Assert.Equal(0, f.panelResetPassword.alpha);
+        f.newPaswordSet.text = f.newPasswordSetConfirm.text = "newpass1";
+        f.setNewPassword.onClick.Invoke();
+        Assert.True(Until(() => f.pleaseCheckToken.alpha == 1));
+        Assert.Equal((0f, 1f), (f.panelResetPassword.alpha, f.panelSendToken.alpha));
         f.tokenInput.text = token;
         f.continueWithToken.OnPointerClick(null);
         Assert.Equal(1, f.panelResetPassword.alpha);
@@ -158,9 +161,10 @@ public class AccountTests : SceneTest
         var realm = InspecRealm.instance;
 
         Assert.False(Wait(realm.SetResetTokenAsync("nobody@example.com")).Item1);
-        var (sent, token) = Wait(realm.SetResetTokenAsync("ann@example.com"));
-        Assert.True(sent);
+        var (sent, handedBack) = Wait(realm.SetResetTokenAsync("ann@example.com"));
+        Assert.Equal((true, ""), (sent, handedBack)); // the token goes by mail alone
         Assert.True(Until(() => Mails().Length == 1));
+        var token = (string)Mails()[0]["personalizations"][0]["dynamic_template_data"]["resetLink"];
         Assert.False(Wait(realm.ResetPassword(token == "AAAAAA" ? "BBBBBB" : "AAAAAA", "ann@example.com", "newpass1")));
         realm.CurrentRealm.Write(() => User("ann@example.com").ResetTokenExpiration = DateTimeOffset.UtcNow.AddMinutes(-1));
         Assert.False(Wait(realm.ResetPassword(token, "ann@example.com", "newpass1")));
