@@ -638,13 +638,10 @@ where TLocal : RealmObject, ITracked, IEntityMapper<TRemote>, new()
         }
         finally
         {
+            // A push leaves the pull's last-sync time alone, so remote changes since the last pull
+            // still come in on the next one.
             Debug.Log($"[DebouncedSend] completed batch of {batchTasks.Count} tasks—clearing list.");
             batchTasks.Clear();
-            if (Internet.internetAvailable)
-            {
-                UpdateLastWrite();
-            }
-            
         }
 
         var computerID = Util.GetComputerID();

@@ -55,6 +55,16 @@ public class BackendTests : SceneTest
         var facet = other.LoadFromAssemblyPath(typeof(FacetSync).Assembly.Location).GetType(nameof(FacetSync));
         facet.GetMethod(nameof(FacetSync.BroadcastUpdate)).Invoke(Activator.CreateInstance(facet), new object[] { "another device", DateTime.UtcNow });
         Assert.True(RealTime(() => realm.Find<InstrumentObject>(a.ID).manufacturer == "Siemens"));
+
+        // A change of another device's that no pull has fetched yet still comes in after this program pushes an edit of its own.
+        entity.manufacturer = "ABB";
+        entity.lastModified = DateTime.UtcNow;
+        FacetClient.CallFacet(this, (FacetSync f) => f.SyncInstrumentObjects(entity));
+        realm.Write(() => realm.Add(new InstrumentObject { tagIdentifier = "FT-303" }));
+        Assert.True(RealTime(() => Stored<InstrumentEntity>().Any(e => e.tagIdentifier == "FT-303")));
+        EngineLoop.RunFrames(5);
+        facet.GetMethod(nameof(FacetSync.BroadcastUpdate)).Invoke(Activator.CreateInstance(facet), new object[] { "another device", DateTime.UtcNow });
+        Assert.True(RealTime(() => realm.Find<InstrumentObject>(a.ID).manufacturer == "ABB"));
     }
 
     /// <summary>An edit the program had no time to send stays this device's when the next start pulls a newer
