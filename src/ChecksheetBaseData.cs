@@ -127,25 +127,9 @@ public class ChecksheetBaseData : RealmObject, ITracked, IEntityMapper<Checkshee
     [DoNotNotify]
     public string jobName { get; set; }
     
-    private ObjectId _linkingIdentifier;
-
+    // An auto-property, as Realm persists only those.
     [MapTo("linkID")]
-    public ObjectId linkingIdentifier
-    {
-        get => _linkingIdentifier;
-        set
-        {
-            // Only a real change logs and raises a notification, so assigning the same id again is
-            // silent.
-            if (_linkingIdentifier != value)
-            {
-                var oldId = _linkingIdentifier;
-                _linkingIdentifier = value;
-                this.OnPropertyChanged(nameof(linkingIdentifier));
-                UnityEngine.Debug.Log($"linkingIdentifier changed from {oldId} to {_linkingIdentifier}");
-            }
-        }
-    }
+    public ObjectId linkingIdentifier { get; set; }
     
     /// <summary>
     /// Getter only: the collection is supplied by Realm and changed in place, never replaced.
