@@ -157,9 +157,9 @@ public class BuildProjectAction : BuildProjectMenu
 
         foreach (var i in project.includedInstruments)
         {
-            // Find can give null for an instrument removed since the project was saved, and the
-            // next line then dereferences it.
+            // Find gives null for an instrument removed since the project was saved; it is left out.
             var instrument = InspecRealm.instance.CurrentRealm.Find<InstrumentObject>(i);
+            if (instrument == null) continue;
             // Uses the last entry of the calibration list, which can be null when none exist; the
             // CSV value getter receives it as is.
             var calibration = instrument.performedCalibrationsExclPDF.LastOrDefault();
@@ -178,9 +178,10 @@ public class BuildProjectAction : BuildProjectMenu
                     var result = match.GetCSVValue(calibration, instrument);
                     if (result != null && result.Count > 0)
                     {
-                        // Multiple values in one cell are joined with ';' so they don't add
-                        // columns to the comma-separated line.
-                        row.Add(string.Join(";", result));
+                        // Multiple values in one cell are joined with ';', and a cell holding a comma
+                        // or a quote is quoted, so it doesn't add columns to the comma-separated line.
+                        string cell = string.Join(";", result);
+                        row.Add(cell.IndexOfAny(new[] { ',', '"', '\n' }) < 0 ? cell : "\"" + cell.Replace("\"", "\"\"") + "\"");
                     }
                     else
                     {
@@ -200,13 +201,14 @@ public class BuildProjectAction : BuildProjectMenu
 
         try
         {
-            // A failure is only logged; the status text still reads "Executed.".
             System.IO.File.WriteAllLines(csvFilePath, csvOutput);
             Debug.Log("CSV file generated successfully at: " + csvFilePath);
         }
         catch (System.Exception ex)
         {
             Debug.LogError("Failed to write CSV file: " + ex.Message);
+            output.text = "Failed to write CSV file: " + ex.Message;
+            return;
         }
 
         output.text = "Executed.";

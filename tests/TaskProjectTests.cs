@@ -148,11 +148,15 @@ public class TaskProjectTests : SceneTest
     {
         StartToSearch();
         Area.TwoInstruments();
+        var realm = InspecRealm.instance.CurrentRealm;
+        InstrumentObject gone = null;
+        realm.Write(() => gone = realm.Add(new InstrumentObject { clientIdentifier = "Acme", siteIdentifier = "Hamilton", plantIdentifier = "Boiler House", tagIdentifier = "LT-404" }));
         var logged = Area.Log();
         var folder = Directory.CreateDirectory(Path.Combine(dataDir, "out")).FullName;
-        foreach (var (name, tags) in new[] { ("Shutdown", "PT-101, TT-202"), ("Empty", "") })
+        foreach (var (name, tags) in new[] { ("Shutdown", "PT-101, TT-202"), ("Empty", ""), ("Gone", "LT-404") })
         {
             Area.BuildProject(name, tags, new[] { "TAG", "MANUFACTURER" }, "18 mm", "01/02/2027");
+            if (name == "Gone") InspecRealm.instance.DeleteInstrument(gone.ID); // deleted since the project was saved: left out
             Scenes.Get<BuildProjectOverview>().GetComponentsInChildren<UIProjectView>().Single(v => v.transform.Find("projectTitle").GetComponent<TMP_Text>().text == name)
                 .transform.Find("executeButton").GetComponent<Button>().onClick.Invoke();
             SFB.StandaloneFileBrowser.Enqueue(folder);
@@ -163,10 +167,13 @@ public class TaskProjectTests : SceneTest
         Assert.Contains(logged, l => l.Contains("PlatformNotSupportedException") && l.Contains("IsRunningAsAdmin"));
         Assert.False(File.Exists(Path.Combine(folder, "Shutdown_Instruments.csv")));
         Assert.Equal(new[] { "TAG,MANUFACTURER" }, File.ReadAllLines(Path.Combine(folder, "Empty_Instruments.csv")));
+        Assert.Equal(new[] { "TAG,MANUFACTURER" }, File.ReadAllLines(Path.Combine(folder, "Gone_Instruments.csv")));
         Assert.Contains("\"Executed.\"", HostScreen.Render());
+        Directory.Delete(folder, true); // the folder is gone when the run comes: told, not shown as executed
+        Area.Click("executeJob");
+        Assert.Contains("\"Failed to write CSV file: ", HostScreen.Render());
 
         // Behind the check: the sticker job Execute sends for each instrument, from the saved sticker layout.
-        var realm = InspecRealm.instance.CurrentRealm;
         var shutdown = realm.All<ProjectObject>().ToList().Single(p => p.projectName == "Shutdown");
         var layout = (BuildProjectAction.PrintDefinitionValue)typeof(BuildProjectAction).GetMethod("GeneratePrintDefinition", BindingFlags.Instance | BindingFlags.NonPublic)
             .Invoke(Scenes.Get<BuildProjectAction>(), new object[] { shutdown.GetDefinitionObject("Printer") });
