@@ -88,9 +88,11 @@ public class GraphRowControlValve : GraphRow
     void SetupListeners()
     {
         listenersSetup = true;
-        inputPercentage.value.onValueChanged.AddListener(e => inputValue.value.text = XCalibration.CalibrationValue(float.Parse(e), Constants.readWrite.inputSignal).ToString(N2));
+        // A typed percentage gives the same cells as Set: the input in the output signal and the
+        // percentage as the ideal. Empty or non-numeric text counts as 0.
+        inputPercentage.value.onValueChanged.AddListener(e => inputValue.value.text = XCalibration.CalibrationValue(inputPercentage.parsed, Constants.readWrite.outputSignal).ToString(N2));
 
-        inputPercentage.value.onValueChanged.AddListener(e => idealPercentage.value.text = XCalibration.CalibrationValue(float.Parse(e), Constants.readWrite.outputSignal).ToString(N2));
+        inputPercentage.value.onValueChanged.AddListener(e => idealPercentage.value.text = inputPercentage.parsed.ToString(N2));
 
         foundPercentage.value.onValueChanged.AddListener(
             e => foundError.value.text = XCalibration.CalculateError(foundPercentage.parsed, idealPercentage.parsed, Constants.readWrite.outputSignalRange, true).ToString(N2)

@@ -273,6 +273,10 @@ public class CalibrationTests : SceneTest
         Assert.Equal(new[] { "100.00", "75.00", "50.00", "25.00", "0.00" }, rows.Select(r => r.idealPercentage.value.text));
         rows[1].foundPercentage.value.text = "76.5";
         Assert.Equal(("1.50", "Fail"), (rows[1].foundError.value.text, rows[1].foundPass.value.text)); // a valve's error is in % of travel
+        rows[1].inputPercentage.value.text = "30"; // typed, a percentage gives the cells a built row has: 4-20 mA in, the % as ideal
+        Assert.Equal(("8.80", "30.00"), (rows[1].inputValue.value.text, rows[1].idealPercentage.value.text));
+        rows[1].inputPercentage.value.text = ""; // cleared, it counts as 0
+        Assert.Equal(("4.00", "0.00"), (rows[1].inputValue.value.text, rows[1].idealPercentage.value.text));
     }
 
     [Theory]
