@@ -215,7 +215,18 @@ public class PDFCreator : SerializedMonoBehaviour
         byte[] signature, bool createJob = true, JobStatusUpdater updater = null)
     {
         Debug.Log("Creating checksheet common");
-        StartCoroutine(CreatePDFSequence(currentCheckSheet, instrumentObject, signature, createJob, updater));
+        StartCoroutine(OneAtATime(CreatePDFSequence(currentCheckSheet, instrumentObject, signature, createJob, updater)));
+    }
+
+    bool creatingPDF;
+
+    // Every sequence draws through the one pdfRuntime and yPoint, so a PDF waits for the one before it.
+    private IEnumerator OneAtATime(IEnumerator sequence)
+    {
+        while (creatingPDF) yield return null;
+        creatingPDF = true;
+        yield return StartCoroutine(sequence);
+        creatingPDF = false;
     }
     
     // Creates a PDF from the parsed in ICheckSheetCommonObject
@@ -239,7 +250,7 @@ public class PDFCreator : SerializedMonoBehaviour
         }
 
         // Each run builds a new PDFRuntime, which replaces the shared page list and graphics that
-        // every helper draws through.
+        // every helper draws through; OneAtATime keeps runs from overlapping.
         pdfRuntime = new PDFRuntime(this);
         pdfRuntime.SetupPersistants(instrumentObject.tagIdentifier, currentCheckSheet.Date, instrumentObject.clientIdentifier,
             "INSPECTION CHECKS", signature);
@@ -630,7 +641,7 @@ public class PDFCreator : SerializedMonoBehaviour
     public string CreatePDF(ICalibrationDataObject calibration, InstrumentObject instrument, byte[] signature, string path = null, bool affixAndUpload = true, List<TMP_Dropdown> formatSelectors = null, bool createJob = true, JobStatusUpdater updater = null)
     {
         PDFOutcome outcome = new PDFOutcome();
-        StartCoroutine(CreatePDFSequence(calibration, instrument, signature, outcome, path, affixAndUpload, formatSelectors, createJob, updater));
+        StartCoroutine(OneAtATime(CreatePDFSequence(calibration, instrument, signature, outcome, path, affixAndUpload, formatSelectors, createJob, updater)));
 
         // The coroutine finishes later, so this placeholder is returned instead of a result.
         return "TODO; outcome value";
