@@ -34,6 +34,9 @@ public class SignaturePad : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
         {
             clearColorsArray[i] = Color.white;
         }
+        // A new texture's pixels are undefined, so the pad starts white as a clear leaves it.
+        signatureTexture.SetPixels32(clearColorsArray);
+        signatureTexture.Apply();
     }
 
     // Called when pointer down event is triggered
