@@ -12,15 +12,17 @@ public class AdminCreateUserSubpanel : AdminUserSubpanel
     [SerializeField] private Button cancelCreation;
     [SerializeField] private TMP_InputField emailAddressField;
 
-    void OnEnable()
+    protected override void OnEnable()
     {
+        base.OnEnable();
         // Listeners are added on every enable and removed in OnDisable, so they never stack.
         createAccount.onClick.AddListener(()=> { CreateAccount(); });
         cancelCreation.onClick.AddListener(() => { Show(false); });
     }
 
-    void OnDisable()
+    protected override void OnDisable()
     {
+        base.OnDisable();
         createAccount.onClick.RemoveAllListeners();
         cancelCreation.onClick.RemoveAllListeners();
     }

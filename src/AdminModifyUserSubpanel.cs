@@ -16,14 +16,16 @@ public class AdminModifyUserSubpanel : AdminUserSubpanel
         emailAddresss.text = emailAddress;
     }
 
-    void OnEnable()
+    protected override void OnEnable()
     {
+        base.OnEnable();
         // Added on each enable and removed in OnDisable, so one click runs the handler once.
         deleteAccount.onClick.AddListener(() => { DeleteAccount(); });
     }
 
-    void OnDisable()
+    protected override void OnDisable()
     {
+        base.OnDisable();
         deleteAccount.onClick.RemoveAllListeners();
     }
     private void DeleteAccount()

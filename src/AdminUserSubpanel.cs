@@ -11,14 +11,15 @@ public class AdminUserSubpanel : MonoBehaviour
     [SerializeField] private ToggleElement adminAccess;
     [SerializeField] private ToggleElement fullSiteAccess;
 
-    void OnEnable()
+    // Virtual, as the engine calls only the most derived OnEnable and OnDisable; subpanels call these.
+    protected virtual void OnEnable()
     {
         // Subscribed on each enable and unsubscribed in OnDisable, so handlers never repeat.
         adminAccess.StateChange += OnAdminChange;
         fullSiteAccess.StateChange += OnFullSiteChange;
     }
 
-    void OnDisable()
+    protected virtual void OnDisable()
     {
         adminAccess.StateChange -= OnAdminChange;
         fullSiteAccess.StateChange -= OnFullSiteChange;
