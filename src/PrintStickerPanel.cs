@@ -136,7 +136,10 @@ public class PrintStickerPanelData
         // changes these flags.
         var desc = p.stickerProperties.GetPrintStickerRadios().Find((g) => g.Selected && g.content.text.Contains("DESC"));
         if (desc != null)
-            tagID = p.calibrationDate.text;
+        {
+            tagID = InspecRealm.instance.GetSelectedInstrument().tagIdentifier;
+            date = p.calibrationDate.text;
+        }
         else
             tagID = null;
         var delicensed = p.stickerProperties.GetPrintStickerRadios().Find((g) => g.Selected && g.content.text.Contains("IANZ"));
