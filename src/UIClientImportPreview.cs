@@ -227,8 +227,7 @@ public class UIClientImportPreview : SerializedMonoBehaviour
 
         int count = 0;
         int maxShown = 20;
-        // One flag per column of the first row; rows wider than the first would index past this
-        // list.
+        // One flag per column of the first row; cells past it have no column to flag.
         List<bool> emptyColumnFlags = Enumerable.Repeat(true, document[0].Count).ToList();
 
         int _startIndex;
@@ -251,7 +250,7 @@ public class UIClientImportPreview : SerializedMonoBehaviour
         for (int s = startIndex; s < Math.Min(document.Count, maxShown + startIndex); s++)
         {
             var row = document[s];
-            for (int i = 0; i < row.Count; i++)
+            for (int i = 0; i < Math.Min(row.Count, emptyColumnFlags.Count); i++)
             {
                 var cellValue = row[i].Value;
                 if (!string.IsNullOrWhiteSpace(cellValue?.ToString()))
@@ -376,7 +375,7 @@ public class UIClientImportPreview : SerializedMonoBehaviour
         for (int i = startIndex; i < Math.Min(activeSheet.Rows.Count, maxShown + startIndex); i++)
         {
             var row = activeSheet[i];
-            for (int j = 0; j < row.Count; j++)
+            for (int j = 0; j < Math.Min(row.Count, emptyColumnFlags.Count); j++)
             {
                 var cellValue = row[j].Value;
                 if (!string.IsNullOrWhiteSpace(cellValue?.ToString()))
@@ -512,9 +511,9 @@ public class UIClientImportPreview : SerializedMonoBehaviour
                     foreach (var row in sheetCsv.Skip(1))
                     {
                         InstrumentObject newInstrument = new InstrumentObject();
-                        for (int i = 0; i < row.Count; i++)
+                        // Cells past the header's columns have no mapping.
+                        for (int i = 0; i < Math.Min(row.Count, header.Count); i++)
                         {
-                            // A row wider than the header list would index past header here.
                             if(header[i].propertyType != MapProperties.PropertyType.omit)
                             {
                                 if(row[i].Value != null)
@@ -557,7 +556,7 @@ public class UIClientImportPreview : SerializedMonoBehaviour
                     foreach (var row in activeSheet.Skip(1))
                     {
                         InstrumentObject newInstrument = new InstrumentObject();
-                        for (int i = 0; i < row.Count; i++)
+                        for (int i = 0; i < Math.Min(row.Count, header.Count); i++)
                         {
                             if (header[i].propertyType != MapProperties.PropertyType.omit)
                             {
