@@ -926,14 +926,14 @@ public class InspecRealm  : MonoBehaviour
 			{
 				Debug.Log("Logo uploaded successfully to S3.");
 				instance.UpdateLogoVersion(data.ClientName, newLogoVersion);
+				ToastPanel.instance.ShowToast(ToastPanel.ToastType.ClientLogoUploaded);
 			}
 			else
 			{
 				Debug.LogError("Failed to upload logo to S3.");
+				// Back to the version before this upload.
+				instance.UpdateLogoVersion(data.ClientName, newLogoVersion - 1);
 			}
-
-
-			ToastPanel.instance.ShowToast(ToastPanel.ToastType.ClientLogoUploaded);
 		}
         else
         {

@@ -74,7 +74,7 @@ public class UICreateClient_Setup : UICreateClient_Page
         modifyLogoCanvas.alpha = 0;
 
         clientNameInput.interactable = true;
-        clientSprite = null;
+        clientSprite = uploadedLogoImage.sprite = null;
         uploadedLogoPath = null;
         clientNameInput.text = siteNameInput.text = "";
 

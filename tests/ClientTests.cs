@@ -150,6 +150,7 @@ public class ClientTests : SceneTest
         OpenCreateClient();
         Type(Setup.clientNameInput, "Beta");
         AddSite("East");
+        Assert.Null(Setup.CollectClientData().Logo);
         Click(overview.nextStepButton);
         Click(Import.nextTarget);
         Click(overview.nextStepButton);
@@ -192,6 +193,23 @@ public class ClientTests : SceneTest
         var client = InspecRealm.instance.CurrentRealm.Find<ClientDetailObject>("Acme");
         Assert.True(Until(() => client.isSynced));
         Assert.Equal((1, 1), (client.logoVersion, Unisave.Facades.DB.TakeAll<ClientDetailEntity>().Get().Single().logoVersion));
+
+        // A logo whose upload fails keeps the version the bucket holds, and no upload toast shows.
+        var log = Area.Log();
+        var toast = SettingsTests.Field<TMP_Text>(ToastPanel.instance, "toast");
+        toast.text = "";
+        var logos = Path.Combine(dataDir, "bucket", "inspec", "logos");
+        Directory.Delete(logos, true);
+        File.WriteAllText(logos, "");
+        Toolbar(ContextOptions.ContextOption.EditContext);
+        StandaloneFileBrowser.Enqueue(Png("third.png", 3, 3));
+        Click(Setup.insertLogo);
+        Assert.True(Until(() => Setup.clientSprite != null && Setup.clientSprite.texture.width == 3));
+        Toolbar(ContextOptions.ContextOption.SaveChanges);
+        Answer(Dialog, "buttonConfirm");
+        Assert.True(Until(() => log.Contains("Failed to upload logo to S3.")));
+        EngineLoop.RunFrames(5);
+        Assert.Equal((1, ""), (client.logoVersion, toast.text));
     }
 
     [Fact]
@@ -251,14 +269,15 @@ public class ClientTests : SceneTest
         Type(Setup.clientNameInput, "Acme");
         AddSite("North");
         Click(Scenes.Get<UICreateClient_PageOverview>().nextStepButton);
-        StandaloneFileBrowser.Enqueue(Csv("cols.csv", "Serial Number,Serial,#,Model", "S1,A,x,", "S2,B,y,"));
+        StandaloneFileBrowser.Enqueue(Csv("cols.csv", "Serial Number,Serial,#,Model", "S1,A,x,", "S2,B,y,", "S3,C,z,,w"));
         Click(Import.attachDocumentButton);
         // "Serial" is closest to Serial Number, already taken, then to Size; "#" matches nothing; Model's column is empty.
         Assert.Equal(new[] { "Serial Number", "Size", "Omit", "Omit" },
             Import.preview.GetComponentsInChildren<UIImportRowColumnHeader>().Select(h => h.dropdown.GetStringValue()));
         Click(Import.nextTarget);
-        Assert.True(Until(() => Instruments("Acme").Length == 2));
-        Assert.Equal(new[] { "S1 A", "S2 B" }, Instruments("Acme").Select(i => $"{i.serialNumber} {i.size}{i.model}").OrderBy(x => x));
+        // A row wider than the header: its extra cells are left out.
+        Assert.True(Until(() => Instruments("Acme").Length == 3));
+        Assert.Equal(new[] { "S1 A", "S2 B", "S3 C" }, Instruments("Acme").Select(i => $"{i.serialNumber} {i.size}{i.model}").OrderBy(x => x));
     }
 
     [Fact]
