@@ -1668,9 +1668,10 @@ public class InspecRealm  : MonoBehaviour
 				Debug.Log("s2: Logging async");
 				_realmUser = await _realmApp.LogInAsync(Realms.Sync.Credentials.EmailPassword(email, password));
 				Debug.Log((_realmUser != null) + "s3: openning  realm");
-				await OpenRealm();
+				if (!await OpenRealm()) return "Error logging in";
 				Debug.Log("s4: setting up subs  ");
-				await CreateSubscriptions(_realmUser);
+				// The back-end environment's local realm takes no subscriptions.
+				if (!await CreateSubscriptions(_realmUser) && !EnvironmentUnisave) return "Error logging in";
 				Debug.Log("s5: post ");
 			}
 			catch (Exception ex)
