@@ -66,7 +66,7 @@ public class SubViewButton : MonoBehaviour, IPointerClickHandler
          OnButtonClicked(this);
     }
 
-    void ButtonEvent(SubViewButton b)
+    protected virtual void ButtonEvent(SubViewButton b)
     {
         Selected(b == this);
     }

@@ -18,6 +18,11 @@ public class SubViewInsetButton : SubViewButton
         target.OnTargetSelected(ID);
     }
 
+    // Nor does it take the shared event's selections, which belong to the panel buttons.
+    protected override void ButtonEvent(SubViewButton b)
+    {
+    }
+
     public override void Selected(bool selected)
     {
         base.Selected(selected);
