@@ -126,11 +126,11 @@ public class TaskCreationPanel : UIPanel
         {
             UploadSuccess(true);
 
-            // The created record is never added to the realm, so the write leaves nothing stored.
             InspecRealm.instance.CurrentRealm.Write(() =>
             {
                 S3UploadFileInfomation file = new S3UploadFileInfomation();
                 file.s3Address = s3address;
+                _currentTask.uploadedImages.Add(file);
             });
         };
 
@@ -143,6 +143,7 @@ public class TaskCreationPanel : UIPanel
                 file.localFilePath = Constants.s3FailedUploads + "\\" + s3address;
                 file.s3Address = s3address;
                 File.WriteAllBytes(file.localFilePath, pngPhoto);
+                _currentTask.uploadedImages.Add(file);
             });
 
             UploadSuccess(false);
